@@ -1,0 +1,30 @@
+using DG.Tweening;
+using UnityEngine;
+
+public class BeautyContestSceneController : MonoBehaviour
+{
+    public GameObject CameraModeRoot;
+    public GameObject CameraModeUIRoot;
+
+    public GameObject BeautyContestUIRoot;
+
+    public static BeautyContestSceneController Instance;
+
+    /// <summary>
+    /// The first instance becomes Instance. Any later one destroys its whole GameObject.
+    /// </summary>
+    private void Awake()
+    {
+        if (Instance == null)
+            Instance = this;
+        else
+            Destroy(gameObject);
+    }
+
+    public void SwitchCameraMode(bool toCamera)
+    {
+        BeautyContestUIRoot.SetActive(!toCamera);
+        CameraModeRoot.SetActive(toCamera);
+        CameraModeUIRoot.SetActive(toCamera);
+    }
+}

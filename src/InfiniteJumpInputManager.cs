@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class InfiniteJumpInputManager : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+    }
+}

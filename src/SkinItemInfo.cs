@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// ItemManager groups skins by SkinType; GetRandomSkin picks within one group.
+/// </summary>
+[Serializable]
+public class SkinItemInfo : ItemInfo
+{
+    public SkinType SkinType;
+    public string   SkinName;
+}
