@@ -226,7 +226,7 @@ public class AchievementManager : MonoBehaviour {
         UpdateSave();
     }
 
-    public void UpdateAchievementValue(AchievementEvent achievementEvent, int value)
+    public void UpdateAchievementValue(AchievementEvent achievementEvent, int value = 1)
     {
         _activeAchievements.ForEach(i =>
         {

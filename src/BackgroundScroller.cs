@@ -1,13 +1,7 @@
 using UnityEngine;
-using GameAnalyticsSDK;
 using Newtonsoft.Json.Linq;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
-using Pelnerix.OMG.Audio;
-using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
-using Debug = OptiTools.Debug;
 
 public class BackgroundScroller : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using Pelnerix.OMG.Audio;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using Pelnerix.OMG.Audio;
 using Com.Pelnerix.Dofuspets.Swagger.Model;
 using DG.Tweening;
-using Zalnotec;
-using Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -49,7 +47,7 @@ public class BeautyContestCameraDialogController : MonoBehaviour
                 Age = petData.Age,
                 Type = petData.EvolutionTypeId,
             },
-            Decoration = new Decoration
+            Decoration = new Com.Pelnerix.Dofuspets.Swagger.Model.Decoration
             {
                 BottomLeft = petData.BottomLeftDecoration,
                 BottomRight = petData.BottomRightDecoration,

@@ -122,7 +122,7 @@ public class BeautyContestPetView: MonoBehaviour
         BgLayer04.sprite = itemInfo.BackgroundTexture4;
     }
 
-    private void InitDeco(Decoration deco)
+    private void InitDeco(Com.Pelnerix.Dofuspets.Swagger.Model.Decoration deco)
     {
         var itemsInfos = ItemManager.Instance.ItemsInfos;
         // A slot whose item is not a DecorationItemInfo gets its sprite cleared.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Pelnerix.OMG.Audio;
 using CodeStage.AntiCheat.Detectors;
-using CodeStage.AntiCheat.ObscuredTypes;
 using Com.Pelnerix.Dofuspets.Swagger.Api;
 using Com.Pelnerix.Dofuspets.Swagger.Model;
 using IO.Swagger.Client;
@@ -60,7 +59,7 @@ public class BeautyContestVotePage : MonoBehaviour
             Age = 2,
             Type = 3,
         },
-        Decoration = new Decoration
+        Decoration = new Com.Pelnerix.Dofuspets.Swagger.Model.Decoration
         {
             BottomLeft = 504,
             BottomRight = 505,
@@ -91,7 +90,7 @@ public class BeautyContestVotePage : MonoBehaviour
             Age = 2,
             Type = 6,
         },
-        Decoration = new Decoration
+        Decoration = new Com.Pelnerix.Dofuspets.Swagger.Model.Decoration
         {
             BottomLeft = 502,
             BottomRight = 506,

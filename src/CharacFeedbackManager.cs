@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Pelnerix.Holys.Constants;
 using Pelnerix.OMG.Audio;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Pelnerix.Holys.Constants;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
@@ -60,7 +59,7 @@ public static class DataSaver
 
             foreach (JsonProperty property in base.CreateProperties(type, memberSerialization))
             {
-                if (property.AttributeProvider.GetAttributes(typeof(JsonData), false).IsNotEmpty())
+                if (property.AttributeProvider.GetAttributes(typeof(JsonDataAttribute), false).IsNotEmpty())
                 {
                     properties.Add(property);
                 }

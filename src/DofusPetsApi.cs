@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using UnityEngine;
-using dragino;
 using RestSharp;
 using IO.Swagger.Client;
 using Com.Pelnerix.Dofuspets.Swagger.Api;

@@ -1,7 +1,6 @@
 using Pelnerix.OMG.Audio;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.PUSH.Common;
 using UnityEngine.UI;
 
 /// <summary>

@@ -184,7 +184,7 @@ public class GameHandler : MonoBehaviour
         // These calls keep the generic list and dictionary types Json.NET needs when the build is
         // compiled ahead of time.
         AotHelper.EnsureList<string>();
-        AotHelper.EnsureList<Poo>();
+        AotHelper.EnsureList<Com.Pelnerix.Dofuspets.Swagger.Model.Poo>();
         AotHelper.EnsureList<int?>();
         AotHelper.EnsureList<int>();
         AotHelper.EnsureList<long?>();

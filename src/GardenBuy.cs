@@ -1,6 +1,5 @@
 using System;
 using Com.Pelnerix.Dofuspets.Swagger.Model;
-using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Com.Pelnerix.Dofuspets.Swagger.Model;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 

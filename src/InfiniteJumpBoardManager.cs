@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Pelnerix.Utilities;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,11 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Pelnerix.Pets.Flow;
-using Pelnerix.Runeterrae.Core.MiniGames;
-using Pelnerix.UI;
-using Pelnerix.UI.Diagnostics;
-using Pelnerix.Utilities;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,10 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Pelnerix.Cube.UI;
 using Pelnerix.OMG.Audio;
-using DG.Tweening;
-using NonNetworking;
 using UnityEngine;
 using UnityEngine.Events;
 using Random = UnityEngine.Random;

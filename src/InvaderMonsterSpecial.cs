@@ -1,4 +1,3 @@
-using NonNetworking;
 using UnityEngine;
 
 /// <summary>

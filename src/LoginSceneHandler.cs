@@ -1,6 +1,4 @@
 using Com.Pelnerix.Dofuspets.Swagger.Model;
-using DG.Tweening;
-using Facebook.Unity;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,6 +25,9 @@ public class LoginSceneHandler : MonoBehaviour
         ConnectFacebookButton.onClick.AddListener(ConnectFacebook);
         PelnerixConnectButton.onClick.AddListener(ConnectPelnerix);
         CreateGuestButton.onClick.AddListener(CheckGDPR);
+
+        PelnerixLogin.onValueChanged.AddListener(_ => OnEdit());
+        PelnerixPassword.onValueChanged.AddListener(_ => OnEdit());
 
         CreateAccountButton.onClick.AddListener(GoToAccountCreation);
         ForgotPasswordButton.onClick.AddListener(GoToForgotPassword);

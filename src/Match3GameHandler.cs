@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using GameLib.Audio;
 using UnityEngine;
 using UnityEngine.UI;
 

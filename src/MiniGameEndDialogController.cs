@@ -3,11 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Pelnerix.OMG.Audio;
-using Pelnerix.OMG.Effect;
-using Pelnerix.OMG.Rpc;
 using Com.Pelnerix.Dofuspets.Swagger.Model;
 using DG.Tweening;
-using DG.Tweening.Core;
 using FMOD.Studio;
 using IO.Swagger.Client;
 using UnityEngine;
@@ -962,7 +959,7 @@ public class MiniGameEndDialogController : MonoBehaviour
             }
         }
 
-        if (!DrarovioUtils.IsTapping())
+        if (!MenkoiUtils.IsTapping())
         {
             return;
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GameLib.Alg.CSharp;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;

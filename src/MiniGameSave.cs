@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using DG.Tweening;
-using GameLib.Alg.CSharp;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = System.Random;

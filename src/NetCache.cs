@@ -1,4 +1,3 @@
-using ApiBuilder;
 using Com.Pelnerix.Dofuspets.Swagger.Model;
 using System;
 using System.Collections;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Pelnerix.OMG.Audio;
-using com.rentarix.economie.data;
 using DG.Tweening;
 using GooglePlayGames;
 using UnityEngine;
@@ -694,7 +693,7 @@ public class Pet : MonoBehaviour, PetDataListener
                 {
                     // A Soap item must carry SoapData as AdditionnalData. It is used without a
                     // check.
-                    TreatmentItemInfo.SoapData soapData = treatmentItem.AdditionnalData as TreatmentItemInfo.SoapData;
+                    TreatmentItemInfo.SoapData soapData = treatmentItem.AdditionnalData;
                     // Washing a pet that is below the dirtiness threshold costs happiness instead
                     // of giving it. Dirtiness is reduced in both cases.
                     if (_petDataController.Dirtiness < PetSettingsHandler.Instance.PetSettings.DIRTINESS_MIN_THRESHOLD)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using com.evlefen.LocalSave.PbLocalSave.Types;
+using static com.evlefen.LocalSave.PbLocalSave.Types;
 using Com.Pelnerix.Dofuspets.Swagger.Model;
 using System.Linq;
 
@@ -132,7 +132,7 @@ public class PetData
             Evolution = Evolution
         };
 
-        Decoration decoration = new Decoration()
+        Com.Pelnerix.Dofuspets.Swagger.Model.Decoration decoration = new Com.Pelnerix.Dofuspets.Swagger.Model.Decoration()
         {
             BottomLeft = BottomLeftDecoration,
             BottomRight = BottomRightDecoration,

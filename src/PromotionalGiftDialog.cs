@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using Pelnerix.Purchasing.PelnerixIapButton;
+using static Pelnerix.Purchasing.PelnerixIapButton;
 using Com.Pelnerix.Haapi.Swagger.Api;
 using Com.Pelnerix.Haapi.Swagger.Model;
 using UnityEngine;
-using UnityEngine.PUSH.AutoLogin;
 using UnityEngine.UI;
 
 public class PromotionalGiftDialog : MonoBehaviour

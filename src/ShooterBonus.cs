@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Pelnerix.OMG.Audio;
-using OptiTools;
 using UnityEngine;
 
 /// <summary>

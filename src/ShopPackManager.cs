@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Pelnerix.Purchasing.PelnerixIapButton;
+using static Pelnerix.Purchasing.PelnerixIapButton;
 using Com.Pelnerix.Haapi.Swagger.Api;
 using Com.Pelnerix.Haapi.Swagger.Model;
 using UnityEngine;

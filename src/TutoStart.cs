@@ -1,4 +1,3 @@
-using Pelnerix.OMG.DataSources.Common;
 using Newtonsoft.Json;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using ApiBuilder;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

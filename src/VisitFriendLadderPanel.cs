@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Com.Pelnerix.Dofuspets.Swagger.Model;
-using Pelnerix.OMG.Audio;
 using IO.Swagger.Api;
 using IO.Swagger.Client;
 using UnityEngine;

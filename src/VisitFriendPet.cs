@@ -1,4 +1,3 @@
-using Pelnerix.OMG.Audio;
 using Com.Pelnerix.Dofuspets.Swagger.Model;
 using UnityEngine;
 using UnityEngine.SceneManagement;

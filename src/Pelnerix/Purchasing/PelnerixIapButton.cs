@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using RestSharp.Authenticators.OAuth.Extensions;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Extension;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 

@@ -1,0 +1,45 @@
+/// <summary>
+/// Gameplay events that feed achievements. Written by name in the achievement data, and used in
+/// the translation key "achievement_" + name.
+/// </summary>
+public enum AchievementEvent
+{
+    Feed,
+    Heal,
+    CleanPoo,
+    FirstPet,
+    Child,
+    Adult,
+    Mature,
+    FinishPet,
+    EvolutionTendency80,
+    DressPet,
+    EducateCarressingBonta,
+    EducateCarressingBrakmarian,
+    EducateSlappingBonta,
+    EducateSlappingBrakmarian,
+    CollectPieces,
+    Score,
+    SafeScore,
+    Monsters,
+    InvaderNoDefense,
+    ArkanoidBlocStrike,
+    ArkanoidRacketCorners,
+    SnakeLength,
+    SnakeLength20Duration,
+    WhacAMoleAccuracy,
+    WhacAMoleKillShielded,
+    WhacAMoleKillSpeed,
+    MiniGameLevel5,
+    MiniGameLevel5Distinct,
+    MiniGameLevel10,
+    MiniGameLevel10Distinct,
+    RateApp,
+    Versus,
+    VersusWon,
+    VersusDominate,
+    DominateDistinctPlayers,
+    TotalDominationPlayer,
+    BeautyContestVote,
+    BeautyContestGoodVote
+}

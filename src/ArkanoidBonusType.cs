@@ -1,0 +1,7 @@
+/// <summary>
+/// Arkanoid bonuses.
+/// </summary>
+public enum ArkanoidBonusType
+{
+    Magnet
+}

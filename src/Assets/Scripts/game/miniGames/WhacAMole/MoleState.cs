@@ -1,0 +1,10 @@
+namespace Assets.Scripts.game.miniGames.WhacAMole
+{
+    public enum MoleState
+    {
+        Hidden,
+        Spawning,
+        Spawned,
+        Hidding
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts.game.miniGames.WhacAMole
+{
+    public enum WamBoardState
+    {
+        MOLE_In
+    }
+}

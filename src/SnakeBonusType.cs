@@ -1,0 +1,9 @@
+/// <summary>
+/// Snake bonuses: coins, a shield, a bomb.
+/// </summary>
+public enum SnakeBonusType
+{
+    COIN,
+    INVUL,
+    BOMB
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The news and offers dialog of GameHandler.NewsPrefab. Nothing in the game opens it yet.
+/// </summary>
+public class UiNewsOffersController : MonoBehaviour
+{
+}

@@ -1,0 +1,33 @@
+// Stand-in for the local notification plugin (LocalNotification): keeps and prints what is scheduled.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class LocalNotification
+{
+    public class Scheduled
+    {
+        public int Id;
+        public DateTime When;
+        public string Title, Message;
+    }
+
+    // What is scheduled now, by id, for the host and tests.
+    public static readonly Dictionary<int, Scheduled> Pending = new Dictionary<int, Scheduled>();
+
+    public static void SendNotification(int id, long delaySec, string title, string message, bool sound, bool vibrate, bool lights)
+    {
+        Pending[id] = new Scheduled { Id = id, When = DateTime.Now.AddSeconds(delaySec), Title = title, Message = message };
+        Debug.Log("[Notification] #" + id + " in " + delaySec + " s: " + title + " - " + message);
+    }
+
+    public static void CancelNotification(int id)
+    {
+        Pending.Remove(id);
+    }
+
+    public static void DeleteAllNotifications()
+    {
+        Pending.Clear();
+    }
+}
