@@ -1,4 +1,4 @@
-// The host's command interpreter (see DESIGN.md, "The start"): ls, click, press, flick, pinch, drag, type, tap, hold, swipe, key, wait, network, pause, resume, quit.
+// The host's command interpreter (see DESIGN.md, "The start"): ls, click, press, flick, pinch, drag, type, tap, hold, swipe, key, wait, network, pause, resume, quit, export.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,6 +23,7 @@ public static class HostConsole
         string rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
         string[] a = rest.Length == 0 ? new string[0] : rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         bool settle = true;
+        float quiet = 1f;
         try
         {
             switch (cmd)
@@ -34,9 +35,10 @@ public static class HostConsole
                 case "pinch": WithObject(a, 2, go => Gestures(go, g => { g.HostTransform(F(a[1])); g.HostTransformEnd(); })); break;
                 case "drag": WithObject(a, 3, go => Drag(go, new Vector2(F(a[1]), F(a[2])))); break;
                 case "type": Type(rest); break;
-                case "tap": Need(a, 2); Touch(F(a[0]), F(a[1]), F(a[0]), F(a[1]), 0f, 1); break;
-                case "hold": Need(a, 3); Touch(F(a[0]), F(a[1]), F(a[0]), F(a[1]), F(a[2]), 1); break;
-                case "swipe": Need(a, 4); Touch(F(a[0]), F(a[1]), F(a[2]), F(a[3]), 0f, 6); break;
+                // Touches settle only pending requests and scene loads, so a game can take several a second.
+                case "tap": Need(a, 2); Touch(F(a[0]), F(a[1]), F(a[0]), F(a[1]), 0f, 1); quiet = 0f; break;
+                case "hold": Need(a, 3); Touch(F(a[0]), F(a[1]), F(a[0]), F(a[1]), F(a[2]), 1); quiet = 0f; break;
+                case "swipe": Need(a, 4); Touch(F(a[0]), F(a[1]), F(a[2]), F(a[3]), 0f, 6); quiet = 0f; break;
                 case "key": Need(a, 1); Key(a[0]); break;
                 case "wait": Need(a, 1); Engine.RunFor(F(a[0])); settle = false; break;
                 case "network":
@@ -48,12 +50,13 @@ public static class HostConsole
                 case "pause": Engine.Pause(true); break;
                 case "resume": Engine.Pause(false); break;
                 case "quit": Engine.ApplicationQuit(); settle = false; break;
+                case "export": Need(a, 1); Export(a[0]); settle = false; break;
                 default: Print("unknown command: " + cmd); settle = false; break;
             }
         }
         catch (FormatException e) { Print(e.Message); settle = false; }
         catch (Exception e) { UnityEngine.Debug.LogException(e); }
-        if (settle && !Engine.Quit) Engine.Settle();
+        if (settle && !Engine.Quit) Engine.Settle(quiet);
     }
 
     private static float F(string s)
@@ -94,8 +97,12 @@ public static class HostConsole
         sb.Append(' ', depth * 2).Append(go.name);
         var text = First<Text>(go);
         if (text != null) sb.Append(" \"").Append(Escape(text.text)).Append('"');
+        var image = First<Image>(go);
+        if (image != null && image.sprite != null) sb.Append(" image \"").Append(Escape(image.sprite.name)).Append('"');
         var input = First<InputField>(go);
         if (input != null) sb.Append(" input \"").Append(Escape(input.text)).Append('"');
+        var slider = First<Slider>(go);
+        if (slider != null) sb.Append(" slider ").Append(slider.value.ToString("0.000", CultureInfo.InvariantCulture));
         var button = First<Button>(go);
         if (button != null) sb.Append(Interactable(button) ? " [button]" : " [button, not interactable]");
         Print(sb.ToString());
@@ -159,7 +166,11 @@ public static class HostConsole
         var e = Pointer(go);
         ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.pointerDownHandler);
         Gestures(go, g => g.HostPress(seconds));
+        var before = new HashSet<GameObject>(Engine.Roots);
         Engine.RunFor(seconds);
+        // What appeared while held (a tooltip) is gone after the release: list it now.
+        foreach (var root in Engine.Roots)
+            if (root.activeSelf && !before.Contains(root)) { Print("held:"); Tree(root, 1); }
         Gestures(go, g => g.HostRelease());
         if (!go) return;
         ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.pointerUpHandler);
@@ -220,6 +231,22 @@ public static class HostConsole
         }
         if (hold > 0f) Engine.RunFor(hold);
         HostInput.Pointer(false, x2, y2);
+    }
+
+    /// <summary>
+    /// What the engine's editor did: DataSaver writes a catalogue asset (a ScriptableObject from Resources, of the
+    /// type named like its file) and the enum bindings to Data/.
+    /// </summary>
+    private static void Export(string path)
+    {
+        string name = System.IO.Path.GetFileName(path);
+        Type type = null;
+        foreach (var t in typeof(DataSaver).Assembly.GetTypes())
+            if (t.Name == name && typeof(ScriptableObject).IsAssignableFrom(t)) type = t;
+        var asset = type == null ? null : Resources.Load(path, type) as ScriptableObject;
+        if (asset == null) { Print("no asset " + path); return; }
+        DataSaver.ExportAssetsToJsonFile(asset);
+        Print("exported " + path);
     }
 
     private static void Key(string name)

@@ -285,6 +285,8 @@ public class ArkanoidGameHandler : MonoBehaviour, IMiniGameHandler
         go.AddComponent<SpriteRenderer>();
         CircleCollider2D circle = go.AddComponent<CircleCollider2D>();
         circle.radius = 0.15f;
+        // The ball bounces off walls, bricks and racket without losing speed.
+        circle.sharedMaterial = new PhysicsMaterial2D { bounciness = 1f, friction = 0f };
         Rigidbody2D body = go.AddComponent<Rigidbody2D>();
         body.gravityScale = 0f;
         _ball = go.AddComponent<ArkanoidBall>();

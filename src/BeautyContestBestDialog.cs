@@ -4,8 +4,10 @@ using UnityEngine.UI;
 public class BeautyContestBestDialog : MonoBehaviour
 {
     public BeautyContestPetView BeautyContestPetView;
+    public Button GoButton;
     void Awake()
     {
+        GoButton.onClick.AddListener(GoToBeautyContest);
         // input
         var g = GlobalInputManager.Instance;
         if (g != null)

@@ -16,6 +16,8 @@ public class BeautyContestCameraDialogController : MonoBehaviour
 
     public BeautyContestPetView PetView;
 
+    public Button TakePictureButton;
+
     private int _currentPosingIndex;
     private bool _visibility = true;
     /// <summary>
@@ -90,6 +92,8 @@ public class BeautyContestCameraDialogController : MonoBehaviour
             b.Button.onClick.RemoveAllListeners();
             b.Button.onClick.AddListener(SmileyClicked(b));
         });
+
+        TakePictureButton.onClick.AddListener(TakePicture);
     }
 
     public void SwitchSmileyVisibility()

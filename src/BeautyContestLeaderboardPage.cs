@@ -41,6 +41,7 @@ public class BeautyContestLeaderboardPage : MonoBehaviour
     void Start()
     {
         _fakePet.PetData = new PetData();
+        ButtonRefreshButton.GetComponent<Button>().onClick.AddListener(Refresh);
     }
 
     void OnEnable()

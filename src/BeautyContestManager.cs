@@ -42,7 +42,7 @@ public class BeautyContestManager
         BeautyContestLeague l = GetLeagueFromElo(elo);
         BeautyContestLeague subLeague = (BeautyContestLeague) ((int) l - 1);
         int eloMaxSubLeague = GetEloMaxFromLeague(subLeague);
-        int eloEcart = GetEloMaxFromLeague(l) - eloMaxSubLeague/5;
+        int eloEcart = (GetEloMaxFromLeague(l) - eloMaxSubLeague) / 5;
 
         return 5 - (elo - eloMaxSubLeague) / eloEcart;
     }
@@ -65,11 +65,11 @@ public class BeautyContestManager
     public void CurrentSeason(Action<Season> callback, Action errorCallBack)
     {
         Debug.Log("[BeautyContest] CurrentSeason");
-        // A cached season is passed at once and the server result is passed again, so the callback
-        // can run twice.
+        // A cached season is passed at once, without asking the server again.
         if (_currentSeason != null && callback != null)
         {
             callback(_currentSeason);
+            return;
         }
         
         DofusPetsApi.Instance.BeautyContestCurrentSeason()

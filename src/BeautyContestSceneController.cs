@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 public class BeautyContestSceneController : MonoBehaviour
 {
@@ -6,6 +7,8 @@ public class BeautyContestSceneController : MonoBehaviour
     public GameObject CameraModeUIRoot;
 
     public GameObject BeautyContestUIRoot;
+
+    public Button CameraModeButton;
 
     public static BeautyContestSceneController Instance;
 
@@ -18,6 +21,8 @@ public class BeautyContestSceneController : MonoBehaviour
             Instance = this;
         else
             Destroy(gameObject);
+
+        CameraModeButton.onClick.AddListener(() => SwitchCameraMode(true));
     }
 
     public void SwitchCameraMode(bool toCamera)

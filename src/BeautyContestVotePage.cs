@@ -113,6 +113,12 @@ public class BeautyContestVotePage : MonoBehaviour
 
     private void Start()
     {
+        VoteLeft.onClick.AddListener(VoteForLeft);
+        VoteRight.onClick.AddListener(VoteForRight);
+        VoteRefillKamas.onClick.AddListener(RefillWithKamas);
+        VoteRefillGems.onClick.AddListener(RefillWithGems);
+        VoteRefillAd.onClick.AddListener(RefillWithAd);
+
         // The daily reset runs only through the time-cheat detector's callback, which refreshes
         // the vote UI itself when it resets.
         CheckVoteCountDates();

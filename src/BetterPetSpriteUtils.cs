@@ -48,13 +48,13 @@ public class BetterPetSpriteUtils
     {
         switch (breed)
         {
-            case NetworkMenkoiType.TOFU:
+            case NetworkMenkoiType.Tofu:
                 return "tofu";
-            case NetworkMenkoiType.CHACHA:
+            case NetworkMenkoiType.Chacha:
                 return "chacha";
-            case NetworkMenkoiType.BOON:
+            case NetworkMenkoiType.Boune:
                 return "boune";
-            case NetworkMenkoiType.DRAGON:
+            case NetworkMenkoiType.Dragon:
                 return "dragon";
             default:
                 throw new ArgumentOutOfRangeException();

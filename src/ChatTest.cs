@@ -48,6 +48,9 @@ public class ChatTest : MonoBehaviour
 		// login message.
 		ChatSendButton.interactable = false;
 		ChatClient.TcpConnection.OnMessageReceived += OnMessageRecieved;
+		ChatSendButton.onClick.AddListener(SendChatMessage);
+		RemoveButton.onClick.AddListener(Remove);
+		QuantitySlider.onValueChanged.AddListener(value => RefreshUI());
 	}
 
 	void OnMessageRecieved (ServerToClient message)

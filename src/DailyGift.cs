@@ -134,10 +134,13 @@ public class DailyGift : MonoBehaviour, IPointerClickHandler
         if (!TutoMode)
         {
             // Kamas then gems play one after the other. A zero gain shows no coins and leaves the
-            // counter as it is.
+            // counter as it is. Each is credited first, so its counter already shows the new total.
+            User.Instance.Gold += kamasWon;
             yield return StartCoroutine(PlayTotalMoneyGain(UiMoneyController.KamaText, KamaSprite, kamasWon));
+            User.Instance.Gems += GemWon;
             yield return StartCoroutine(PlayTotalMoneyGain(UiMoneyController.GemsText, GemSprite, GemWon));
             // All tokens launch in the same frame, at half scale.
+            User.Instance.Tokens += TokenWon;
             for (int i = 0; i < TokenWon; i++)
             {
                 transform.DOPunchScale(Vector3.one * 0.1f, 0.25f, 10);
@@ -147,6 +150,10 @@ public class DailyGift : MonoBehaviour, IPointerClickHandler
 
             yield return new WaitForSeconds(0.25f);
             DataAnalyzeManager.Instance.Send(new OpenGift() {Day = GameHandler.Instance.PetDataController.Age});
+            // Today's gift is taken: the next one comes tomorrow, and the streak grows.
+            GameHandler.Instance.PetDataController.LastGiftDate = DateTime.Now;
+            GameHandler.Instance.PetDataController.ConsecutifGift++;
+            SaveManager.Instance.SavePet();
         }
 
         SaveManager.Instance.SaveAccount();

@@ -49,6 +49,7 @@ public class DemoHandler : MonoBehaviour
         if (_durationReached) return;
 
         _remainingDuration -= Time.deltaTime;
+        UpdateTimer();
 
         if (_remainingDuration < 0)
         {

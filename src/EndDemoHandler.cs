@@ -27,6 +27,9 @@ public class EndDemoHandler : MonoBehaviour
         // save.
         _mails = LoadMails();
         Debug.Log("mails = " + _mails);
+        mailInput.onEndEdit.AddListener(value => OnEndEdit(mailInput));
+        validMailButton.onClick.AddListener(ValidMail);
+        relaunchButton.onClick.AddListener(RelaunchGame);
     }
 
     public void OnEndEdit(InputField input)

@@ -49,11 +49,11 @@ public class EvolutionInformationPanel : MonoBehaviour
             {
                 PetType currentPetType = AnimationHandler.PetDataController.PetType;
                 LocalEvolution nextEvolutionLocal = EvolutionManager.Instance.GetNextEvolutionFor(AnimationHandler.PetDataController, type);
-                // With no next evolution, the current evolution is reused with the chosen type
-                // written onto it, so a preview image is still shown.
+                // With no next evolution, a copy of the current evolution with the chosen type
+                // stands in, so a preview image is still shown.
                 if (nextEvolutionLocal == null)
                 {
-                    nextEvolutionLocal = AnimationHandler.PetDataController.CurrentLocalEvolution;
+                    nextEvolutionLocal = AnimationHandler.PetDataController.CurrentLocalEvolution.Clone();
                     nextEvolutionLocal.EvolutionType = type;
                 }
                 NextPetImage.sprite = GetSpriteForEvolution(currentPetType, nextEvolutionLocal);

@@ -51,7 +51,7 @@ public class EvolutionRoot : MonoBehaviour
 
     public void QuitEvolution()
     {
-        Destroy(gameObject);
+        SceneHandler.Load(SceneHandler.Main);
     }
 
     private void SetEvolutionTime()

@@ -13,6 +13,7 @@ public class EvolutionToggleButton : MonoBehaviour
 
     public void Awake()
     {
+        GetComponent<Button>().onClick.AddListener(OnToggle);
     }
 
     public void ChangeSprite(Sprite sprite)

@@ -68,9 +68,9 @@ public class StepPetLife : DataEvent
 	public readonly float Beauty = GameHandler.Instance.PetDataController.Beauty;
 	[JsonProperty("pet_cumulate_big")] 
 	public readonly float WeightTendency = GameHandler.Instance.PetDataController.WeightTendency;
-	[JsonProperty("pet_trend_big")] 
-	public readonly float Dirtiness = GameHandler.Instance.PetDataController.Dirtiness;
 	[JsonProperty("pet_trend_dirty")] 
+	public readonly float Dirtiness = GameHandler.Instance.PetDataController.Dirtiness;
+	[JsonProperty("pet_trend_big")] 
 	public readonly float Weight = GameHandler.Instance.PetDataController.Weight;
 	[JsonProperty("pet_sickness_id")] 
 	public int Sick = GameHandler.Instance.PetDataController.GetSickStateId();

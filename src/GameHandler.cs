@@ -297,7 +297,8 @@ public class GameHandler : MonoBehaviour
         PetDataController.PetData = petData;
         User.Instance.LoadMiniGames();
         User.Instance.InitVisitCreeps();
-        _petDataListeners.ForEach(l => l.PlugToData(PetDataController));
+        // Each PlugToData removes its listener from the list, so the plugging runs over a copy.
+        _petDataListeners.ToList().ForEach(l => l.PlugToData(PetDataController));
         // Clearing the queue means each queued listener is plugged exactly once; a later
         // SetPetData does not plug it again.
         _petDataListeners.Clear();

@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Pool of copies of one prefab. GetPooledObject hands out an inactive copy, which the caller
-/// activates; deactivating it gives it back. The pool grows when every copy is in use.
+/// Pool of copies of one prefab. GetPooledObject hands out a free (inactive) copy, active, so the
+/// caller can read its components at once (InvaderMonster.Shoot); deactivating it gives it back.
+/// The pool grows when every copy is in use.
 /// </summary>
 public class GameObjectPooler : MonoBehaviour
 {
@@ -27,11 +28,14 @@ public class GameObjectPooler : MonoBehaviour
         {
             if(!pooledObject.activeSelf)
             {
+                pooledObject.SetActive(true);
                 return pooledObject;
             }
         }
 
-        return CreateObject();
+        GameObject created = CreateObject();
+        created.SetActive(true);
+        return created;
     }
 
     private GameObject CreateObject()

@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The main scene's HUD: the pet's gauges, the growth bonus, the frost over a frozen pet, the
-/// play and sleep buttons and the item menu.
+/// play and sleep buttons, the item menu, and the buttons that open friends, duels, visits, the
+/// garden, the incubator, the beauty contest, the spin wheel, the news and the shop.
 /// </summary>
 [RequireComponent(typeof(CanvasGroup))]
 public class InGameUIController : MonoBehaviour
@@ -33,15 +34,35 @@ public class InGameUIController : MonoBehaviour
 
     public Button PlayButton;
     public Button SleepButton;
+    public Button FriendsButton;
+    public Button VersusButton;
+    public Button VisitButton;
+    public Button GardenButton;
+    public Button IncubatorButton;
+    public Button BeautyContestButton;
+    public Button SpinWheelButton;
+    public Button NewsButton;
+    public ButtonShop ShopButton;
+    public IncubatorController IncubatorPrefab;
 
     private void Awake()
     {
         PlayButton.onClick.AddListener(() => Pet.Instance.PlayGame());
         SleepButton.onClick.AddListener(() => Pet.Instance.MakePetSleep());
+        FriendsButton.onClick.AddListener(() => Instantiate(GameHandler.Instance.FriendsPrefab));
+        VersusButton.onClick.AddListener(() => Instantiate(GameHandler.Instance.VersusPrefab));
+        VisitButton.onClick.AddListener(() => SceneHandler.Load(SceneHandler.FriendVisit1));
+        GardenButton.onClick.AddListener(() => SceneHandler.Load(SceneHandler.Garden));
+        IncubatorButton.onClick.AddListener(() => Instantiate(IncubatorPrefab));
+        BeautyContestButton.onClick.AddListener(SceneHandler.LoadBeautyContest);
+        SpinWheelButton.onClick.AddListener(() => SceneHandler.Load(SceneHandler.SpinWheel));
+        NewsButton.onClick.AddListener(() => Instantiate(GameHandler.Instance.NewsPrefab));
     }
 
     private void Start()
     {
+        // The garden opens once a pet has ended its life there.
+        GardenButton.gameObject.SetActive(User.Instance.HasOnePetFinished());
         RefreshEvolutionFactor(false);
         RefreshGauges();
     }
@@ -65,12 +86,12 @@ public class InGameUIController : MonoBehaviour
         SetGauge(HungrinessText, HungrinessGauge, data.Hungriness, max);
         SetGauge(EnergyText, EnergyGauge, data.Energy, max);
         SetGauge(EvolutionText, EvolutionGauge, data.Evolution, max);
-        DirtinessText.text = Mathf.FloorToInt(data.Dirtiness).ToString();
+        DirtinessText.text = data.Dirtiness.ToString("F1", System.Globalization.CultureInfo.InvariantCulture);
     }
 
     private static void SetGauge(Text text, Image gauge, float value, float max)
     {
-        text.text = Mathf.CeilToInt(value).ToString();
+        text.text = value.ToString("F1", System.Globalization.CultureInfo.InvariantCulture);
         gauge.fillAmount = max > 0 ? value / max : 0f;
     }
 

@@ -65,6 +65,8 @@ public class IncubatorController : MonoBehaviour
     private long _orderId;
 
     public Button BuyButton;
+    public Button SendToGardenButton;
+    public Button RandomNameButton;
     public PetAnimationHandler PetAnimationHandler;
 
     private readonly PetDataController _fakePet = new PetDataController();
@@ -82,6 +84,13 @@ public class IncubatorController : MonoBehaviour
         }
 
         Instance = this;
+
+        EditorButton.GetComponent<Button>().onClick.AddListener(SelectEditor);
+        IncubatorButton.GetComponent<Button>().onClick.AddListener(SelectIncubator);
+        LeftArrow.onClick.AddListener(PreviousIncubator);
+        RightArrow.onClick.AddListener(NextIncubator);
+        SendToGardenButton.onClick.AddListener(SendToGarden);
+        RandomNameButton.onClick.AddListener(OnGenerateRandomName);
     }
 
     /// <summary>
@@ -452,14 +461,14 @@ public class IncubatorController : MonoBehaviour
     /// </summary>
     public void SendToGarden()
     {
-        _loadingCanvas = Instantiate(GameHandler.Instance.GenericLoadingCanvas);
-
         var incubators = IncubatorManager.Instance.Incubators();
 
         if (incubators.Count == 0)
         {
             return;
         }
+
+        _loadingCanvas = Instantiate(GameHandler.Instance.GenericLoadingCanvas);
 
         var currentIncubator = incubators[_currentIncubatorIndex];
 
@@ -481,10 +490,13 @@ public class IncubatorController : MonoBehaviour
                         () =>
                         {
                             // The list shrinks after the finish, so the view returns to the first
-                            // incubator.
+                            // incubator once the new list has come.
                             _currentIncubatorIndex = 0;
-                            RefreshIncubator();
-                            RefreshCurrentIncubator();
+                            IncubatorManager.Instance.Refresh(() =>
+                            {
+                                OnIncubatorRefreshed();
+                                RefreshCurrentIncubator();
+                            });
 
                             Destroy(_loadingCanvas);
                         });

@@ -14,6 +14,6 @@ public static class IncubatorExtension {
     }
 
     public static TimeSpan RemainingTime(this Incubator incubator) {
-        return DateTime.Parse(incubator.Date).AddDays(20.0) - DateTime.Now;
+        return DateTime.Parse(incubator.Date).AddSeconds(TotalSecondsDuration) - DateTime.Now;
     }
 }

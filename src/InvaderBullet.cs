@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Pooled plain bullet of the invader game. It flies along its up axis and goes back to the pool
-/// (inactive) when it leaves the screen or bursts. A bullet fired downward is an enemy's; an
-/// enemy bullet wears the defence blocks it touches.
+/// (inactive) when it leaves the screen or bursts. The monsters' pool marks its bullets Enemy; the
+/// pet has a pool of its own. An enemy bullet wears the defence blocks it touches.
 /// </summary>
 [RequireComponent(typeof(BoxCollider2D))]
 public class InvaderBullet : MonoBehaviour
@@ -16,8 +16,6 @@ public class InvaderBullet : MonoBehaviour
 
     private void OnEnable()
     {
-        // The pool is shared by the pet and the monsters: the side follows the direction of fire.
-        Enemy = transform.up.y < 0f;
         _screenSize = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));
     }
 

@@ -96,6 +96,9 @@ public class LoadNetwork
 
         AchievementManager.Instance.gameObject.SetActive(true);
         GardenMissionManager.Instance.Refresh(null);
+        FriendsManager.Instance.Refresh();
+        VersusRequestManager.Instance.Refresh();
+        VersusResultManager.Instance.Refresh();
         // The pet is requested only after the account merge, so the user data is in place when
         // StartGame runs.
         DofusPetsApi.Instance.MenkoiGet(null)

@@ -170,7 +170,11 @@ public class MainScene : MonoBehaviour
 		DofusPetsApi.Instance.BeautyContestLeaderboard(s.Uid, s.EloMax).OnSuccess(result =>
 		{
 			if (result.Count < 1)
-				return;				
+			{
+				_futureBeautyBestDate = DateTime.Now.AddSeconds(10);
+				_requestingBeautyContest = false;
+				return;
+			}
 
 			_futureBeautyBestDate = DateTime.Now.AddDays(1);
 			// Stored with its offset so Awake can parse it back. The next popup waits a day,

@@ -412,6 +412,7 @@ public class Match3Board : MonoBehaviour
                     {
                         piece.PieceType = RandomColorWithoutMatch(x, y);
                         Refresh(piece);
+                        SetCell(piece, x, y);
                     }
                 }
             }
@@ -512,7 +513,9 @@ public class Match3Board : MonoBehaviour
     private static void SetCell(Match3Piece piece, int x, int y)
     {
         piece.SetXY(x, y);
-        piece.name = "Piece" + x + "_" + y;
+        // The name tells the cell and what the piece is, e.g. Piece3_4_RED or Piece0_2_BLUE_SPEED_CELL.
+        piece.name = "Piece" + x + "_" + y + "_" + piece.PieceType +
+                     (piece.SpecialType != Match3SpecialType.NONE ? "_" + piece.SpecialType : "");
     }
 
     private Vector3 CellPosition(int x, int y)

@@ -198,7 +198,7 @@ public class Match3GameHandler : MonoBehaviour, IMiniGameHandler
 
     private IEnumerator WaitForGameEnd(bool win)
     {
-        while (!Match3Piece.Moving)
+        while (Match3Piece.Moving)
             yield return new WaitForSeconds(0.1f);
 
         yield return new WaitForSeconds(3f);

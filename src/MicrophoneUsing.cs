@@ -1,8 +1,17 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 public class MicrophoneUsing : MonoBehaviour
 {
 	public AudioClip record;
+	public Button RecordButton;
+	public Button PlayButton;
+
+	void Awake()
+	{
+		RecordButton.onClick.AddListener(Record);
+		PlayButton.onClick.AddListener(Play);
+	}
 
 	public void Record()
 	{

@@ -402,7 +402,8 @@ public class MiniGameEndDialogController : MonoBehaviour
         yield return StartCoroutine(PlayCupFeedback());
         yield return StartCoroutine(PlayKamasAndScoreFeedbacks());
         yield return StartCoroutine(PlayCharacFeedbacks());
-        yield return StartCoroutine(PlayAchievementsFeedbacks());
+        if (GameHandler.Instance.MiniGameVersusInfo == null)
+            yield return StartCoroutine(PlayAchievementsFeedbacks());
         yield return StartCoroutine(PlayKamasFeedbacks());
 
         if (Win 

@@ -14,6 +14,7 @@ public class MiniGameSelectionController : MonoBehaviour
     public LevelSelectionDialog LevelSelectionPrefab;
     public RectTransform LevelPanel;
     public Button PlayButton;
+    public Text BestScoreText;
 
     private LevelSelectionDialog _levelSelection;
     private int _selectedGameId = -1;
@@ -51,7 +52,9 @@ public class MiniGameSelectionController : MonoBehaviour
 
         _levelSelection = Instantiate(LevelSelectionPrefab, LevelPanel, false);
         _levelSelection.name = "LevelSelection";
-        _levelSelection.CurrentLevel = MiniGameLibrary.Instance.GetMiniGameView(gameId).Save.Level;
+        MiniGameSave save = MiniGameLibrary.Instance.GetMiniGameView(gameId).Save;
+        _levelSelection.CurrentLevel = save.Level;
+        BestScoreText.text = save.BestScore.ToString();
         _levelSelection.InitStars();
         PlayButton.interactable = true;
     }

@@ -14,6 +14,7 @@ public class MiniGameView
     public MiniGameView(MiniGame miniGame)
     {
         _miniGame = miniGame;
+        Disabled = miniGame.Disabled;
         Save = new MiniGameSave(_miniGame.Id);
     }
     public MiniGameSave Save {get; set;}

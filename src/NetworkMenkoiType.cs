@@ -7,10 +7,5 @@ public enum NetworkMenkoiType
     Tofu = 0,
     Chacha = 1,
     Boune = 2,
-    Dragon = 3,
-    // Upper-case names some callers use for the same breeds.
-    TOFU = Tofu,
-    CHACHA = Chacha,
-    BOON = Boune,
-    DRAGON = Dragon
+    Dragon = 3
 }

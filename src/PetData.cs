@@ -159,7 +159,7 @@ public class PetData
             Refusals = Refusals.ConvertAll(r => new Refusal()
             {
                 Bontarian = r.Bontarian,
-                Date = DateTime.FromBinary(r.Date).ToString("yyyy-MM-ddTHH:mm:ss.fffffffzzz"),
+                Date = StartDate.AddSeconds(r.Date).ToString("yyyy-MM-ddTHH:mm:ss.fffffffzzz"),
                 DesireType = (int) r.DesireType
             }),
             Likes = Likes
@@ -234,7 +234,7 @@ public class PetData
             Refusals = menkoi.Refusals.ConvertAll(r => new PetRefusal()
             {
                 Bontarian = r.Bontarian.GetValueOrDefault(),
-                Date = DateTime.Parse(r.Date).ToBinary(),
+                Date = (long) (DateTime.Parse(r.Date) - StartDate).TotalSeconds,
                 DesireType = (PetDesireManager.DesireType) r.DesireType.GetValueOrDefault()
             });
         }
@@ -330,8 +330,8 @@ public class PetData
         TopLeftDecoration = pbPet.TopLeftDecoration;
         TopRightDecoration = pbPet.TopRightDecoration;
         Background = pbPet.Background;
-        // Refusal dates are stored locally as the same ToBinary long used in memory, so no parsing
-        // is needed.
+        // Refusal dates are stored locally as the same long used in memory (the pet's age in
+        // seconds), so no parsing is needed.
         if (pbPet.Refusals != null)
         {
             Refusals = pbPet.Refusals.ToList().ConvertAll(r => new PetRefusal()

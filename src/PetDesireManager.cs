@@ -75,6 +75,7 @@ public class PetDesireManager : MonoBehaviour
 		}
 		
 		Instance = this;
+		DesireButton.onClick.AddListener(OpenDesireLink);
 
 		// Shakes, waits 5 s, and repeats 4 times, so an ignored wish closes unrealized after about
 		// 4 × 5.25 = 21 s. Auto-kill is off so OpenDesireManager can Restart the same sequence.
@@ -117,7 +118,8 @@ public class PetDesireManager : MonoBehaviour
 		}
 	}
 	
-	private bool _isBontarianDesire;
+	// Static like _freezeDesire, so a desire reopened after a mini-game keeps its orientation.
+	private static bool _isBontarianDesire;
 
 	private bool _caressDone;
 
@@ -146,8 +148,8 @@ public class PetDesireManager : MonoBehaviour
 
 	public void Freeze(int desireItemId)
 	{
-		// A freeze only takes effect when the item id matches the open desire.
-		if (_currentDesire == null || _currentDesire.LinkedItemId != desireItemId)
+		// A freeze only takes effect when the open desire is a Game one for this mini-game.
+		if (!IsActualDesire(DesireType.Game, desireItemId))
 			return;
 		
 		_freezeDesire = _currentDesire;

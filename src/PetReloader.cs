@@ -54,6 +54,7 @@ public static class PetReloader
 		    {
 			    break;
 		    }
+		    Debug.Log("Reload slice from " + reloadDateTime.ToString("yyyy-MM-dd HH:mm:ss") + " of " + (int) time + " s (" + (IsNight(reloadDateTime) ? "night" : "day") + ")");
 		    ReplayPetUntil(instance, currentEvo, time, IsNight(reloadDateTime));
 		    instance.UpdateEvolution(time);
 		    restOfflineDuration -= time;

@@ -45,11 +45,10 @@ public class ShopArticleMoneySelected : BaseShopArticleSelected {
     }
 
     protected override void OnExecuteBuy() {
-        // Real-money items skip the regular buy and its animation here.
+        // Real-money items skip the regular buy here; ClickBuy plays the buy animation of the others.
         if (Item.IsRealCurrencyPrice())
             return;
         base.OnExecuteBuy();
-        FinaliseBuy();
     }
 
     public void FinaliseBuy() {

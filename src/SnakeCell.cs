@@ -17,6 +17,13 @@ public class SnakeCell : MonoBehaviour
     {
         piece.X = X;
         piece.Y = Y;
+        SnakePart part = piece as SnakePart;
+        if(part != null)
+        {
+            // The name tells the part and its cell, e.g. HEAD5_4.
+            part.name = part.SnakePartType.ToString() + X + "_" + Y;
+        }
+
         if(!_containing.Contains(piece))
         {
             _containing.Add(piece);

@@ -221,7 +221,7 @@ public class SnakeGameHandler : MonoBehaviour, IMiniGameHandler
         }
 
         GameObject go = Instantiate(BonusPrefab, cell.transform.position, Quaternion.identity);
-        go.name = "SnakeBonus" + type;
+        go.name = "SnakeBonus" + type + cell.X + "_" + cell.Y;
         SnakeBonus bonus = go.GetComponent<SnakeBonus>();
         bonus.Type = type;
         cell.AddContaining(bonus);

@@ -237,6 +237,8 @@ public class SpinWheel : MonoBehaviour
 	private void Start()
     {
         _spinning = false;
+        GoButton.onClick.AddListener(Spin);
+        BackButton.onClick.AddListener(Close);
         // Kept alive and paused so OnSpinStop can restart it and a tap can pause it.
         _shakeChestTween = ChestImage.transform.DOShakeScale(1f, .1f, 10).SetAutoKill(false).Pause();
         _tokenImageStartPos = TokenImage.rectTransform.anchoredPosition;
@@ -349,6 +351,13 @@ public class SpinWheel : MonoBehaviour
 
     private void Reset(bool relaunch = false)
     {
+        if (!relaunch)
+        {
+            // Analytics fire only here, on a full reset. Only the reward the player finally keeps
+            // is reported, never the ones reverted by a relaunch. Sent before ClearRewardsView
+            // empties _rewardItems.
+            ValidRewardEvent();
+        }
         ClearRewardsView();
         _spinning = false;
         BackButton.interactable = true;
@@ -362,9 +371,6 @@ public class SpinWheel : MonoBehaviour
         {
             // A new token starts a fresh session, so every type becomes winnable again.
             _previousTypes.Clear();
-            // Analytics fire only here, on a full reset. Only the reward the player finally keeps
-            // is reported, never the ones reverted by a relaunch.
-            ValidRewardEvent();
             EcaGodCanvasGroup.DOFade(1f, 0.25f);
         }
         _currentWaitDuration = -1f;
@@ -424,16 +430,15 @@ public class SpinWheel : MonoBehaviour
         {
             GameObject relaunchPanel = Instantiate(SpinWheelRelaunchPrefab);
             _relaunchHandler = relaunchPanel.GetComponent<RelaunchHandler>();
-            string body = TranslationBase.Instance.GetTranslationFor("RelaunchSpinWheel");
-            // The panel is built only once per screen and reused, so these arguments are set on
-            // the first retry only. The last argument carries the gem gain, and only for a Gems
-            // reward.
-            _relaunchHandler.InitWith(body, PetSettingsHandler.Instance.PetSettings.SpinWheelRetryGemCost, RelaunchWithGems, RelaunchWithAd,
+        }
+        string body = TranslationBase.Instance.GetTranslationFor("RelaunchSpinWheel");
+        // The panel is built only once per screen and reused; its arguments are set on every
+        // retry. The last argument carries the gem gain, and only for a Gems reward.
+        _relaunchHandler.InitWith(body, PetSettingsHandler.Instance.PetSettings.SpinWheelRetryGemCost, RelaunchWithGems, RelaunchWithAd,
                 () =>
                 {
                     Reset();
                 }, _spinWheelReward.RewardType == SpinWheelRewardType.Gems ? MoneyGainCount : 0);
-        }
         _relaunchHandler.ScrollIn();
     }
 

@@ -9,6 +9,9 @@ public class StartSceneHandler : MonoBehaviour
     void Start()
     {
         NewsManager.Instance.Refresh();
+        // The store opens once, at the start: the shop's packs, the money packs' prices and the
+        // main screen's pack timer read its products.
+        Pelnerix.Purchasing.PelnerixIapButton.PelnerixIapButtonStoreManager.Instance.Initialize(delegate { });
         new LoginGlobal
         {
             GoToMain = () => SceneHandler.Load(SceneHandler.Main),

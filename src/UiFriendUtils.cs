@@ -20,11 +20,11 @@ public class UiFriendUtils
 	{
 		switch ((NetworkMenkoiType)Enum.ToObject(typeof (NetworkMenkoiType), breed))
 		{
-			case NetworkMenkoiType.TOFU:
+			case NetworkMenkoiType.Tofu:
 				return GameHandler.Instance.FaceTofuPrefab;
-			case NetworkMenkoiType.CHACHA:
+			case NetworkMenkoiType.Chacha:
 				return GameHandler.Instance.FaceChachaPrefab;
-			case NetworkMenkoiType.BOON:
+			case NetworkMenkoiType.Boune:
 				return GameHandler.Instance.FaceBoonPrefab;
 			default:
 				return GameHandler.Instance.FaceTofuPrefab;

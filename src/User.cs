@@ -365,6 +365,7 @@ public class User
         Reset();
 
         Uid = pbAccount.Uid;
+        Name = pbAccount.Name;
         CreationDate = string.IsNullOrEmpty(pbAccount.CreationDate) ? DateTime.Now : DateTime.Parse(pbAccount.CreationDate);
         SaveDate = string.IsNullOrEmpty(pbAccount.SaveDate) ? DateTime.Now : DateTime.Parse(pbAccount.SaveDate);
         Gold = pbAccount.Gold;

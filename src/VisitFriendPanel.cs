@@ -76,8 +76,8 @@ public class VisitFriendPanel : MonoBehaviour
 
             int creeps = 0;
 
-            // This check reads the stored count. During this pass only creepsRemaining goes down.
-            if (User.Instance.Creeps >= 10)
+            // Below 2 creeps left in this pass's budget, no friend gets any.
+            if (creepsRemaining < 2)
             {
                 ToUiFriend(friend, creeps, () => loaded = true);
             }

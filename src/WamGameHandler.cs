@@ -252,6 +252,7 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
     public void Restart()
     {
         Life = 1;
+        WamUiController.Instance.UpdateLife(Life);
         CommonMiniGameHandler.Instance.MainCanvas.gameObject.SetActive(true);
     }
 

@@ -15,10 +15,10 @@ public static class HostRun
         return path;
     }
 
-    public static string Run(string commands, string dataFolder = null, string serverFolder = null)
+    public static string Run(string commands, string dataFolder = null, string serverFolder = null, string options = "")
     {
         dataFolder = dataFolder ?? NewDataFolder();
-        var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
+        var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" " + options)
         {
             RedirectStandardInput = true,
             RedirectStandardOutput = true,

@@ -75,7 +75,7 @@ namespace Facebook.Unity
         public static void LogOut() { AccessToken.CurrentAccessToken = null; }
 
         // Answers picture requests with a blank picture of the asked size, "/me" with the local user
-        // id, and friend lists with no friends (the local user has none here).
+        // id, and friend lists with the other Facebook identities the servers' stand-in knows.
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             Result r = new Result { ResultDictionary = new Dictionary<string, object>() };
@@ -83,7 +83,10 @@ namespace Facebook.Unity
             if (path.EndsWith("/picture"))
                 r.Texture = new Texture2D(Size(query, "width"), Size(query, "height"));
             else if (path.EndsWith("/friends"))
-                r.ResultDictionary["data"] = new List<object>();
+            {
+                try { r.ResultDictionary["data"] = IO.Swagger.Client.ServerStore.FacebookFriends(AccessToken.CurrentAccessToken != null ? AccessToken.CurrentAccessToken.TokenString : null); }
+                catch (IO.Swagger.Client.ApiException e) { r.Error = e.Message; }
+            }
             else if (path == "/me" || path == "me")
                 r.ResultDictionary["id"] = AccessToken.CurrentAccessToken != null ? AccessToken.CurrentAccessToken.UserId : null;
             else

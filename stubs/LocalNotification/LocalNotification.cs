@@ -10,6 +10,7 @@ public static class LocalNotification
         public int Id;
         public DateTime When;
         public string Title, Message;
+        public bool Sound, Vibrate;
     }
 
     // What is scheduled now, by id, for the host and tests.
@@ -17,17 +18,18 @@ public static class LocalNotification
 
     public static void SendNotification(int id, long delaySec, string title, string message, bool sound, bool vibrate, bool lights)
     {
-        Pending[id] = new Scheduled { Id = id, When = DateTime.Now.AddSeconds(delaySec), Title = title, Message = message };
-        Debug.Log("[Notification] #" + id + " in " + delaySec + " s: " + title + " - " + message);
+        Pending[id] = new Scheduled { Id = id, When = DateTime.Now.AddSeconds(delaySec), Title = title, Message = message, Sound = sound, Vibrate = vibrate };
+        Debug.Log("[Notification] #" + id + " in " + delaySec + " s (sound " + (sound ? "on" : "off") + ", vibration " + (vibrate ? "on" : "off") + "): " + title + " - " + message);
     }
 
     public static void CancelNotification(int id)
     {
-        Pending.Remove(id);
+        if (Pending.Remove(id)) Debug.Log("[Notification] #" + id + " cancelled");
     }
 
     public static void DeleteAllNotifications()
     {
+        Debug.Log("[Notification] all " + Pending.Count + " cancelled");
         Pending.Clear();
     }
 }

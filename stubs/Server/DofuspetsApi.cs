@@ -924,7 +924,7 @@ namespace Com.Pelnerix.Dofuspets.Swagger.Api
             });
         }
 
-        /// <summary>Removes a hatched egg (602 NOT_ENDED before).</summary>
+        /// <summary>Sends a hatched egg's pet to the caller's garden, grown up (602 NOT_ENDED before).</summary>
         public void MissionFinish(string uid)
         {
             ServerStore.Call(data =>
@@ -940,13 +940,20 @@ namespace Com.Pelnerix.Dofuspets.Swagger.Api
                     throw ServerStore.Refuse(602, "NOT_ENDED");
                 }
                 data.Incubators.Remove(incubator);
+                data.Garden.Add(new GardenPet
+                {
+                    Uid = ServerStore.NewUid(), Account = me,
+                    Creation = new Creation { Name = incubator.Name, Breed = incubator.Breed, BirthDate = ServerStore.Date(DateTime.Parse(incubator.Date) + Duration) },
+                    Evolution = new Evolution { Age = 4, Type = incubator.Type },
+                    Customization = new Customization()
+                });
             });
         }
     }
 
     /// <summary>
-    /// Seasons are weeks from Monday 00:00. Every living pet past age 0 takes part in the current
-    /// season (entered when first seen, Elo 1000, looks as last saved). Elo range 0..max(2000, best).
+    /// Seasons are weeks from Monday 00:00. A player enters the current season with a photo of a pet
+    /// past age 0 (Elo 1000); an entry shows the pet's looks as last saved. Elo range 0..max(2000, best).
     /// </summary>
     internal static class Contest
     {
@@ -966,7 +973,7 @@ namespace Com.Pelnerix.Dofuspets.Swagger.Api
                 };
                 data.Seasons.Add(season);
             }
-            Enter(data, season);
+            Refresh(data, season);
             return season;
         }
 
@@ -980,19 +987,32 @@ namespace Com.Pelnerix.Dofuspets.Swagger.Api
             return data.Seasons.FirstOrDefault(s => s.Uid == uid) ?? throw ServerStore.NotFound("Season");
         }
 
-        private static void Enter(ServerData data, Season season)
+        /// <summary>Enters the account's pet (past age 0) in the season, or null.</summary>
+        public static BeautyContestCandidate Enter(ServerData data, Season season, string account)
+        {
+            Menkoi pet;
+            if (!data.Pets.TryGetValue(account, out pet) || pet.Evolution == null || (pet.Evolution.Age ?? 0) < 1)
+            {
+                return null;
+            }
+            var candidate = new BeautyContestCandidate
+            {
+                Uid = ServerStore.NewUid(), Season = season.Uid, Account = account, Elo = StartElo,
+                Pet = new BeautyContestPet { AnimationIndex = 0, AnimationFrame = 0 }
+            };
+            data.Candidates.Add(candidate);
+            Refresh(data, season);
+            return candidate;
+        }
+
+        private static void Refresh(ServerData data, Season season)
         {
             foreach (var pet in data.Pets.Values.Where(p => p.Evolution != null && (p.Evolution.Age ?? 0) >= 1))
             {
                 var candidate = data.Candidates.FirstOrDefault(c => c.Season == season.Uid && c.Account == pet.Account);
                 if (candidate == null)
                 {
-                    candidate = new BeautyContestCandidate
-                    {
-                        Uid = ServerStore.NewUid(), Season = season.Uid, Account = pet.Account, Elo = StartElo,
-                        Pet = new BeautyContestPet { AnimationIndex = 0, AnimationFrame = 0 }
-                    };
-                    data.Candidates.Add(candidate);
+                    continue;
                 }
                 var looks = candidate.Pet;
                 looks.Uid = pet.Uid;
@@ -1046,7 +1066,7 @@ namespace Com.Pelnerix.Dofuspets.Swagger.Api
             });
         }
 
-        /// <summary>Sets the pose of the caller's entry in the current season (404 without a pet past age 0).</summary>
+        /// <summary>Enters the caller's pet in the current season with that pose, or sets the pose of its entry (404 without a pet past age 0).</summary>
         public BeautyContestCandidate Create(int? animation, int? frame)
         {
             return ServerStore.Call(data =>
@@ -1054,14 +1074,14 @@ namespace Com.Pelnerix.Dofuspets.Swagger.Api
                 string me = data.Me(ApiClient);
                 var season = Contest.Current(data);
                 var candidate = data.Candidates.FirstOrDefault(c => c.Season == season.Uid && c.Account == me)
-                    ?? throw ServerStore.NotFound("Menkoi");
+                    ?? Contest.Enter(data, season, me) ?? throw ServerStore.NotFound("Menkoi");
                 candidate.Pet.AnimationIndex = animation;
                 candidate.Pet.AnimationFrame = frame;
                 return candidate;
             });
         }
 
-        /// <summary>Two random entries of other players in the current season (404 with fewer).</summary>
+        /// <summary>Two random entries of the current season, other players' first, the caller's own when there is only one other (404 with fewer).</summary>
         public List<BeautyContestCandidate> Pair()
         {
             return ServerStore.Call(data =>
@@ -1069,8 +1089,8 @@ namespace Com.Pelnerix.Dofuspets.Swagger.Api
                 string me = data.Me(ApiClient);
                 var season = Contest.Current(data);
                 var random = new Random();
-                var pair = data.Candidates.Where(c => c.Season == season.Uid && c.Account != me)
-                    .OrderBy(c => random.Next()).Take(2).ToList();
+                var pair = data.Candidates.Where(c => c.Season == season.Uid)
+                    .OrderBy(c => c.Account == me).ThenBy(c => random.Next()).Take(2).ToList();
                 if (pair.Count < 2)
                 {
                     throw ServerStore.NotFound("Candidates");

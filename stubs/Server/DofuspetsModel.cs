@@ -8,7 +8,7 @@ namespace Com.Pelnerix.Dofuspets.Swagger.Model
         /// <summary>The bearer of the game-service requests.</summary>
         public string Uid { get; set; }
         public string Account { get; set; }
-        /// <summary>The platform account id as text ("" for a Google or Facebook sign-in).</summary>
+        /// <summary>A platform api key of the account (the platform user made for it after a Google or Facebook sign-in).</summary>
         public string PelnerixSession { get; set; }
     }
 

@@ -39,7 +39,10 @@ namespace Com.Pelnerix.Haapi.Swagger.Api
     {
         public ApiApi(ApiClient apiClient) : base(apiClient) { }
 
-        /// <summary>Bad login or password → 601 FAILED; a refused account → 601 with its reason.</summary>
+        /// <summary>
+        /// A login never seen is registered with its password (accounts are made on the studio's web
+        /// site, not here); a wrong password → 601 FAILED; a refused account → 601 with its reason.
+        /// </summary>
         public RApiApi<ApiKey> CreateApiKey(string login, string password, bool? longLifeToken, List<string> gameList,
             string shopKey, string lang, string certificateId, string certificateHash, string deviceUid,
             string currency, string paymentMode, string otp)
@@ -47,6 +50,11 @@ namespace Com.Pelnerix.Haapi.Swagger.Api
             return ServerStore.Call(data =>
             {
                 var user = data.Users.FirstOrDefault(u => string.Equals(u.Login, login, StringComparison.OrdinalIgnoreCase));
+                if (user == null && !string.IsNullOrEmpty(login) && !string.IsNullOrEmpty(password))
+                {
+                    user = new ServerUser { Id = data.NewId(), Login = login, Password = password, Nickname = login };
+                    data.Users.Add(user);
+                }
                 if (user == null || user.Password != password)
                 {
                     throw ServerStore.Refuse(601, "FAILED");
@@ -131,7 +139,7 @@ namespace Com.Pelnerix.Haapi.Swagger.Api
         }
 
         /// <summary>Ends the account's open game sessions.</summary>
-        public void SignOffWithApiKey(string appGameVersion, string accountType, string connectionType, string platform,
+        public void SignOffWithApiKey(string apiKey, string accountType, string connectionType, string platform,
             string device, string deviceModel, string deviceUid, DateTime? date)
         {
             ServerStore.Call(data =>
@@ -144,7 +152,7 @@ namespace Com.Pelnerix.Haapi.Swagger.Api
             });
         }
 
-        public void SendDeviceInfos(string appGameVersion, string accountType, string connectionType, string platform,
+        public void SendDeviceInfos(string apiKey, string accountType, string connectionType, string platform,
             string device, string deviceModel, string deviceUid)
         {
             ServerStore.Call(data => { data.UserOf(ApiClient); });
@@ -155,7 +163,7 @@ namespace Com.Pelnerix.Haapi.Swagger.Api
     {
         public GameApi(ApiClient apiClient) : base(apiClient) { }
 
-        public RGameApi<long?> StartSessionWithApiKey(string appGameVersion, string deviceUid, string device, DateTime? date)
+        public RGameApi<long?> StartSessionWithApiKey(string apiKey, string deviceUid, string device, DateTime? date)
         {
             return ServerStore.Call(data =>
             {
@@ -181,10 +189,14 @@ namespace Com.Pelnerix.Haapi.Swagger.Api
             });
         }
 
-        /// <summary>Analytics events are accepted from a known key and not kept.</summary>
+        /// <summary>Analytics events are accepted from a known key and kept, in the order received.</summary>
         public void SendEvent(long? game, long? sessionId, long? eventId, string data, DateTime? date)
         {
-            ServerStore.Call(store => { store.UserOf(ApiClient); });
+            ServerStore.Call(store =>
+            {
+                var user = store.UserOf(ApiClient);
+                store.Events.Add(new ServerEvent { User = user.Id, Game = game, Session = sessionId, EventId = eventId, Data = data, Date = date });
+            });
         }
 
         /// <summary>The platform friendships of the account.</summary>

@@ -35,6 +35,17 @@ namespace IO.Swagger.Client
         public bool Paid;
     }
 
+    /// <summary>An analytics event as the platform received it.</summary>
+    internal class ServerEvent
+    {
+        public long User;
+        public long? Game;
+        public long? Session;
+        public long? EventId;
+        public string Data;
+        public DateTime? Date;
+    }
+
     internal class ServerKard
     {
         public string Code;
@@ -71,10 +82,14 @@ namespace IO.Swagger.Client
         public List<ShopArticle> ShopArticles = new List<ShopArticle>();
         public List<ServerOrder> Orders = new List<ServerOrder>();
         public List<ServerKard> Kards = new List<ServerKard>();
+        public List<ServerEvent> Events = new List<ServerEvent>();
         public List<GameActionsAccountAvailable> Gifts = new List<GameActionsAccountAvailable>();
         // Game service
         public List<Credential> Credentials = new List<Credential>();
         public Dictionary<string, string> Sessions = new Dictionary<string, string>();
+        /// <summary>When each game-service session opened; it ends SessionLifetimeSeconds later (401).</summary>
+        public Dictionary<string, string> SessionDates = new Dictionary<string, string>();
+        public double SessionLifetimeSeconds = 86400;
         public Dictionary<string, GameAccount> Accounts = new Dictionary<string, GameAccount>();
         public Dictionary<string, Menkoi> Pets = new Dictionary<string, Menkoi>();
         public List<GardenPet> Garden = new List<GardenPet>();
@@ -89,18 +104,39 @@ namespace IO.Swagger.Client
         public List<Season> Seasons = new List<Season>();
         public List<BeautyContestCandidate> Candidates = new List<BeautyContestCandidate>();
 
+        /// <summary>A new store: the real-money articles on sale, and the home page's news.</summary>
+        public static ServerData New()
+        {
+            var data = new ServerData();
+            data.News.Add(new CmsArticle
+            {
+                Id = data.NewId(), Template = "NEWS_HOMEPAGE", Site = "DOFUS_PETS", Title = "Welcome",
+                Text = "Hatch your egg and raise your pet.", Date = new DateTime(2018, 1, 1)
+            });
+            data.News.Add(new CmsArticle
+            {
+                Id = data.NewId(), Template = "NEWS_HOMEPAGE", Site = "DOFUS_PETS", Title = "Beauty contest",
+                Text = "Vote for the prettiest pets every week.", Date = new DateTime(2018, 2, 1)
+            });
+            data.ShopArticles.Add(new ShopArticle
+            {
+                Id = data.NewId(), Key = "com.pelnerix.dofuspets.incubatorslot", Name = "Incubator slot", Price = 2.99f, Currency = "EUR"
+            });
+            return data;
+        }
+
         public long NewId()
         {
             return NextId++;
         }
 
-        /// <summary>The platform account of the APIKEY header: none → 403, unknown → 401.</summary>
+        /// <summary>The platform account of the APIKEY header: none or unknown → 401.</summary>
         public ServerUser UserOf(ApiClient client)
         {
             string key = client.Header("APIKEY");
             if (string.IsNullOrEmpty(key))
             {
-                throw new ApiException(403, "Missing APIKEY header");
+                throw new ApiException(401, "Missing APIKEY header");
             }
             long id;
             if (!ApiKeys.TryGetValue(key, out id))
@@ -110,15 +146,20 @@ namespace IO.Swagger.Client
             return Users.First(u => u.Id == id);
         }
 
-        /// <summary>The game account of the "Bearer &lt;session&gt;" header, else 401.</summary>
+        /// <summary>The game account of the "Bearer &lt;session&gt;" header, else 401 (also once the session has expired).</summary>
         public string Me(ApiClient client)
         {
             string auth = client.Header("Authorization");
-            string account;
+            string account, opened;
             if (auth == null || !auth.StartsWith("Bearer ") || !Sessions.TryGetValue(auth.Substring(7), out account)
                 || !Accounts.ContainsKey(account))
             {
                 throw new ApiException(401, "Unauthorized");
+            }
+            if (SessionDates.TryGetValue(auth.Substring(7), out opened)
+                && DateTime.Parse(opened).AddSeconds(SessionLifetimeSeconds) < DateTime.Now)
+            {
+                throw new ApiException(401, "Session expired");
             }
             return account;
         }
@@ -148,8 +189,8 @@ namespace IO.Swagger.Client
             {
                 Uid = ServerStore.NewUid(),
                 Name = name,
-                Gold = 0,
-                Gems = 0,
+                Gold = 100,
+                Gems = 10,
                 Tokens = 0,
                 CreationDate = now,
                 Games = new Dictionary<string, Game>(),
@@ -163,15 +204,36 @@ namespace IO.Swagger.Client
             return account;
         }
 
+        /// <summary>
+        /// A game-service session, with a platform api key of the account's platform user (made for an
+        /// account signed in through Google or Facebook), for the client's platform requests.
+        /// </summary>
         public Session NewSession(string account)
         {
+            long pelnerix = PelnerixOf(account);
+            if (pelnerix == 0)
+            {
+                pelnerix = NewId();
+                Users.Add(new ServerUser { Id = pelnerix, Nickname = NameOf(account) });
+                var credential = CredentialOf(account);
+                if (credential == null)
+                {
+                    Credentials.Add(new Credential { Account = account, Pelnerix = pelnerix });
+                }
+                else
+                {
+                    credential.Pelnerix = pelnerix;
+                }
+            }
+            var user = Users.First(u => u.Id == pelnerix);
             var session = new Session
             {
                 Uid = ServerStore.NewUid(),
                 Account = account,
-                PelnerixSession = PelnerixOf(account) == 0 ? string.Empty : PelnerixOf(account).ToString()
+                PelnerixSession = Com.Pelnerix.Haapi.Swagger.Api.HaapiApiBase.NewKey(this, user).Key
             };
             Sessions[session.Uid] = account;
+            SessionDates[session.Uid] = ServerStore.Date(DateTime.Now);
             return session;
         }
 
@@ -205,6 +267,21 @@ namespace IO.Swagger.Client
 
         private static readonly object Gate = new object();
 
+        /// <summary>Set when the process ends: a request still running finishes first, later ones get no answer.</summary>
+        private static bool _closing;
+
+        static ServerStore()
+        {
+            // The process may end (quit) while a request of the thread pool is writing the store.
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
+            {
+                lock (Gate)
+                {
+                    _closing = true;
+                }
+            };
+        }
+
         public static string DataPath()
         {
             string folder = Environment.GetEnvironmentVariable("SERVER_DATA_PATH");
@@ -227,6 +304,10 @@ namespace IO.Swagger.Client
                 }
                 lock (Gate)
                 {
+                    if (_closing)
+                    {
+                        throw new ApiException(0, "no network");
+                    }
                     using (var stream = Open(DataPath()))
                     {
                         string before;
@@ -235,7 +316,7 @@ namespace IO.Swagger.Client
                             before = reader.ReadToEnd();
                         }
                         var data = string.IsNullOrWhiteSpace(before)
-                            ? new ServerData()
+                            ? ServerData.New()
                             : JsonConvert.DeserializeObject<ServerData>(before, Settings);
                         T answer;
                         try
@@ -298,6 +379,15 @@ namespace IO.Swagger.Client
         public static string Date(DateTime date)
         {
             return date.ToString("yyyy-MM-ddTHH:mm:ss.fffffffzzz");
+        }
+
+        /// <summary>The Facebook identities the game service knows other than this token's: {id, name} each.</summary>
+        public static List<object> FacebookFriends(string myToken)
+        {
+            return Call(data => data.Credentials
+                .Where(c => !string.IsNullOrEmpty(c.Facebook) && c.Facebook != myToken)
+                .Select(c => (object)new Dictionary<string, object> { { "id", c.Facebook }, { "name", data.NameOf(c.Account) } })
+                .ToList());
         }
 
         public static ApiException Refuse(int code, string reason)

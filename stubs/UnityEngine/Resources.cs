@@ -57,6 +57,9 @@ namespace UnityEngine
             string json = FindFile(path, ".json");
             string raw = FindFile(path, ".bytes") ?? FindFile(path, ".txt");
 
+            // An image file is a texture (its pixels are not read).
+            if ((type == typeof(Object) || type == typeof(Texture) || type == typeof(Texture2D)) && FindFile(path, ".png") != null)
+                return Blank(typeof(Texture2D), name);
             if (type == typeof(TextAsset) || (type == typeof(Object) && (raw != null || json != null)))
             {
                 var file = raw ?? json;

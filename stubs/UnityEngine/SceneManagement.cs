@@ -15,9 +15,11 @@ namespace UnityEngine.SceneManagement
 
         internal Scene(string name, int index) { _name = name; _index = index; }
 
-        public string name { get { return _name; } }
+        // As in Unity, the name is the scene file's name without its folder ("Scenes/main" → "main").
+        public string name { get { return _name == null ? null : _name.Substring(_name.LastIndexOf('/') + 1); } }
+        internal string fullName { get { return _name; } }
         public int buildIndex { get { return _index; } }
-        public string path { get { return _name == null ? null : "Assets/Scenes/" + _name + ".unity"; } }
+        public string path { get { return _name == null ? null : "Assets/" + _name + ".unity"; } }
         public bool isLoaded { get { return _name != null && Engine.ActiveSceneName == _name; } }
         public int rootCount { get { return GetRootGameObjects().Length; } }
         public bool IsValid() { return _name != null; }

@@ -68,6 +68,7 @@ namespace Pelnerix.Purchasing
 				var builder = ConfigurationBuilder.Instance(module);
 				builder.AddProduct(StarterPackKey, ProductType.Consumable);
 				builder.AddProduct(MasterPackKey, ProductType.Consumable);
+				builder.AddProduct(MasterPack2Key, ProductType.Consumable);
 				builder.AddProduct(VacancesPackKey, ProductType.Consumable);
                 builder.AddProduct(WakfuSeriePackKey, ProductType.Consumable);
                 builder.AddProduct(EcaflipPackKey, ProductType.Consumable);

@@ -55,7 +55,7 @@ namespace UnityEngine.StandIn
         private static Scene active;
 
         internal static Scene ActiveScene { get { return active; } }
-        internal static string ActiveSceneName { get { return active.name; } }
+        internal static string ActiveSceneName { get { return active.fullName; } }
         internal static int SceneCount { get { return scenes.Count; } }
 
         /// <summary>A scene: one root object per component type, named after the type.</summary>
@@ -71,7 +71,7 @@ namespace UnityEngine.StandIn
             Activate(scenes[0].name, 0);
         }
 
-        public static string SceneName { get { return active.name; } }
+        public static string SceneName { get { return active.fullName; } }
         public static bool SceneLoading { get { return sceneOps.Count > 0; } }
 
         internal static AsyncOperation QueueLoad(string name, int index, bool sync)
@@ -287,23 +287,36 @@ namespace UnityEngine.StandIn
             get { return roots.FindAll(g => !g.destroyed && (g.hideFlags & HideFlags.HideInHierarchy) == 0).ToArray(); }
         }
 
-        /// <summary>PATH = names joined by '/' from a root; a single name: the first active object so named.</summary>
+        /// <summary>
+        /// PATH = names joined by '/' from a root; a single name: the first active object so named.
+        /// A name may end in #N: the N-th (from 0) active object of that name there (rows of a list).
+        /// </summary>
         public static GameObject FindPath(string path)
         {
             var parts = path.Trim('/').Split('/');
+            var nth = new int[parts.Length];
+            for (int i = 0; i < parts.Length; i++)
+            {
+                int hash = parts[i].LastIndexOf('#');
+                if (hash > 0 && int.TryParse(parts[i].Substring(hash + 1), out nth[i])) parts[i] = parts[i].Substring(0, hash);
+            }
             foreach (var start in parts.Length > 1 ? new[] { true, false } : new[] { false })
+            {
+                int seen = 0;
                 foreach (var go in AllActiveObjects())
                 {
-                    if (go.name != parts[0] || (start && go.transform.parent != null)) continue;
+                    if (go.name != parts[0] || (start && go.transform.parent != null) || seen++ < nth[0]) continue;
                     var t = go.transform;
                     for (int i = 1; i < parts.Length && t != null; i++)
                     {
                         Transform next = null;
-                        foreach (var c in t.children) if (!c.IsDead && c.gameObject.activeSelf && c.gameObject.name == parts[i]) { next = c; break; }
+                        int skip = nth[i];
+                        foreach (var c in t.children) if (!c.IsDead && c.gameObject.activeSelf && c.gameObject.name == parts[i] && skip-- == 0) { next = c; break; }
                         t = next;
                     }
                     if (t != null) return t.gameObject;
                 }
+            }
             return null;
         }
 
@@ -376,20 +389,28 @@ namespace UnityEngine.StandIn
 
         private static bool Busy
         {
-            get { return sceneOps.Count > 0 || Volatile.Read(ref PendingRequests) > 0 || ThreadPool.PendingWorkItemCount > 0; }
+            get
+            {
+                // A request is in flight from its queueing: queued, or running on a pool thread.
+                ThreadPool.GetMaxThreads(out int max, out int _);
+                ThreadPool.GetAvailableThreads(out int available, out int _);
+                return sceneOps.Count > 0 || Volatile.Read(ref PendingRequests) > 0 || ThreadPool.PendingWorkItemCount > 0 || available < max;
+            }
         }
 
-        /// <summary>Runs frames until nothing is pending for 1 s of game time in a row (at most 30 s).</summary>
-        public static void Settle()
+        /// <summary>Runs frames until nothing is pending for `quiet` seconds of game time in a row (at least one
+        /// frame; at most 30 s of game time once nothing is pending, or 60 s of real time).</summary>
+        public static void Settle(float quiet = 1f)
         {
             float idle = 0f;
-            for (int i = 0; i < 900 && !Quit; i++)
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; i < 900 && !Quit && clock.Elapsed.TotalSeconds < 60; i++)
             {
                 Frame();
-                if (Busy) { idle = 0f; Thread.Sleep(PendingRequests > 0 ? 5 : 1); continue; }
+                if (Busy) { idle = 0f; i--; Thread.Sleep(PendingRequests > 0 ? 5 : 1); continue; }
                 Thread.Sleep(2);
                 idle += Time.FrameSeconds;
-                if (idle >= 1f - 1e-4f) break;
+                if (idle >= quiet - 1e-4f) break;
             }
         }
 

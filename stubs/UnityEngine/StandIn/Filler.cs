@@ -11,7 +11,7 @@ namespace UnityEngine.StandIn
 {
     internal static class Filler
     {
-        private const int MaxDepth = 4;
+        private const int MaxDepth = 6;
         private static readonly Assembly stubs = typeof(Object).Assembly;
         private static readonly List<Type> chain = new List<Type>();
         private static readonly Dictionary<Type, JObject> componentData = new Dictionary<Type, JObject>();
@@ -26,8 +26,11 @@ namespace UnityEngine.StandIn
             try
             {
                 var json = data ?? ComponentData(t);
+                // A component's own data file may also give its object children (an entry's are made in SceneRef).
+                if (data == null && json != null) AddChildren(c.gameObject, json);
                 if (json != null) AddComponents(c.gameObject, json);
                 if (json != null) Populate(c, json, c.gameObject);
+                if (json != null) Place(c.gameObject, json);
                 FillObject(c, c.gameObject);
             }
             catch (Exception e) { Debug.LogException(e); }
@@ -99,8 +102,54 @@ namespace UnityEngine.StandIn
             }
         }
 
+        /// <summary>"$tag", "$localPosition" ([x, y, z]) and "$active" (false: saved inactive) of the object, as the scene set them.</summary>
+        private static void Place(GameObject go, JObject json)
+        {
+            if (json["$tag"] != null) go.tag = (string)json["$tag"];
+            if (json["$active"] != null) go.SetActive((bool)json["$active"]);
+            if (json["$localPosition"] is JArray p)
+                go.transform.localPosition = new Vector3((float)p[0], (float)p[1], p.Count > 2 ? (float)p[2] : 0f);
+        }
+
+        /// <summary>"$find": the object of the one loaded component of that type (an interface too), as a scene links another root.</summary>
+        private static object Found(Type type, string typeName)
+        {
+            var t = Json.FindType(typeName);
+            if (t == null) { Debug.LogWarning("Components data: no type " + typeName); return null; }
+            foreach (var o in Engine.FindAll(t, true))
+            {
+                var c = (Component)o;
+                if (type == typeof(GameObject)) return c.gameObject;
+                if (typeof(Transform).IsAssignableFrom(type)) return c.transform;
+                return type.IsInstanceOfType(c) ? c : c.GetComponent(type);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// "$path": an object already made, by names from the object holding the field, ".." for a parent
+        /// (two fields of a scene pointing at one object: ShopMenuCusto.List is the menu's PanelArticles).
+        /// </summary>
+        private static object AtPath(Type type, GameObject host, string path)
+        {
+            Transform t = host.transform;
+            foreach (var part in path.Split('/'))
+            {
+                if (t == null) break;
+                if (part == "..") { t = t.parent; continue; }
+                Transform next = null;
+                foreach (Transform c in t) if (c.gameObject.name == part) { next = c; break; }
+                t = next;
+            }
+            if (t == null) { Debug.LogWarning("Components data: no object at " + path + " from " + host.name); return null; }
+            if (type == typeof(GameObject)) return t.gameObject;
+            return typeof(Transform).IsAssignableFrom(type) ? (object)t : t.GetComponent(type);
+        }
+
         private static object SceneRef(Type type, string name, GameObject host, JObject entry)
         {
+            if (entry != null && entry["$find"] != null) return Found(type, (string)entry["$find"]);
+            if (entry != null && entry["$path"] != null) return AtPath(type, host, (string)entry["$path"]);
             // "$type" picks the concrete component for a field of a base type (ShopArticleList.ArticlePrefab...).
             // On a GameObject or Transform field, "$type" and "$components" add game components to the new object.
             if (entry != null && entry["$type"] != null)
@@ -110,26 +159,57 @@ namespace UnityEngine.StandIn
                 else if (named != null && (type == typeof(GameObject) || typeof(Transform).IsAssignableFrom(type)))
                     entry["$components"] = new JArray((string)entry["$type"]);
             }
-            bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+            // "$prefab": true makes a prefab placeholder where the field's name does not say Prefab (a pool's PooledObject).
+            bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || (entry != null && (bool?)entry["$prefab"] == true);
             var go = prefab ? GameObject.CreatePlaceholder(name) : GameObject.CreateChild(name, host.transform);
+            // "$parent": the object goes under an earlier made child of the host (a panel's texts under that panel).
+            if (!prefab && entry != null && entry["$parent"] != null) go.transform.SetParent(host.transform.Find((string)entry["$parent"]), false);
+            // "$exact": true: the prefab holds only what its entry lists; GetComponent on it and its copies adds nothing.
+            if (entry != null && (bool?)entry["$exact"] == true) go.autoAdd = false;
+            if (entry != null) AddChildren(go, entry);
             if (type == typeof(GameObject) || typeof(Transform).IsAssignableFrom(type))
             {
-                if (entry != null) AddComponents(go, entry);
+                if (entry != null) { AddComponents(go, entry); Place(go, entry); }
                 return type == typeof(GameObject) ? (object)go : go.transform;
             }
             if (type.IsAbstract) { Debug.LogError("Components data: cannot make an abstract " + type.Name + " for " + name); return null; }
-            return Engine.AddComponent(go, type, true, entry ?? new JObject());
+            var made = Engine.AddComponent(go, type, true, entry ?? new JObject());
+            // An engine component's entry may add components beside it (a ScrollRect by a CanvasGroup...).
+            if (entry != null && type.Assembly == stubs) { AddComponents(go, entry); Place(go, entry); }
+            return made;
         }
 
-        /// <summary>"$components": names of game components to add to the object, each filled from its own data.</summary>
+        /// <summary>"$children": child objects of the new object, each {"$name": name, "$components": [...], "$children": [...]}.</summary>
+        private static void AddChildren(GameObject go, JObject json)
+        {
+            if (!(json["$children"] is JArray children)) return;
+            for (int i = 0; i < children.Count; i++)
+            {
+                var entry = children[i] as JObject ?? new JObject();
+                var child = GameObject.CreateChild((string)entry["$name"] ?? go.name + "[" + i + "]", go.transform);
+                AddChildren(child, entry);
+                AddComponents(child, entry);
+            }
+        }
+
+        /// <summary>
+        /// "$components": components to add to the object, each a name (filled from its own data) or an
+        /// object {"$type": name, field or property: value...} giving that component's own values.
+        /// </summary>
         private static void AddComponents(GameObject go, JObject json)
         {
             if (!(json["$components"] is JArray names)) return;
             foreach (var n in names)
             {
-                var ct = Json.FindType((string)n);
-                if (ct == null || !typeof(Component).IsAssignableFrom(ct)) { Debug.LogWarning("Components data: no component " + n); continue; }
-                if (go.GetComponents(ct).Length == 0) Engine.AddComponent(go, ct, true, null);
+                var values = n as JObject;
+                var typeName = values != null ? (string)values["$type"] : (string)n;
+                var ct = typeName == null ? null : Json.FindType(typeName) ?? Json.FindType("UnityEngine." + typeName);
+                if (ct == null || !typeof(Component).IsAssignableFrom(ct)) { Debug.LogWarning("Components data: no component " + typeName); continue; }
+                var existing = go.GetComponents(ct);
+                if (existing.Length == 0) { Engine.AddComponent(go, ct, true, ct.Assembly == stubs ? null : values); existing = go.GetComponents(ct); }
+                else if (values != null && ct.Assembly != stubs) Populate(existing[0], values, go);
+                if (values != null && ct.Assembly == stubs && existing.Length > 0)
+                    Json.Serializer.Populate(values.CreateReader(), existing[0]);
             }
         }
 
@@ -156,7 +236,8 @@ namespace UnityEngine.StandIn
         {
             bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
             if (ft == typeof(string)) return "";
-            if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
+            // Unity serializes no multi-dimensional array.
+            if (ft.IsArray) return ft.GetArrayRank() == 1 ? Array.CreateInstance(ft.GetElementType(), 0) : null;
             if (ElementType(ft) != null) return Activator.CreateInstance(ft);
             if (ft.IsInterface || ft.IsAbstract) return null;
             if (typeof(UnityEventBase).IsAssignableFrom(ft)) return Activator.CreateInstance(ft);
