@@ -37,11 +37,21 @@ public class BeautyContestLeaderboardPage : MonoBehaviour
 
     public GameObject ButtonRefreshButton;
 
+    /// <summary>
+    /// The league buttons, from BRONZE to DIAMOND.
+    /// </summary>
+    public List<Button> LeagueButtons = new List<Button>();
+
     private GameObject _loadingCanvas;
     void Start()
     {
         _fakePet.PetData = new PetData();
         ButtonRefreshButton.GetComponent<Button>().onClick.AddListener(Refresh);
+        for (int i = 0; i < LeagueButtons.Count; i++)
+        {
+            int league = i + 1;
+            LeagueButtons[i].onClick.AddListener(() => ChangeLeague(league));
+        }
     }
 
     void OnEnable()

@@ -31,9 +31,10 @@ public class ConnectGoogle
     }
 
     /// <summary>
-    /// No network offers offline play, as the login screen does for its other sign-ins.
+    /// No network offers offline play, as the login screen does for its other sign-ins. Facebook's
+    /// sign-in shares it.
     /// </summary>
-    private static void OnError(ApiException e)
+    internal static void OnError(ApiException e)
     {
         var messageBox = MessageBox2.Instance.Create(MessageBox2.BoxType.Default);
         if (e.ErrorCode == 0)

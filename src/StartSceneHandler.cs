@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -6,8 +7,14 @@ using UnityEngine;
 /// </summary>
 public class StartSceneHandler : MonoBehaviour
 {
-    void Start()
+    IEnumerator Start()
     {
+        // Reloaded by SceneHandler (the demo's relaunch), the scene starts while that load still
+        // runs, and a Load asked for before it ends is dropped.
+        while (SceneHandler.LoadingScene)
+        {
+            yield return null;
+        }
         NewsManager.Instance.Refresh();
         // The store opens once, at the start: the shop's packs, the money packs' prices and the
         // main screen's pack timer read its products.

@@ -127,21 +127,24 @@ public class BeautyContestTests
     {
         Players p = TwoPlayers((data, a, b) =>
         {
-            ServerSeed.EnterContest(data, a, 1000);
+            ServerSeed.EnterContest(data, a, 300);
             ServerSeed.EnterContest(data, b, 1200);
             ServerSeed.MakeFriends(data, (string)a["Uid"], (string)b["Uid"]);
         });
-        string[] steps = HostRun.Run(ServerSeed.WaitForMain + Contest + "ls " + Ui + "GlobalLeaderboard\nls " + Ui + "FriendsLeaderboard/LeaderBoardListParent\n",
-                                     p.A, p.Server).Split("\n> ");
+        string[] steps = HostRun.Run(ServerSeed.WaitForMain + Contest + "ls " + Ui + "GlobalLeaderboard\nls " + Ui + "FriendsLeaderboard/LeaderBoardListParent\n"
+                                     + "click LeagueButtons[0]\nls " + Ui + "GlobalLeaderboard/LeaderBoardListParent\n", p.A, p.Server).Split("\n> ");
         string global = steps[3];
         Assert.Matches("RankText \"#1\"\n +NameText \"\\w+\"\n +EloText \"1200\"\n +PetNameText \"Beta\"", global);
-        Assert.Matches("RankText \"#2\"\n +NameText \"\\w+\"\n +EloText \"1000\"\n +PetNameText \"Alpha\"", global);
+        Assert.Matches("RankText \"#2\"\n +NameText \"\\w+\"\n +EloText \"300\"\n +PetNameText \"Alpha\"", global);
         Assert.Equal(2, Regex.Matches(global, "CandidateViewPrefab\\(Clone\\)").Count);
         // The top one is shown.
         Assert.Matches("BeautyContestPetView(?:\n .*)*?\n +PlayerPetname \"Beta\"", global);
         // Among friends: Beta only.
         Assert.Contains("PetNameText \"Beta\"", steps[4]);
         Assert.DoesNotContain("Alpha", steps[4]);
+        // The bronze league (Elo up to 400 of a 0..2000 season): Alpha alone.
+        Assert.Matches("RankText \"#1\"\n +NameText \"\\w+\"\n +EloText \"300\"\n +PetNameText \"Alpha\"", steps[6]);
+        Assert.DoesNotContain("Beta", steps[6]);
     }
 
     [Fact]

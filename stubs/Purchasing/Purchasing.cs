@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Purchasing
 {
@@ -152,11 +153,14 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    // The store itself, like Unity's own fake store: every product costs "$0.01" (0.01 USD). No
+    // The store itself: it sells the products of the game's catalogue (Resources/IAPProductCatalog, Unity IAP's
+    // product catalogue: title and price in USD); a declared product it does not list cannot be bought. No
     // purchase goes through (the user cancels) unless a test approved it with ApprovePurchase.
     public class FakeStore : IStoreController, IExtensionProvider, IAppleExtensions, IAppleConfiguration
     {
         static readonly List<string> _approved = new List<string>();
+        // Receipt payload -> product id, for every purchase that went through.
+        static readonly Dictionary<string, string> _receipts = new Dictionary<string, string>();
         IStoreListener _listener;
         ProductCollection _products;
 
@@ -167,11 +171,29 @@ namespace UnityEngine.Purchasing
                 _approved.Add(productId);
         }
 
+        // The store's own check of a receipt's payload: true when it sold that product with it.
+        public static bool Verify(string payload, string productId)
+        {
+            string id;
+            lock (_receipts)
+                return payload != null && _receipts.TryGetValue(payload, out id) && id == productId;
+        }
+
         internal void Open(IStoreListener listener, List<ProductDefinition> definitions)
         {
             _listener = listener;
+            TextAsset file = Resources.Load<TextAsset>("IAPProductCatalog");
+            var catalogue = file == null ? new Dictionary<string, JToken>()
+                : JObject.Parse(file.text)["products"].ToDictionary(p => (string)p["id"], p => p);
             _products = new ProductCollection(definitions.Select(d =>
-                new Product(d, new ProductMetadata("$0.01", "Fake title for " + d.id, "Fake description", "USD", 0.01m), true)));
+            {
+                JToken entry;
+                if (!catalogue.TryGetValue(d.id, out entry))
+                    return new Product(d, new ProductMetadata("", "", "", "", 0m), false);
+                decimal price = (decimal)entry["googlePrice"]["num"];
+                return new Product(d, new ProductMetadata("$" + price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture),
+                    (string)entry["defaultDescription"]["title"], (string)entry["defaultDescription"]["description"], "USD", price), true);
+            }));
         }
 
         public ProductCollection products { get { return _products; } }
@@ -179,7 +201,7 @@ namespace UnityEngine.Purchasing
         public void InitiatePurchase(string productId)
         {
             Product product = _products.WithID(productId);
-            if (product == null)
+            if (product == null || !product.availableToPurchase)
             {
                 Product unknown = new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata("", "", "", "", 0m), false);
                 _listener.OnPurchaseFailed(unknown, PurchaseFailureReason.ProductUnavailable);
@@ -194,7 +216,10 @@ namespace UnityEngine.Purchasing
                 return;
             }
             product.transactionID = Guid.NewGuid().ToString();
-            product.receipt = JsonConvert.SerializeObject(new { Store = "fake", TransactionID = product.transactionID, Payload = "ThisIsFakeReceiptData" });
+            string payload = Guid.NewGuid().ToString("N");
+            lock (_receipts)
+                _receipts[payload] = productId;
+            product.receipt = JsonConvert.SerializeObject(new { Store = "fake", TransactionID = product.transactionID, Payload = payload });
             _listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
 

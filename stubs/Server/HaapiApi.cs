@@ -292,17 +292,35 @@ namespace Com.Pelnerix.Haapi.Swagger.Api
             });
         }
 
-        /// <summary>No store receipt can be verified here: the order stays unpaid (602 RECEIPT_INVALID).</summary>
+        /// <summary>
+        /// Pays the caller's open order when the store confirms it sold the article's product with that receipt
+        /// (else 602 RECEIPT_INVALID); the article's content then waits for the account as a gift.
+        /// </summary>
         public RShopApi<ShopBuyResult> MobileValidateOrder(string receipt, long? orderId)
         {
             return ServerStore.Call<RShopApi<ShopBuyResult>>(data =>
             {
                 var user = data.UserOf(ApiClient);
-                if (!data.Orders.Any(o => o.Id == orderId && o.User == user.Id))
+                var order = data.Orders.FirstOrDefault(o => o.Id == orderId && o.User == user.Id);
+                if (order == null)
                 {
                     throw ServerStore.NotFound("Order");
                 }
-                throw ServerStore.Refuse(602, "RECEIPT_INVALID");
+                var article = data.ShopArticles.First(a => a.Id == order.Article);
+                if (order.Paid || !UnityEngine.Purchasing.FakeStore.Verify(receipt, article.Key))
+                {
+                    throw ServerStore.Refuse(602, "RECEIPT_INVALID");
+                }
+                order.Paid = true;
+                data.Gifts.Add(new GameActionsAccountAvailable
+                {
+                    Id = data.NewId(), AccountId = user.Id, GameId = 20,
+                    Definition = new GameActionDefinition
+                    {
+                        Actions = article.References.SelectMany(r => r.ReferenceGameaction.Definition.Actions).ToList()
+                    }
+                });
+                return new RShopApi<ShopBuyResult> { Data = new ShopBuyResult { OrderId = order.Id } };
             });
         }
     }

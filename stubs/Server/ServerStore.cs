@@ -122,6 +122,7 @@ namespace IO.Swagger.Client
             {
                 Id = data.NewId(), Key = "com.pelnerix.dofuspets.incubatorslot", Name = "Incubator slot", Price = 2.99f, Currency = "EUR"
             });
+            ServerOffers.Add(data);
             return data;
         }
 
