@@ -1,4 +1,4 @@
-// The host's command interpreter (see DESIGN.md, "The start"): ls, click, press, flick, pinch, drag, type, tap, hold, swipe, key, wait, network, pause, resume, quit, export.
+// The host's command interpreter (see DESIGN.md, "The start"): ls, click, press, flick, pinch, drag, type, tap, hold, swipe, key, wait, network, pause, resume, quit, export, pos (an object's world x y).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -51,6 +51,7 @@ public static class HostConsole
                 case "resume": Engine.Pause(false); break;
                 case "quit": Engine.ApplicationQuit(); settle = false; break;
                 case "export": Need(a, 1); Export(a[0]); settle = false; break;
+                case "pos": WithObject(a, 1, go => Print("pos " + go.transform.position.x.ToString("0.00", CultureInfo.InvariantCulture) + " " + go.transform.position.y.ToString("0.00", CultureInfo.InvariantCulture))); settle = false; break;
                 default: Print("unknown command: " + cmd); settle = false; break;
             }
         }

@@ -34,6 +34,6 @@ public class MonsterRebound : MonoBehaviour
             _direction += Random.Range(0, 2) > 0 ? Vector3.up : Vector3.down;
         }
 
-        transform.position += new Vector3(_direction.x * ShooterGameHandler.Instance.CurrentSpeed.x, _direction.x * ShooterGameHandler.Instance.CurrentSpeed.x, _direction.x * ShooterGameHandler.Instance.CurrentSpeed.x) * 10 * Time.deltaTime;
+        transform.position += new Vector3(_direction.x * ShooterGameHandler.Instance.CurrentSpeed.x, _direction.y * ShooterGameHandler.Instance.CurrentSpeed.y, _direction.z * ShooterGameHandler.Instance.CurrentSpeed.z) * 10 * Time.deltaTime;
     }
 }

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -160,6 +162,100 @@ public class CareTests
         // Taking the hat off again.
         HostRun.Run("wait 1\nclick SkinTab\nclick item_300\nwait 1\n", folder);
         Assert.True((int) PetWorld.Pet(PetWorld.Store(folder))["Customization"]["Hat"] <= 0);
+    }
+
+    [Fact]
+    public void AnUnhappyNaughtyPetRefusesOnlyWhatItNeeds()
+    {
+        // Malice over kindness: it refuses a meal it needs (a good wish), accepting adds malice;
+        // fed when full it eats.
+        string hungry = PetWorld.With((pet, account) =>
+        {
+            account["Inventory"]["100"] = 3;
+            pet["Meters"]["Joy"] = 10;
+            pet["Meters"]["Malice"] = 50;
+            pet["Meters"]["Satiety"] = 50;
+        });
+        string[] steps = PetWorld.Steps(HostRun.Run("wait 1\nclick FoodTab\nclick item_100\nls MessageBox\nclick ACCEPT\nwait 11\n", hungry));
+        Assert.Contains("Mochi refuses to eat!", steps[4]);
+        JObject store = PetWorld.Store(hungry);
+        Assert.Equal(60f, (float) PetWorld.Pet(store)["Meters"]["Malice"]);
+        Assert.Equal(3, (int) PetWorld.Account(store)["Inventory"]["100"]);
+
+        string full = PetWorld.With((pet, account) =>
+        {
+            account["Inventory"]["100"] = 3;
+            pet["Meters"]["Joy"] = 10;
+            pet["Meters"]["Malice"] = 50;
+        });
+        steps = PetWorld.Steps(HostRun.Run("wait 1\nclick FoodTab\nclick item_100\nls MessageBox\n", full));
+        Assert.DoesNotContain("refuses", steps[4]);
+        Assert.Equal(2, (int) PetWorld.Account(PetWorld.Store(full))["Inventory"]["100"]);
+    }
+
+    [Fact]
+    public void NegotiatingARefusalEndsInOneOfTheTwoAnswersAtDoubleWeight()
+    {
+        string folder = PetWorld.With((pet, account) =>
+        {
+            account["Inventory"]["100"] = 3;
+            pet["Meters"]["Joy"] = 10;
+            pet["Meters"]["Kindness"] = 50;
+        });
+        string[] steps = PetWorld.Steps(HostRun.Run("wait 1\nclick FoodTab\nclick item_100\nls MessageBox\nclick NEGOTIATE\nwait 11\n", folder));
+        Assert.Contains("Mochi refuses to eat!", steps[4]);
+        JObject store = PetWorld.Store(folder);
+        JObject pet2 = PetWorld.Pet(store);
+        int apples = (int) PetWorld.Account(store)["Inventory"]["100"];
+        if (apples == 3)
+        {
+            // Won: accepted as a new refusal, kindness +20; the refusal stays.
+            Assert.Equal(70f, (float) pet2["Meters"]["Kindness"]);
+            Assert.Single((JArray) pet2["Refusals"]);
+        }
+        else
+        {
+            // Lost: obliged, malice +20, the meal eaten, the refusal gone.
+            Assert.Equal(2, apples);
+            Assert.Equal(20f, (float) pet2["Meters"]["Malice"]);
+            Assert.Empty((JArray) pet2["Refusals"]);
+        }
+    }
+
+    [Fact]
+    public void TappingTheBubbleJumpsToTheWishAndFulfillingItRewards()
+    {
+        // A coughing (state 0), otherwise content pet wishes for its cure (item 208), unless a
+        // room or skin item comes up (weight 0.15 against 1): such a draw is run again.
+        for (int attempt = 0; ; attempt++)
+        {
+            string folder = PetWorld.With((pet, account) =>
+            {
+                pet["Meters"]["States"] = new JArray(0);
+                pet["Meters"]["Joy"] = 100;
+                pet["Meters"]["Energy"] = 100;
+                account["Tutorials"] = new JArray(0, 4, 5, 9);
+                account["Inventory"]["208"] = 1;
+            });
+            string output = HostRun.Run("wait 12\nls PetDesireManager\nclick SkinTab\nclick DesireButton\nls Menu\nclick item_208\nwait 3\n", folder);
+            string[] steps = PetWorld.Steps(output);
+            Match wish = Regex.Match(steps[2], "DesireIcon image \"([0-9]+)\"");
+            Assert.True(wish.Success, steps[2]);
+            if (wish.Groups[1].Value != "208" && attempt < 3)
+            {
+                continue;
+            }
+            Assert.Equal("208", wish.Groups[1].Value);
+            // The menu left the skins for the treatments, with the wished cure.
+            Assert.Contains("item_208 [button]", steps[5]);
+            Assert.Contains("\"category\":\"Heal\",\"article_id\":208,\"orientation\":\"Bontarian\",\"wish_realized\":true", steps[6] + steps[7]);
+            JObject store = PetWorld.Store(folder);
+            JObject meters = (JObject) PetWorld.Pet(store)["Meters"];
+            Assert.Equal(5f, (float) meters["Kindness"]);
+            Assert.DoesNotContain(0, ((JArray) meters["States"]).Values<int>());
+            Assert.Equal(0, (int) PetWorld.Account(store)["Inventory"]["208"]);
+            break;
+        }
     }
 
     [Fact]

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>
@@ -37,21 +38,18 @@ public class MiniGameTests
         throw new Exception("no step " + command + " in:\n" + string.Join("\n> ", steps));
     }
 
-    private static int Number(string text, string pattern)
+    internal static int Number(string text, string pattern)
     {
         Match m = Regex.Match(text, pattern);
         Assert.True(m.Success, "no " + pattern + " in:\n" + text);
         return int.Parse(m.Groups[1].Value);
     }
 
-    [Fact]
-    public void WhacAMoleRoundWonFromTheMenuToTheEndDialogAndBack()
+    /// <summary>The nine holes (3x3, 1.6 and 1.8 units apart around the centre) tapped in turn, that many times.</summary>
+    internal static string WhacAMoleTaps(int rounds)
     {
-        string data = HostRun.NewDataFolder();
-        // The nine holes (3x3, 1.6 and 1.8 units apart around the centre), tapped in turn every 0.6 s for
-        // the whole minute: every mole is hit while it is out (level 1 has no bombs).
         var taps = new StringBuilder();
-        for (int round = 0; round < 110; round++)
+        for (int round = 0; round < rounds; round++)
         {
             foreach (int y in new[] { 1306, 960, 614 })
             {
@@ -62,6 +60,15 @@ public class MiniGameTests
             }
         }
 
+        return taps.ToString();
+    }
+
+    [Fact]
+    public void WhacAMoleRoundWonFromTheMenuToTheEndDialogAndBack()
+    {
+        string data = HostRun.NewDataFolder();
+        // Every mole is hit while it is out, for the whole minute (level 1 has no bombs).
+        string taps = WhacAMoleTaps(110);
         string[] steps = Steps(HostRun.Run(ToMain +
             "click PlayButton\nls MiniGameSelectionController\nclick btn_game0\nls LevelSelection\nclick PlayButton\nls CommonMiniGameHandler\n" +
             "tap 540 960\nwait 1.5\nls WamUiController\n" + taps + "ls WamUiController\nwait 25\nls MiniGameEndDialog(Clone)\n" +
@@ -107,7 +114,7 @@ public class MiniGameTests
     }
 
     /// <summary>A host kept running: each command's output is read up to a marker before the next is sent.</summary>
-    private sealed class Session : IDisposable
+    internal sealed class Session : IDisposable
     {
         private readonly Process _process;
 
@@ -296,5 +303,194 @@ public class MiniGameTests
         string end = Step(steps, "ls");
         Assert.Contains("MiniGameEndDialog(Clone)", end);
         Assert.Matches("ScoreText \"\\d+\"", end);
+    }
+
+    [Fact]
+    public void WhacAMoleLossOffersARetryOfEachKindThenTheDefeat()
+    {
+        string[] steps = Steps(HostRun.Run(ToMain +
+            "click PlayButton\nclick btn_game0\nclick PlayButton\ntap 540 960\nwait 30\nls RelaunchPrefab(Clone)\n" +
+            "click GemsButton\nwait 1\ntap 540 960\nwait 1\nls\nwait 20\nls RelaunchPrefab(Clone)\nclick QuitButton\nwait 25\n" +
+            "ls MiniGameEndDialog(Clone)\nclick CloseButton\nwait 2\nls pnl_money\n"));
+
+        // Three missed moles: the round is lost and a retry is offered, for 5 gems or an ad.
+        string retry = Step(steps, "ls RelaunchPrefab(Clone)");
+        Assert.Contains("GemsButton [button]", retry);
+        Assert.Contains("GemsCostText \"5\"", retry);
+        Assert.Contains("AdButton [button]", retry);
+        Assert.Contains("QuitButton [button]", retry);
+        // Paid with gems, a tap goes on with the time left and one life.
+        string again = Step(steps, "ls");
+        Assert.DoesNotContain("RelaunchPrefab(Clone)", again);
+        Assert.Matches("LblTimer \"[1-5][0-9]\"", again);
+        Assert.Contains("ImgLife01", again);
+        Assert.DoesNotContain("ImgLife02", again);
+        // The next loss offers only the ad; quitting shows the defeat, and main has 5 gems left.
+        string second = Step(steps, "ls RelaunchPrefab(Clone)", 2);
+        Assert.Contains("AdButton [button]", second);
+        Assert.DoesNotContain("GemsButton", second);
+        string end = Step(steps, "ls MiniGameEndDialog(Clone)");
+        Assert.Contains("DefeatPanel", end);
+        Assert.DoesNotContain("VictoryPanel", end);
+        Assert.Contains("KamasGainText \"0 K\"", end);
+        string money = Step(steps, "ls pnl_money");
+        Assert.Contains("scene: Scenes/main", money);
+        Assert.Contains("GemsText \"5\"", money);
+    }
+
+    /// <summary>Plays a whac-a-mole round to its end, tapping every mole that is out (ls shows it) and no bomb.</summary>
+    private static void HitEveryMole(Session host)
+    {
+        int[] xs = { 233, 540, 847 };
+        int[] ys = { 1306, 960, 614 };
+        for (int i = 0; i < 1000; i++)
+        {
+            var taps = new StringBuilder();
+            foreach (string hole in host.Do("ls WamBoard\n").Split("\n  Holes[").Skip(1))
+            {
+                int n = int.Parse(hole.Substring(0, hole.IndexOf(']')));
+                if (hole.Contains("      Render\n") && !hole.Contains("      Bomb\n"))
+                {
+                    taps.Append("tap ").Append(xs[n % 3]).Append(' ').Append(ys[n / 3]).Append('\n');
+                }
+            }
+
+            string ui = host.Do(taps + "wait 0.1\nls WamUiController\n");
+            if (ui.Contains("LblTimer \"00\"") || !ui.Contains("ImgLife01"))
+            {
+                return;
+            }
+        }
+    }
+
+    /// <summary>
+    /// With the store's whac-a-mole save at that level (from 0) and those gift dates, wins that level:
+    /// the end dialog, main's money after Close (from 100 kamas, 10 gems), and the saved game and tokens.
+    /// </summary>
+    private static (string End, string Money, JObject Game, int Tokens) WinWhacAMole(string data, int level, DateTime level5, DateTime level10)
+    {
+        ServerSeed.Change(data, (store, account) =>
+        {
+            account["Gold"] = 100;
+            account["Gems"] = 10;
+            account["Tokens"] = 0;
+            account["Games"] = new JObject
+            {
+                ["0"] = new JObject
+                {
+                    ["Level"] = level, ["BestScore"] = 0, ["Missions"] = new JArray(100, 102, 104),
+                    ["Level5Date"] = ServerSeed.Date(level5), ["Level10Date"] = ServerSeed.Date(level10)
+                }
+            };
+        });
+        string end, money;
+        using (var host = new Session(data))
+        {
+            host.Do("network on\nclick PlayButton\nclick btn_game0\nclick btn_level" + level + "\nclick PlayButton\ntap 540 960\nwait 1.5\n");
+            HitEveryMole(host);
+            end = host.Do("wait 25\nls MiniGameEndDialog(Clone)\n");
+            money = host.Do("click CloseButton\nwait 2\nls pnl_money\n");
+        }
+
+        JObject account = ServerSeed.Account(data);
+        return (end, money, (JObject)account["Games"]["0"], (int)account["Tokens"]);
+    }
+
+    [Fact]
+    public void WinningTheCurrentLevel5Or10GivesItsGiftOnceADay()
+    {
+        string data = HostRun.NewDataFolder();
+        HostRun.Run(ToMain, data);
+        DateTime yesterday = DateTime.Now.AddDays(-1);
+        DateTime tomorrow = DateTime.Now.AddDays(1);
+
+        // Level 5: 100 kamas and a token on top of the round's gold; the next gift tomorrow.
+        var five = WinWhacAMole(data, 4, yesterday, yesterday);
+        Assert.Contains("VictoryPanel", five.End);
+        Assert.Contains("TokenImage", five.End);
+        int gain = Number(five.End, "KamasGainText \"(\\d+) K\"");
+        Assert.Contains("KamaText \"" + (100 + gain + 100) + "\"", five.Money);
+        Assert.Contains("GemsText \"10\"", five.Money);
+        Assert.Equal(1, five.Tokens);
+        Assert.Equal(5, (int)five.Game["Level"]);
+        Assert.True(DateTime.Parse((string)five.Game["Level5Date"]) > DateTime.Now.AddHours(20), five.Game.ToString());
+
+        // Level 10: 5 gems and a token; the levels start again from the first.
+        var ten = WinWhacAMole(data, 9, yesterday, yesterday);
+        Assert.Contains("TokenImage", ten.End);
+        Assert.Contains("GemsImage", ten.End);
+        gain = Number(ten.End, "KamasGainText \"(\\d+) K\"");
+        Assert.Contains("KamaText \"" + (100 + gain) + "\"", ten.Money);
+        Assert.Contains("GemsText \"15\"", ten.Money);
+        Assert.Equal(1, ten.Tokens);
+        Assert.Equal(0, (int)ten.Game["Level"]);
+        Assert.True(DateTime.Parse((string)ten.Game["Level10Date"]) > DateTime.Now.AddHours(20), ten.Game.ToString());
+
+        // The level-5 gift was given today already: the win only opens the next level.
+        var again = WinWhacAMole(data, 4, tomorrow, yesterday);
+        Assert.Contains("VictoryPanel", again.End);
+        Assert.DoesNotContain("TokenImage", again.End);
+        gain = Number(again.End, "KamasGainText \"(\\d+) K\"");
+        Assert.Contains("KamaText \"" + (100 + gain) + "\"", again.Money);
+        Assert.Equal(0, again.Tokens);
+        Assert.Equal(5, (int)again.Game["Level"]);
+    }
+
+    [Fact]
+    public void SnakeGrowsAndScoresOnTheBonusItMeets()
+    {
+        using (var host = new Session(HostRun.NewDataFolder()))
+        {
+            host.Do(ToMain + "click PlayButton\nclick btn_game2\nclick PlayButton\ntap 540 960\nwait 1.2\n");
+            Assert.Contains("LengthLabel \"0 / 10\"", host.Do("ls SnakeGameHandler\n"));
+
+            // Steered cell by cell (the 11x15 board, from 5,5 going down) to the coin bonuses that
+            // appear, never back on itself, away from the walls.
+            var swipes = new Dictionary<(int, int), string>
+            {
+                [(1, 0)] = "swipe 540 960 800 960\n", [(-1, 0)] = "swipe 540 960 280 960\n",
+                [(0, 1)] = "swipe 540 960 540 1220\n", [(0, -1)] = "swipe 540 960 540 700\n"
+            };
+            (int, int) dir = (0, -1);
+            (int, int)? turnedAt = null;
+            string ui = "";
+            for (int i = 0; i < 600 && !ui.Contains("LengthLabel \"1 / 10\""); i++)
+            {
+                ui = host.Do("wait 0.1\nls\n");
+                Match head = Regex.Match(ui, "HEAD(\\d+)_(\\d+)");
+                Assert.True(head.Success, ui);
+                var h = (int.Parse(head.Groups[1].Value), int.Parse(head.Groups[2].Value));
+                if (turnedAt == h)
+                {
+                    continue;
+                }
+
+                Match coin = Regex.Match(ui, "SnakeBonusCOIN(\\d+)_(\\d+)");
+                var t = coin.Success ? (int.Parse(coin.Groups[1].Value), int.Parse(coin.Groups[2].Value)) : (5, 7);
+                var want = t.Item1 != h.Item1 ? (Math.Sign(t.Item1 - h.Item1), 0) : (0, Math.Sign(t.Item2 - h.Item2));
+                var next = (h.Item1 + dir.Item1, h.Item2 + dir.Item2);
+                bool wall = next.Item1 < 0 || next.Item2 < 0 || next.Item1 >= 11 || next.Item2 >= 15;
+                if (want == (0, 0) || (want == dir && !wall))
+                {
+                    continue;
+                }
+
+                if (want == dir || want == (-dir.Item1, -dir.Item2))
+                {
+                    want = dir.Item2 == 0 ? (0, h.Item2 < 7 ? 1 : -1) : (h.Item1 < 5 ? 1 : -1, 0);
+                }
+
+                host.Do(swipes[want]);
+                dir = want;
+                turnedAt = h;
+            }
+
+            // The head took the coin: one more part, the 50-point bonus; the new part follows the head.
+            Assert.Contains("LengthLabel \"1 / 10\"", ui);
+            Assert.True(Number(ui, "ScoreLabel \"(\\d+)\"") >= 50, ui);
+            string snake = host.Do("wait 0.6\nls Snake\n");
+            Assert.Matches("HEAD\\d+_\\d+", snake);
+            Assert.Matches("BODY\\d+_\\d+", snake);
+        }
     }
 }

@@ -78,6 +78,7 @@ public class PetLifeTests
     public void MainSceneShowsThePetWhoseNeedsMoveOverTime()
     {
         string folder = PetWorld.With();
+        float evolution = (float) PetWorld.Pet(PetWorld.Store(folder))["Meters"]["Evolution"];
         string[] steps = PetWorld.Steps(HostRun.Run("wait 1\nls\nwait 60\nls InGameUIController\n", folder));
         Assert.Contains("scene: Scenes/main", steps[2]);
         Assert.Contains("PetNameText \"Mochi\"", steps[2]);
@@ -91,9 +92,12 @@ public class PetLifeTests
         float energy = PetWorld.Gauge(steps[2], "Energy");
         Assert.True(PetWorld.Gauge(steps[4], "Happiness") < happiness);
         Assert.True(PetWorld.Gauge(steps[4], "Energy") < energy);
-        Assert.True(PetWorld.Gauge(steps[4], "Evolution") > 0f);
-        // Each tick saves the pet.
-        Assert.True((float) PetWorld.Pet(PetWorld.Store(folder))["Meters"]["Joy"] < happiness);
+        PetWorld.Gauge(steps[4], "Evolution");
+        // Each tick saves the pet. (A minute fills a baby's evolution gauge by 0.035: too little
+        // for the one-decimal display, so it is read from the save.)
+        JObject meters = (JObject) PetWorld.Pet(PetWorld.Store(folder))["Meters"];
+        Assert.True((float) meters["Joy"] < happiness);
+        Assert.True((float) meters["Evolution"] > evolution + 0.02f, evolution + " -> " + meters["Evolution"]);
     }
 
     [Fact]
@@ -125,6 +129,26 @@ public class PetLifeTests
         JObject pet = PetWorld.Pet(PetWorld.Store(folder));
         Assert.Equal(1, (int) pet["Evolution"]["Age"]);
         Assert.Equal(0f, (float) pet["Meters"]["Evolution"]);
+    }
+
+    [Fact]
+    public void AMaturePetAtTheEndOfItsGaugeLeavesForTheGarden()
+    {
+        string folder = PetWorld.With((pet, account) =>
+        {
+            pet["Evolution"] = new JObject { ["Age"] = 3, ["Type"] = 1 };
+            pet["Meters"]["Evolution"] = 100;
+        });
+        string[] steps = PetWorld.Steps(HostRun.Run("wait 3\nclick PetGestures\nwait 2\nls Tutos\nclick Bubble\nwait 1\nls Tutos\nclick Bubble\nwait 5\nls\n", folder));
+        Assert.Contains("BubbleText \"Mochi has lived a full life and is ready to leave for the garden.\"", steps[4]);
+        Assert.Contains("It will rest in the garden now", steps[7]);
+        Assert.Matches("scene: Scenes/(EggCreation|Tutorial)", steps[10]);
+        JObject store = PetWorld.Store(folder);
+        Assert.Null(PetWorld.Pet(store));
+        JObject retired = (JObject) ((JArray) store["Garden"]).Single();
+        Assert.Equal("Mochi", (string) retired["Creation"]["Name"]);
+        Assert.Equal(4, (int) retired["Evolution"]["Age"]);
+        Assert.Contains(((JObject) PetWorld.Account(store)["EvolutionCollection"]["0"])["Evolutions"], e => (int) e["Age"] == 4);
     }
 
     [Fact]

@@ -399,4 +399,99 @@ public class SocialTests
         Assert.Contains("KamaText \"125\"", Step(loser, "ls pnl_money", 1));
         Assert.Empty(Store(server)["VersusResults"]);
     }
+
+    [Fact]
+    public void AChallengePlayedAgainstAFriendReachesTheirWaitingTabWithTheScore()
+    {
+        string server = HostRun.NewDataFolder();
+        string a = Player(server, "Alpha");
+        string b = Player(server, "Bravo");
+        MakeFriends(server, b, a);
+        string output = HostRun.Run("click VersusButton\nwait 3\nclick GameButtonPrefab(Clone)\nclick FriendPrefab(Clone)\n" +
+            "click CreateVersusButton\nwait 5\ntap 540 960\nwait 1\n" + MiniGameTests.WhacAMoleTaps(30) +
+            "wait 40\nls\nclick CloseButton\nwait 3\nls\n", a, server);
+
+        // The round ends (no retry in a versus round) in the end dialog: the score, no gold for a challenge.
+        string end = Step(output, "ls", 0);
+        Assert.Contains("MiniGameEndDialog(Clone)", end);
+        Assert.DoesNotContain("RelaunchPrefab(Clone)", end);
+        Assert.Contains("KamasGainText \"0 K\"", end);
+        long score = long.Parse(System.Text.RegularExpressions.Regex.Match(end, "ScoreText \"(\\d+)\"").Groups[1].Value);
+        Assert.True(score > 0, end);
+        Assert.Contains("scene: Scenes/main", Step(output, "ls", 1));
+
+        // The challenge is on the server, from Alpha's owner to Bravo's, at whac-a-mole with that score.
+        JObject request = (JObject)Store(server)["VersusRequests"].Single();
+        Assert.Equal((string)StoredPet(server, "Alpha")["Account"], (string)request["AccountFrom"]);
+        Assert.Equal((string)StoredPet(server, "Bravo")["Account"], (string)request["AccountTo"]);
+        Assert.Equal(0, (int)request["GameId"]);
+        Assert.Equal(score, (long)request["Score"]);
+
+        // Bravo's owner sees it: the badge, and the waiting tab with Alpha and the score to beat.
+        string other = HostRun.Run("ls InGameUIController/VersusButton\nclick VersusButton\nwait 3\nclick BtnWaiting\nwait 2\n" +
+            "ls Versus(Clone)/PanelWaiting\n", b, server);
+        Assert.Contains("CountText \"1\"", Step(other, "ls InGameUIController/VersusButton"));
+        string waiting = Step(other, "ls Versus(Clone)/PanelWaiting");
+        Assert.Contains("RequestPrefab(Clone) [button]", waiting);
+        Assert.Contains("PetName \"Alpha\"", waiting);
+        Assert.Contains("Score \"" + score + "\"", waiting);
+    }
+
+    [Fact]
+    public void AnsweringAChallengeGivesBothTheResultTheGoldOnceAndTheDomination()
+    {
+        string server = HostRun.NewDataFolder();
+        string a = Player(server, "Alpha");
+        string b = Player(server, "Bravo");
+        MakeFriends(server, b, a);
+        string alpha = (string)StoredPet(server, "Alpha")["Account"];
+        string bravo = (string)StoredPet(server, "Bravo")["Account"];
+        AddToStore(server, "VersusRequests",
+            new JObject { ["Uid"] = "R1", ["AccountFrom"] = bravo, ["AccountTo"] = alpha, ["GameId"] = 0, ["Score"] = 10, ["Gold"] = 1 });
+        // Alpha's owner plays it without hitting a mole: 0 does not beat 10.
+        string output = HostRun.Run("click VersusButton\nwait 3\nclick BtnWaiting\nwait 2\nclick RequestPrefab(Clone)\n" +
+            "click RequestPrefab(Clone)/PlayButton\nwait 5\ntap 540 960\nwait 40\nls\nclick CloseButton\nwait 3\n" +
+            "click VersusButton\nwait 3\nclick BtnWaiting\nwait 2\nls Versus(Clone)/PanelWaiting\n" +
+            "click BtnResults\nwait 2\nls Versus(Clone)/PanelResults\nclick ResultPrefab(Clone)\nclick ResultButton\nwait 3\n" +
+            "ls Versus(Clone)/PanelResults\nkey Escape\nwait 1\nls pnl_money\n", a, server);
+
+        string end = Step(output, "ls");
+        Assert.Contains("MiniGameEndDialog(Clone)", end);
+        Assert.Contains("DefeatPanel", end);
+        Assert.DoesNotContain("VictoryPanel", end);
+        Assert.Contains("ScoreText \"00000000\"", end);
+        // The request is answered: gone from the tab.
+        string waiting = Step(output, "ls Versus(Clone)/PanelWaiting");
+        Assert.DoesNotContain("RequestPrefab(Clone)", waiting);
+        Assert.Contains("NoRequestPanel", waiting);
+        string results = Step(output, "ls Versus(Clone)/PanelResults", 0);
+        Assert.Contains("PetName \"Bravo\"", results);
+        Assert.DoesNotContain("MedalWin", results);
+        string gain = Step(output, "ls Versus(Clone)/PanelResults", 1);
+        Assert.Contains("WinnerScore \"10\"", gain);
+        Assert.Contains("LoserPetname \"Alpha\"", gain);
+        Assert.Contains("LoserScore \"0\"", gain);
+        Assert.Contains("KamaText \"125\"", Step(output, "ls pnl_money"));
+
+        // The server: no request left, Bravo's owner dominates the pair at whac-a-mole with 10.
+        JObject data = Store(server);
+        Assert.Empty(data["VersusRequests"]);
+        JObject domination = (JObject)data["Dominations"].Single();
+        Assert.Equal(bravo, (string)domination["AccountWin"]);
+        Assert.Equal(alpha, (string)domination["AccountLose"]);
+
+        // The challenger sees the win: the medal and score on the create tab, the result row, +100 once.
+        string other = HostRun.Run("click VersusButton\nwait 3\nclick GameButtonPrefab(Clone)\nwait 2\n" +
+            "ls Versus(Clone)/PanelCreate/FriendPanel\nclick BtnResults\nwait 2\nls Versus(Clone)/PanelResults\n" +
+            "click ResultPrefab(Clone)\nclick ResultButton\nwait 3\nkey Escape\nwait 1\nls pnl_money\n", b, server);
+        string friend = Step(other, "ls Versus(Clone)/PanelCreate/FriendPanel");
+        Assert.Contains("PetName \"Alpha\"", friend);
+        Assert.Contains("Medal image \"MedalWin\"", friend);
+        Assert.Contains("DominationScore \"10\"", friend);
+        string won = Step(other, "ls Versus(Clone)/PanelResults");
+        Assert.Contains("PetName \"Alpha\"", won);
+        Assert.Contains("Medal image \"MedalWin\"", won);
+        Assert.Contains("KamaText \"200\"", Step(other, "ls pnl_money"));
+        Assert.Empty(Store(server)["VersusResults"]);
+    }
 }

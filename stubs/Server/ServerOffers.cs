@@ -16,7 +16,7 @@ namespace IO.Swagger.Client
         // Gondola goods, one per offer in turn: skins, decorations, backgrounds.
         static readonly long[] GondolaItems = { 300, 303, 306, 301, 304, 307, 400, 402, 401, 403, 501, 502 };
 
-        /// <summary>The promotional packs (two of them timed, ending some days after the store opens) and every gondola offer.</summary>
+        /// <summary>The promotional packs (two of them timed, ending some days after the store opens), the gem packs and every gondola offer.</summary>
         public static void Add(ServerData data)
         {
             DateTime now = DateTime.Now;
@@ -30,6 +30,11 @@ namespace IO.Swagger.Client
             Pack(data, "halouinepack", "Spooky pack", 3.99f, now.AddDays(2), 302, 1, 411, 1);
             Pack(data, "nowelpack", "Winter pack", 3.99f, null, 307, 1, 403, 1);
             Pack(data, "ballotinpack", "Sweets pack", 2.99f, null, 106, 10, 103, 5);
+            // The money tab's gem packs (the catalogue's items with a StoreKey).
+            Pack(data, "gempack", "20 gems", 0.99f, null, Gems, 20);
+            Pack(data, "gempack2", "50 gems", 1.99f, null, Gems, 50);
+            Pack(data, "gempack3", "120 gems", 4.99f, null, Gems, 120);
+            Pack(data, "gempack5", "300 gems", 9.99f, null, Gems, 300);
             for (int e = 0; e < Evolutions.Length; e++)
             {
                 for (int n = 1; n <= 12; n++)

@@ -387,6 +387,9 @@ namespace UnityEngine.StandIn
             for (int i = 0; i < frames && !Quit; i++) Frame();
         }
 
+        /// <summary>Pool threads held by the process around the game (a test runner playing the game in its own process).</summary>
+        public static int ForeignPoolThreads;
+
         private static bool Busy
         {
             get
@@ -394,7 +397,7 @@ namespace UnityEngine.StandIn
                 // A request is in flight from its queueing: queued, or running on a pool thread.
                 ThreadPool.GetMaxThreads(out int max, out int _);
                 ThreadPool.GetAvailableThreads(out int available, out int _);
-                return sceneOps.Count > 0 || Volatile.Read(ref PendingRequests) > 0 || ThreadPool.PendingWorkItemCount > 0 || available < max;
+                return sceneOps.Count > 0 || Volatile.Read(ref PendingRequests) > 0 || ThreadPool.PendingWorkItemCount > 0 || available + ForeignPoolThreads < max;
             }
         }
 
