@@ -1,3 +1,5 @@
+using System.IO;
+using com.evlefen.LocalSave;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
@@ -249,11 +251,12 @@ public class CareTests
             // The menu left the skins for the treatments, with the wished cure.
             Assert.Contains("item_208 [button]", steps[5]);
             Assert.Contains("\"category\":\"Heal\",\"article_id\":208,\"orientation\":\"Bontarian\",\"wish_realized\":true", steps[6] + steps[7]);
-            JObject store = PetWorld.Store(folder);
-            JObject meters = (JObject) PetWorld.Pet(store)["Meters"];
-            Assert.Equal(5f, (float) meters["Kindness"]);
-            Assert.DoesNotContain(0, ((JArray) meters["States"]).Values<int>());
-            Assert.Equal(0, (int) PetWorld.Account(store)["Inventory"]["208"]);
+            // The phone's saves: the server's copy may take an older of two saves sent in one frame.
+            var pet = PbLocalSave.Types.PbPet.Parser.ParseFrom(File.ReadAllBytes(Path.Combine(folder, "pet.sav")));
+            Assert.Equal(5f, pet.Kindness);
+            Assert.DoesNotContain(0, pet.States);
+            var account = PbLocalSave.Types.PbAccount.Parser.ParseFrom(File.ReadAllBytes(Path.Combine(folder, "account.sav")));
+            Assert.DoesNotContain(account.Items, i => i.ItemId == 208 && i.Quantity > 0);
             break;
         }
     }

@@ -2,6 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
+// Each test runs a host process whose game time passes with its frames; one at a time keeps the
+// machine's load from shifting when requests land.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// Runs the console host (its own scene table and commands) in a process of its own, with a fresh data
 /// folder, feeding it commands on standard input; returns what it printed.
