@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using com.evlefen.LocalSave;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -23,10 +26,11 @@ public class AchievementTests
         return output.Split("\n> ");
     }
 
+    /// <summary>The phone's save: two saves sent in one frame may reach the server in either order.</summary>
     private static int Saved(string folder, int id)
     {
-        JToken value = ServerSeed.Account(folder)["Achievements"][id.ToString()];
-        return value == null ? 0 : (int)value;
+        var account = PbLocalSave.Types.PbAccount.Parser.ParseFrom(File.ReadAllBytes(Path.Combine(folder, "account.sav")));
+        return account.Achievements.Where(a => a.Id == id).Select(a => a.Value).FirstOrDefault();
     }
 
     [Fact]
