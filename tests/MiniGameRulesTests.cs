@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -77,6 +79,197 @@ public class MiniGameRulesTests
             Assert.True(Ended(all), "the round did not end");
             Assert.Contains("RelaunchPrefab(Clone)", all);
             Assert.Equal("3,2,1,0", string.Join(",", counts));
+        }
+    }
+}
+
+/// <summary>
+/// Issues 16-18: rules of infinite jump, invader and shooter that need a piece placed in the round (the pet on a
+/// platform or at the goal, a bullet on a monster or on the pet); played in the game of this test process.
+/// </summary>
+[Collection("InProcessGame")]
+public class MiniGamePlacedRulesTests
+{
+    /// <summary>From main, the round of game btn_game<paramref name="game"/>, started, with a rested pet.</summary>
+    private static void StartRound(int game)
+    {
+        InProcess.Start();
+        GameHandler.Instance.PetDataController.PetData.Energy = 100;
+        string menu = InProcess.Run("wait 1\nclick PlayButton\nclick btn_game" + game + "\nclick PlayButton\ntap 540 960\nwait 1.5\nls CommonMiniGameHandler");
+        Assert.Contains("scene: Scenes/MiniGames/", menu);
+    }
+
+    /// <summary>Ends the round (the retry offer's quit, if it is there) and closes its end dialog; back in main.</summary>
+    private static string EndDialog()
+    {
+        string end = InProcess.Run("wait 3\nls");
+        if (end.Contains("RelaunchPrefab(Clone)"))
+            end = InProcess.Run("click QuitButton\nwait 3\nls");
+        Assert.True(end.Contains("MiniGameEndDialog(Clone)"), end);
+        Assert.Contains("scene: Scenes/main", InProcess.Run("click CloseButton\nwait 2\nls"));
+        return end;
+    }
+
+    /// <summary>Runs the round until the pet falls; returns the height it had reached.</summary>
+    private static float Peak()
+    {
+        float y;
+        do
+        {
+            y = InfiniteJumpPet.Instance.transform.position.y;
+            InProcess.Run("wait 0.02");
+        } while (InfiniteJumpPet.Instance.transform.position.y >= y);
+        return y;
+    }
+
+    [Fact]
+    public void InfiniteJumpThePetBouncesOnAPlatformHigherOnABigJumpAndBreaksAFragileOne()
+    {
+        lock (InProcess.Lock)
+        {
+            StartRound(3);
+            try
+            {
+                Transform pet = InfiniteJumpPet.Instance.transform;
+                // Let fall onto the highest platform from just above it: a jump of 10 u/s against 20 u/s² rises
+                // 2.5 u, 1.6 times faster on a big jump (6.4 u); a fragile platform breaks as it bounces.
+                var rises = new Dictionary<InfinitePlatformType, float>();
+                foreach (InfinitePlatformType kind in new[] { InfinitePlatformType.Normal, InfinitePlatformType.BigJump, InfinitePlatformType.Fragile })
+                {
+                    Peak();
+                    InfiniteJumpPlatform platform = UnityEngine.Object.FindObjectsOfType<InfiniteJumpPlatform>()
+                        .Where(p => p.gameObject.activeInHierarchy && p.Type != InfinitePlatformType.Moving).OrderBy(p => p.transform.position.y).Last();
+                    platform.Type = kind;
+                    float top = platform.GetComponent<BoxCollider2D>().bounds.max.y;
+                    pet.position = new Vector3(platform.transform.position.x, top + 0.3f, pet.position.z);
+                    rises[kind] = Peak() - top;
+                    Assert.Equal(kind != InfinitePlatformType.Fragile, platform.GetComponent<BoxCollider2D>().enabled);
+                }
+                Assert.InRange(rises[InfinitePlatformType.Normal], 2.5f, 3f);
+                Assert.InRange(rises[InfinitePlatformType.BigJump], 6.2f, 6.9f);
+                Assert.InRange(rises[InfinitePlatformType.Fragile], 2.5f, 3f);
+            }
+            finally
+            {
+                InfiniteJumpPet.Instance.transform.position = new Vector3(0, InfiniteJumpBoardManager.Instance.LevelLenght(), 0);
+                EndDialog();
+            }
+        }
+    }
+
+    [Fact]
+    public void InfiniteJumpReachingTheGoalWinsTheRound()
+    {
+        lock (InProcess.Lock)
+        {
+            StartRound(3);
+            // The goal stands 75 + 15 u a level up; the pet put on it wins.
+            GameObject goal = GameObject.Find("InfiniteJumpGoal");
+            Assert.Equal(75f + 15 * CommonMiniGameHandler.Instance.Level, goal.transform.position.y, 1);
+            InfiniteJumpPet.Instance.transform.position = goal.transform.position;
+            string end = EndDialog();
+            Assert.Contains("VictoryPanel", end);
+            Assert.DoesNotContain("RelaunchPrefab", end);
+        }
+    }
+
+    /// <summary>
+    /// Holds the invader's fire: the pet's, the formation's and the special monster's (after the shots in
+    /// flight are gone); the test places the shots.
+    /// </summary>
+    private static void HoldInvaderFire()
+    {
+        InProcess.Run("wait 2");
+        InvaderPet.Instance.BaseShootCountdown = 1000;
+        InvaderPet.Instance.ResetShootTimer();
+        InvaderGameHandler handler = InvaderGameHandler.Instance;
+        handler.ShootCoolDownMin = handler.ShootCoolDownMax = handler.SpecialCoolDownMin = handler.SpecialCoolDownMax = 1000;
+        InProcess.Run("wait 2");
+    }
+
+    /// <summary>A plain bullet of the pet (going up) or of the formation (going down), fired at that point.</summary>
+    private static void Shot(Vector3 at, bool enemy)
+    {
+        GameObjectPooler pool = enemy ? InvaderGameHandler.Instance.BulletObjectPooler : InvaderPet.Instance.BulletObjectPooler;
+        GameObject bullet = pool.GetPooledObject();
+        bullet.GetComponentInChildren<InvaderBullet>().Enemy = enemy;
+        bullet.transform.up = enemy ? Vector3.down : Vector3.up;
+        bullet.transform.position = at;
+        bullet.SetActive(true);
+        InProcess.Run("wait 0.3");
+    }
+
+    [Fact]
+    public void InvaderThePetsShotsWoundAndKillMonstersForTheirScoreAndTheLastKillWins()
+    {
+        lock (InProcess.Lock)
+        {
+            StartRound(4);
+            HoldInvaderFire();
+            InvaderMonster[] monsters = UnityEngine.Object.FindObjectsOfType<InvaderMonster>();
+            Assert.NotEmpty(monsters);
+
+            // A monster of two life points: the first shot wounds it (no score), the second kills it.
+            InvaderMonster first = monsters[0];
+            first.LifePoint = 2;
+            float score = CommonMiniGameHandler.Instance.Score;
+            Shot(first.transform.position, false);
+            Assert.True(first != null && first.LifePoint == 1);
+            Assert.Equal(score, CommonMiniGameHandler.Instance.Score);
+            Shot(first.transform.position, false);
+            Assert.True(first == null);
+            Assert.Equal(score + first.Score, CommonMiniGameHandler.Instance.Score);
+            // A shot of the formation passes through its own.
+            InvaderMonster second = monsters[1];
+            Shot(second.transform.position, true);
+            Assert.True(second != null);
+
+            // Every other one shot down: the last kill wins the round.
+            foreach (InvaderMonster monster in monsters.Skip(1))
+            {
+                for (int i = 0; i < 20 && monster != null; i++)
+                    Shot(monster.transform.position, false);
+                Assert.True(monster == null);
+            }
+            string end = EndDialog();
+            Assert.Contains("VictoryPanel", end);
+        }
+    }
+
+    [Fact]
+    public void InvaderEachEnemyShotOnThePetCostsALifeAnd100PointsUnlessShieldedAndTheLastLoses()
+    {
+        lock (InProcess.Lock)
+        {
+            StartRound(4);
+            HoldInvaderFire();
+            InvaderGameHandler handler = InvaderGameHandler.Instance;
+            int lives = handler.Life;
+            Assert.InRange(lives, 2, 4);
+            CommonMiniGameHandler.Instance.Score = 150;
+            Shot(InvaderPet.Instance.transform.position, true);
+            Assert.Equal(lives - 1, handler.Life);
+            Assert.Equal(50, CommonMiniGameHandler.Instance.Score);
+            // The pet's own shot does not hurt it.
+            Shot(InvaderPet.Instance.transform.position, false);
+            Assert.Equal(lives - 1, handler.Life);
+
+            // The shield takes one hit, then is gone.
+            InvaderPet.Instance.Invincible = true;
+            Shot(InvaderPet.Instance.transform.position, true);
+            Assert.Equal(lives - 1, handler.Life);
+            Assert.False(InvaderPet.Instance.Invincible);
+
+            for (int life = lives - 2; life >= 0; life--)
+            {
+                Assert.DoesNotContain("RelaunchPrefab", InProcess.Run("ls"));
+                Shot(InvaderPet.Instance.transform.position, true);
+                Assert.Equal(life, handler.Life);
+            }
+            // (The score stops at 0.)
+            Assert.Equal(0, CommonMiniGameHandler.Instance.Score);
+            string end = EndDialog();
+            Assert.Contains("DefeatPanel", end);
         }
     }
 }
