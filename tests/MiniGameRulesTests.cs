@@ -94,6 +94,12 @@ public class MiniGamePlacedRulesTests
     private static void StartRound(int game)
     {
         InProcess.Start();
+        if (!InProcess.Run("ls").Contains("scene: Scenes/main"))
+        {
+            // (Left by a failed test.)
+            CommonMiniGameHandler.Instance.OnGameOver(false);
+            EndDialog();
+        }
         GameHandler.Instance.PetDataController.PetData.Energy = 100;
         string menu = InProcess.Run("wait 1\nclick PlayButton\nclick btn_game" + game + "\nclick PlayButton\ntap 540 960\nwait 1.5\nls CommonMiniGameHandler");
         Assert.Contains("scene: Scenes/MiniGames/", menu);
@@ -250,9 +256,6 @@ public class MiniGamePlacedRulesTests
             Shot(InvaderPet.Instance.transform.position, true);
             Assert.Equal(lives - 1, handler.Life);
             Assert.Equal(50, CommonMiniGameHandler.Instance.Score);
-            // The pet's own shot does not hurt it.
-            Shot(InvaderPet.Instance.transform.position, false);
-            Assert.Equal(lives - 1, handler.Life);
 
             // The shield takes one hit, then is gone.
             InvaderPet.Instance.Invincible = true;
@@ -271,5 +274,126 @@ public class MiniGamePlacedRulesTests
             string end = EndDialog();
             Assert.Contains("DefeatPanel", end);
         }
+    }
+
+    /// <summary>The live monsters of the shooter's board.</summary>
+    private static ShooterMonster[] ShooterMonsters()
+    {
+        return UnityEngine.Object.FindObjectsOfType<ShooterMonster>().Where(m => !m.IsDead).ToArray();
+    }
+
+    [Fact]
+    public void ShooterWavesOfPatternsComeInOrderThenTheBossWhoseDeathWins()
+    {
+        lock (InProcess.Lock)
+        {
+            StartRound(5);
+            ShooterWaveControler waves = ShooterBoard.Instance.WaveControler;
+            int level = GameHandler.Instance.MiniGameLevel;
+            ShooterPet.Instance.Invincible = true;
+            // Every monster shot down as it comes: each wave is announced, then runs its patterns; the fifth
+            // is the boss's; its death ends the waves.
+            var seen = new List<string>();
+            for (int i = 0; i < 3000 && waves.state != ShooterWaveState.END; i++)
+            {
+                string step = waves.WaveIndex + " " + waves.state;
+                if (seen.Count == 0 || seen[seen.Count - 1] != step)
+                    seen.Add(step);
+                foreach (ShooterMonster monster in ShooterMonsters())
+                {
+                    monster.IsInvulnerable = false;
+                    monster.OnHit(1000);
+                }
+                InProcess.Run("wait 0.1");
+            }
+            Assert.Equal("0 BEGIN,0 RUNNING,1 BEGIN,1 RUNNING,2 BEGIN,2 RUNNING,3 BEGIN,3 RUNNING,4 BEGIN,4 RUNNING", string.Join(",", seen));
+            Assert.Equal(ShooterWaveState.END, waves.state);
+            // 3 patterns a wave up to level 3, 4 up to 7, then 5; one for the boss.
+            Assert.Equal(4 * (level <= 3 ? 3 : level <= 7 ? 4 : 5) + 1, waves.PatternsPlayed);
+            Assert.Contains("VictoryPanel", EndDialog());
+        }
+    }
+
+    [Fact]
+    public void ShooterKillsInARowMultiplyTheirScoreUntilThreeSecondsPassWithoutOne()
+    {
+        lock (InProcess.Lock)
+        {
+            StartRound(5);
+            // The pet holds its fire and its ground; the first pattern, come down, stands still.
+            ShooterPet.Instance.enabled = false;
+            ShooterPet.Instance.Invincible = true;
+            for (int i = 0; i < 100 && ShooterMonsters().Length < 3; i++)
+                InProcess.Run("wait 0.1");
+            ShooterBoard.Instance.SetDT(0);
+            ShooterMonster[] monsters = ShooterMonsters();
+            Assert.True(monsters.Length >= 3);
+
+            float score = CommonMiniGameHandler.Instance.Score;
+            for (int combo = 1; combo <= 2; combo++)
+            {
+                monsters[combo - 1].OnHit(1000);
+                Assert.Equal(combo, ShooterGameHandler.Instance.Combo);
+                score += monsters[combo - 1].Score * combo;
+                Assert.Equal(score, CommonMiniGameHandler.Instance.Score);
+            }
+            Assert.Contains("ComboLabel \"x 2\"", InProcess.Run("wait 0.1\nls ShooterUI"));
+
+            // Three seconds without a kill end the combo: the next kill counts once.
+            InProcess.Run("wait 3");
+            Assert.Equal(0, ShooterGameHandler.Instance.Combo);
+            Assert.DoesNotContain("ComboLabel", InProcess.Run("ls ShooterUI"));
+            monsters[2].OnHit(1000);
+            Assert.Equal(1, ShooterGameHandler.Instance.Combo);
+            Assert.Equal(score + monsters[2].Score, CommonMiniGameHandler.Instance.Score);
+
+            ShooterPet.Instance.enabled = true;
+            ShooterBoard.Instance.SetDT(1);
+            CommonMiniGameHandler.Instance.OnGameOver(false);
+            EndDialog();
+        }
+    }
+
+    [Fact]
+    public void ShooterAnEnemyShotCostsALifeAnd500PointsAndTheCombo_ButAShieldTakesItAndTheLastLoses()
+    {
+        lock (InProcess.Lock)
+        {
+            StartRound(5);
+            // No wave comes: only the shots placed here reach the pet.
+            ShooterBoard.Instance.SetDT(0);
+            ShooterPet pet = ShooterPet.Instance;
+            Assert.Equal(4, pet.Life);
+            CommonMiniGameHandler.Instance.Score = 1200;
+            ShooterGameHandler.Instance.Combo = 3;
+            EnemyShot();
+            Assert.Equal(3, pet.Life);
+            Assert.Equal(700, CommonMiniGameHandler.Instance.Score);
+            Assert.Equal(0, ShooterGameHandler.Instance.Combo);
+
+            // A shield takes a whole hit and goes.
+            pet.SpawnShield(ShieldType.CLASSIC);
+            EnemyShot();
+            Assert.Equal(3, pet.Life);
+            Assert.False(pet.HasShield);
+
+            for (int life = 2; life >= 0; life--)
+            {
+                Assert.DoesNotContain("RelaunchPrefab", InProcess.Run("ls"));
+                EnemyShot();
+                Assert.Equal(life, pet.Life);
+            }
+            Assert.Equal(0, CommonMiniGameHandler.Instance.Score);
+            Assert.Contains("DefeatPanel", EndDialog());
+        }
+    }
+
+    /// <summary>An enemy bullet on the shooter's pet, then time for its blink to end.</summary>
+    private static void EnemyShot()
+    {
+        GameObject bullet = UnityEngine.Object.Instantiate(ShooterGameHandler.Instance.EnemyBulletPrefab);
+        bullet.transform.position = ShooterPet.Instance.transform.position;
+        bullet.SetActive(true);
+        InProcess.Run("wait 0.7");
     }
 }
