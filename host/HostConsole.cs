@@ -106,6 +106,7 @@ public static class HostConsole
         if (slider != null) sb.Append(" slider ").Append(slider.value.ToString("0.000", CultureInfo.InvariantCulture));
         var button = First<Button>(go);
         if (button != null) sb.Append(Interactable(button) ? " [button]" : " [button, not interactable]");
+        if (image != null && image.color.a < 1f) sb.Append(" faded");
         Print(sb.ToString());
         foreach (Transform child in go.transform)
             if (child.gameObject.activeSelf) Tree(child.gameObject, depth + 1);

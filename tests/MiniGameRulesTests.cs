@@ -269,8 +269,9 @@ public class MiniGamePlacedRulesTests
                 Shot(InvaderPet.Instance.transform.position, true);
                 Assert.Equal(life, handler.Life);
             }
-            // (The score stops at 0.)
+            // (The score stops at 0.) The four life images are greyed.
             Assert.Equal(0, CommonMiniGameHandler.Instance.Score);
+            Assert.Equal(4, Regex.Matches(InProcess.Run("ls InvaderUI"), "Life\\dImage[^\\n]* faded").Count);
             string end = EndDialog();
             Assert.Contains("DefeatPanel", end);
         }

@@ -246,14 +246,14 @@ public class MiniGameTests
             Assert.Equal(board, Board(host.Do("ls Match3Board\n")));
 
             // Each swap that makes a line clears it, scores, counts its colour and spends a move; the
-            // board falls, refills and rests with no line left.
+            // board falls, refills and rests with no line left (a long chain of refills, 0.4 s each, may take seconds).
             int score = 0, colours = 0;
             for (int move = 14; move >= 0; move--)
             {
                 board = Board(host.Do("ls Match3Board\n"));
                 Assert.Equal(56, board.Count);
                 Assert.All(board.Keys, cell => Assert.True(LineThrough(board, cell.Item1, cell.Item2) < 3));
-                host.Do(Swipe(FindSwap(board, true).Value) + "wait 3\n");
+                host.Do(Swipe(FindSwap(board, true).Value) + "wait 6\n");
                 ui = host.Do("ls Match3GameHandler\n");
                 if (move == 0)
                 {
