@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using com.evlefen.LocalSave;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -29,8 +27,7 @@ public class AchievementTests
     /// <summary>The phone's save: two saves sent in one frame may reach the server in either order.</summary>
     private static int Saved(string folder, int id)
     {
-        var account = PbLocalSave.Types.PbAccount.Parser.ParseFrom(File.ReadAllBytes(Path.Combine(folder, "account.sav")));
-        return account.Achievements.Where(a => a.Id == id).Select(a => a.Value).FirstOrDefault();
+        return SigninTests.LocalAccount(folder).Achievements.Where(a => a.Id == id).Select(a => a.Value).FirstOrDefault();
     }
 
     [Fact]

@@ -255,7 +255,7 @@ public class CareTests
             var pet = PbLocalSave.Types.PbPet.Parser.ParseFrom(File.ReadAllBytes(Path.Combine(folder, "pet.sav")));
             Assert.Equal(5f, pet.Kindness);
             Assert.DoesNotContain(0, pet.States);
-            var account = PbLocalSave.Types.PbAccount.Parser.ParseFrom(File.ReadAllBytes(Path.Combine(folder, "account.sav")));
+            var account = SigninTests.LocalAccount(folder);
             Assert.DoesNotContain(account.Items, i => i.ItemId == 208 && i.Quantity > 0);
             break;
         }

@@ -22,7 +22,11 @@ public class SigninTests
         return (JObject)((JObject)Server(folder)["Accounts"]).Properties().Single().Value;
     }
 
-    private static PbLocalSave.Types.PbAccount LocalAccount(string folder)
+    /// <summary>
+    /// The account as last saved on the phone. Saves sent close together reach the server in any order;
+    /// the phone's file keeps the last one.
+    /// </summary>
+    internal static PbLocalSave.Types.PbAccount LocalAccount(string folder)
     {
         return PbLocalSave.Types.PbAccount.Parser.ParseFrom(File.ReadAllBytes(Path.Combine(folder, "account.sav")));
     }

@@ -40,15 +40,6 @@ public class SpinWheelTests
         return output.Split("\n> ");
     }
 
-    /// <summary>
-    /// The account as last saved on the phone (the wheel saves several times in one frame; the
-    /// local save keeps their order, the server's requests may land in any order).
-    /// </summary>
-    private static PbLocalSave.Types.PbAccount Saved(string folder)
-    {
-        return PbLocalSave.Types.PbAccount.Parser.ParseFrom(File.ReadAllBytes(Path.Combine(folder, "account.sav")));
-    }
-
     private static int Owned(PbLocalSave.Types.PbAccount account, int id)
     {
         return account.Items.Where(i => i.ItemId == id).Sum(i => i.Quantity);
@@ -102,7 +93,7 @@ public class SpinWheelTests
         Assert.Contains("GoButton [button, not interactable]", steps[15]);
         Assert.Contains("scene: Scenes/main", steps[18]);
 
-        PbLocalSave.Types.PbAccount account = Saved(folder);
+        PbLocalSave.Types.PbAccount account = SigninTests.LocalAccount(folder);
         Assert.Equal(0, account.Tokens);
         AssertHeld(account, reward, 200, 20);
     }
@@ -125,7 +116,7 @@ public class SpinWheelTests
         Assert.DoesNotContain("GemsButton", steps[30]);
         Assert.DoesNotContain("AdButton", steps[30]);
 
-        PbLocalSave.Types.PbAccount account = Saved(folder);
+        PbLocalSave.Types.PbAccount account = SigninTests.LocalAccount(folder);
         AssertHeld(account, third, 200, 15);
         foreach (int id in first.Items.Concat(second.Items))
         {
