@@ -30,9 +30,10 @@ public class OffersTests
     public void ThePacksTabListsThePacksAndTheDaysGondola()
     {
         string folder = ShopTests.Player(100, 10);
-        string[] steps = Steps(HostRun.Run("wait 1\nclick ShopButton\nls PanelPacks\nclick PackPrefab(Clone)\nls Header\n"
+        // (A pack's remaining time shows after its first second on screen.)
+        string[] steps = Steps(HostRun.Run("wait 1\nclick ShopButton\nwait 0.5\nls PanelPacks\nclick PackPrefab(Clone)\nls Header\n"
                                            + "click Gondola02\nls Header\nwait 2\nls PanelPacks\n", folder));
-        string packs = steps[3];
+        string packs = steps[4];
         // Every pack both the store and the studio sell, with the store's price; the starter pack first.
         Assert.Equal(10, Count(packs, "PackPrefab(Clone)"));
         Assert.Contains("Price \"$1.99\"", packs);
@@ -46,15 +47,15 @@ public class OffersTests
         Assert.Contains("TxtPrice \"$4.99\"", packs);
         Assert.Equal(3, Count(packs, "item_2026 image \"2026\""));
         Assert.Contains("GondolaDayTitle \"Today's gondola: ", packs);
-        TimeSpan timer = TimeSpan.Parse(Timer(steps[9], "GondolaTimer"));
+        TimeSpan timer = TimeSpan.Parse(Timer(steps[10], "GondolaTimer"));
         Assert.InRange(timer.TotalSeconds, (DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds - 1, (DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds + 60);
         // Selecting a row fills the header.
-        Assert.Contains("Title \"Starter pack\"", steps[5]);
-        Assert.Contains("Straw hat", steps[5]);
-        Assert.Contains("Currency \"USD\"", steps[5]);
-        Assert.Contains("Price \"1.99\"", steps[5]);
-        Assert.Contains("Title \"Gondola offer ", steps[7]);
-        Assert.Contains("Price \"1.99\"", steps[7]);
+        Assert.Contains("Title \"Starter pack\"", steps[6]);
+        Assert.Contains("Straw hat", steps[6]);
+        Assert.Contains("Currency \"USD\"", steps[6]);
+        Assert.Contains("Price \"1.99\"", steps[6]);
+        Assert.Contains("Title \"Gondola offer ", steps[8]);
+        Assert.Contains("Price \"1.99\"", steps[8]);
     }
 
     [Fact]
