@@ -137,14 +137,20 @@ public class MiniGamePlacedRulesTests
             try
             {
                 Transform pet = InfiniteJumpPet.Instance.transform;
-                // Let fall onto the highest platform from just above it: a jump of 10 u/s against 20 u/s² rises
-                // 2.5 u, 1.6 times faster on a big jump (6.4 u); a fragile platform breaks as it bounces.
+                // Let fall from just above onto the next whole platform above it (in view, far below the goal)
+                // with no bonus or meteor over it (coins and platforms do not stop a rise): a jump of 10 u/s
+                // against 20 u/s² rises 2.5 u, 1.6 times faster on a big jump (6.4 u); a fragile platform breaks
+                // as it bounces.
                 var rises = new Dictionary<InfinitePlatformType, float>();
                 foreach (InfinitePlatformType kind in new[] { InfinitePlatformType.Normal, InfinitePlatformType.BigJump, InfinitePlatformType.Fragile })
                 {
                     Peak();
                     InfiniteJumpPlatform platform = UnityEngine.Object.FindObjectsOfType<InfiniteJumpPlatform>()
-                        .Where(p => p.gameObject.activeInHierarchy && p.Type != InfinitePlatformType.Moving).OrderBy(p => p.transform.position.y).Last();
+                        .Where(p => p.gameObject.activeInHierarchy && p.GetComponent<BoxCollider2D>().enabled && p.Type != InfinitePlatformType.Moving
+                                    && p.transform.position.y > pet.position.y)
+                        .OrderBy(p => p.transform.position.y).First(p => Physics2D.OverlapAreaAll(
+                            (Vector2)p.transform.position + new Vector2(-1.5f, -1f), (Vector2)p.transform.position + new Vector2(1.5f, 7.5f))
+                            .All(c => c.GetComponentInParent<InfiniteJumpBonus>() == null && c.GetComponent<InfiniteJumpBoardObject>()?.Type != JumpObjectType.METEOR));
                     platform.Type = kind;
                     float top = platform.GetComponent<BoxCollider2D>().bounds.max.y;
                     pet.position = new Vector3(platform.transform.position.x, top + 0.3f, pet.position.z);
