@@ -5,13 +5,13 @@ using UnityEngine.StandIn;
 public static class Program
 {
     /// <summary>
-    /// --chat-relay PORT: the chat test's server stand-in on that loopback port; --demo: a kiosk build, the demo
+    /// --chat-relay: the chat test's server stand-in on port 7777, which its screen dials; --demo: a kiosk build, the demo
     /// countdown runs; --scene NAME: loads that scene after the start (the test screens, which nothing opens).
     /// </summary>
     private static void Options(string[] args)
     {
         int at = Array.IndexOf(args, "--chat-relay");
-        if (at >= 0 && at + 1 < args.Length) ChatRelay.Start(int.Parse(args[at + 1]));
+        if (at >= 0) ChatRelay.Start(7777);
         if (Array.IndexOf(args, "--demo") >= 0 && DemoHandler.Instance != null) DemoHandler.Instance.gameObject.SetActive(true);
         at = Array.IndexOf(args, "--scene");
         if (at >= 0 && at + 1 < args.Length)

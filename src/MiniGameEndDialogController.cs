@@ -740,10 +740,11 @@ public class MiniGameEndDialogController : MonoBehaviour
 
     private IEnumerator PlayKamasFeedbacks()
     {
-        if (Coins > 0)
+        // The chest holds the round's gold and the achievements' (as KamasGainText shows it).
+        if (Coins + _tmpCoins > 0)
         {
             ChestImage.sprite = ChestOpenSprite;
-            yield return StartCoroutine(PlayTotalMoneyGain(UiMoneyController.KamaText, kamaFX, (int)Coins));
+            yield return StartCoroutine(PlayTotalMoneyGain(UiMoneyController.KamaText, kamaFX, (int)(Coins + _tmpCoins)));
         }
         
         // Later taps during the gift stage do not invoke a stale handler.

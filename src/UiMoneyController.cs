@@ -10,11 +10,15 @@ public class UiMoneyController : MonoBehaviour
     public Text GemsText;
 
     /// <summary>
-    /// Follows every change of the user's gold and gems: the coin animations (DailyGift,
-    /// SpinWheel) expect the text to show the new total already and count up to it.
+    /// Set on the main screen's purse: it follows every change of the user's gold and gems (DailyGift
+    /// credits first and counts up to the new total). SpinWheel and the mini-game end dialog set their
+    /// purse's texts themselves and count a reward up from the balance before it.
     /// </summary>
+    public bool FollowUser;
+
     private void OnEnable()
     {
+        if (!FollowUser) return;
         User.Instance.OnGoldUpdate += RefreshGold;
         User.Instance.OnGemsUpdate += RefreshGems;
     }

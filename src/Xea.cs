@@ -5,6 +5,9 @@ public static class Xea
 {
     public static string Of(this string s)
     {
-        return s;
+        // Each character XOR a fixed mask: applied twice, the mask cancels out.
+        char[] c = s.ToCharArray();
+        for (int i = 0; i < c.Length; i++) c[i] = (char)(c[i] ^ 0x5A3C);
+        return new string(c);
     }
 }

@@ -388,9 +388,13 @@ public class MiniGameTests
         {
             host.Do("network on\nclick PlayButton\nclick btn_game0\nclick btn_level" + level + "\nclick PlayButton\ntap 540 960\nwait 1.5\n");
             HitEveryMole(host);
-            end = host.Do("wait 25\nls MiniGameEndDialog(Clone)\n");
+            end = host.Do("wait 40\nls MiniGameEndDialog(Clone)\n");
             money = host.Do("click CloseButton\nwait 2\nls pnl_money\n");
         }
+
+        // The dialog's purse ends on what main then shows: each gain counted up once.
+        Assert.Equal(Number(money, "KamaText \"(\\d+)\""), Number(end, "KamaText \"(\\d+)\""));
+        Assert.Equal(Number(money, "GemsText \"(\\d+)\""), Number(end, "GemsText \"(\\d+)\""));
 
         JObject account = ServerSeed.Account(data);
         return (end, money, (JObject)account["Games"]["0"], (int)account["Tokens"]);

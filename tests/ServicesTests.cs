@@ -148,7 +148,7 @@ public class ServicesTests
         string[] steps = PetWorld.Steps(HostRun.Run(
             "type ChatInputField hello there\nclick ChatSendButton\nnetwork on\nls ChatTest/ChatViewContent\nls ChatTest/ChatInputField\n" +
             "click PlayButton\nls\nclick RecordButton\nclick PlayButton\nls\n",
-            folder, null, "--chat-relay 7777 --scene Scenes/tests/chatTest"));
+            folder, null, "--chat-relay --scene Scenes/tests/chatTest"));
         Assert.Contains("scene: Scenes/tests/chatTest", steps[4]);
         Assert.Matches(@"ChatBubblePrefab\(Clone\) ""\[127\.0\.0\.1:\d+\] Mochi : hello there""", steps[4]);
         Assert.Contains("ChatInputField input \"\"", steps[5]);

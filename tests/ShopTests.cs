@@ -68,9 +68,11 @@ public class ShopTests
         Assert.Contains("MoneyQtyText \"300 G\"", steps[21]);
         Assert.Contains("RealCurrencyLabel \"", steps[21]);
         Assert.Contains("CurrencyText \"2000\"", steps[21]);
-        // Back closes the shop.
+        // Back closes the shop; the header previewed on a pet of its own: main's is drawn, wearing nothing shown.
         Assert.DoesNotContain("Shop(Clone)", steps[23]);
         Assert.Contains("ShopButton [button]", steps[23]);
+        Assert.Matches("\nPet\n(  .*\n)*  PetAnimationHandler\n", steps[23]);
+        Assert.DoesNotContain("hat_", steps[23]);
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using com.evlefen.LocalSave;
 using Xunit;
@@ -74,12 +75,12 @@ public class SpinWheelTests
         if (reward.Type == "Kamas")
         {
             Assert.InRange(reward.Amount, 100, 200);
-            Assert.Contains("KamaText \"" + (200 + reward.Amount) + "\"", steps[7]);
+            Assert.Contains("KamaText \"200\"", steps[7]);
         }
         if (reward.Type == "Gems")
         {
             Assert.InRange(reward.Amount, 5, 10);
-            Assert.Contains("GemsText \"" + (20 + reward.Amount) + "\"", steps[7]);
+            Assert.Contains("GemsText \"20\"", steps[7]);
         }
         // First tap: the chest opens (a purse stays a purse); second tap: the relaunch offer.
         if (reward.Items.Count > 0)
@@ -109,9 +110,9 @@ public class SpinWheelTests
         Reward third = Shown(steps[24]);
         // The draw leaves out every type already won with this token.
         Assert.Equal(3, new[] { first.Type, second.Type, third.Type }.Distinct().Count());
-        // Gems relaunch: 5 gems spent, the first reward taken back before the second is granted.
-        Assert.Contains("GemsText \"" + (15 + (second.Type == "Gems" ? second.Amount : 0)) + "\"", steps[15]);
-        Assert.Contains("KamaText \"" + (200 + (second.Type == "Kamas" ? second.Amount : 0)) + "\"", steps[15]);
+        // Gems relaunch: 5 gems spent, the first reward taken back; the second shows once its chest opens.
+        Assert.Contains("GemsText \"15\"", steps[15]);
+        Assert.Contains("KamaText \"200\"", steps[15]);
         // After the ad relaunch only the gems relaunch is spent; no relaunch is left.
         Assert.DoesNotContain("GemsButton", steps[30]);
         Assert.DoesNotContain("AdButton", steps[30]);
@@ -121,6 +122,31 @@ public class SpinWheelTests
         foreach (int id in first.Items.Concat(second.Items))
         {
             Assert.Equal(0, Owned(account, id));
+        }
+    }
+}
+
+/// <summary>Issue 29: the wheel's purse, in the game of this test process (where the wheel can be held to kamas).</summary>
+[Collection("InProcessGame")]
+public class SpinWheelPurseTests
+{
+    [Fact]
+    public void AKamasRewardCountsUpOnceTheChestOpensToTheOwnedAmount()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            User.Instance.Tokens = 1;
+            int gold = User.Instance.Gold;
+            InProcess.Run("wait 1\nclick SpinWheelButton\nwait 2");
+            var rewards = (List<SpinWheelReward>)typeof(SpinWheel).GetField("SpinWheelRewards", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(UnityEngine.Object.FindObjectOfType<SpinWheel>());
+            rewards.RemoveAll(r => r.RewardType != SpinWheelRewardType.Kamas);
+            // Until the chest opens the label keeps the balance from before the reward, then counts up once to what is owned.
+            Assert.Contains("KamaText \"" + gold + "\"", InProcess.Run("click GoButton\nwait 8\nls SpinWheel"));
+            Assert.True(User.Instance.Gold > gold);
+            Assert.Contains("KamaText \"" + User.Instance.Gold + "\"", InProcess.Run("tap 540 960\nwait 7\nls SpinWheel"));
+            Assert.Contains("scene: Scenes/main", InProcess.Run("tap 540 960\nwait 1\nclick QuitButton\nclick BackButton\nwait 2\nls"));
         }
     }
 }
