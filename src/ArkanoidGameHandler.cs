@@ -165,6 +165,12 @@ public class ArkanoidGameHandler : MonoBehaviour, IMiniGameHandler
         }
 
         _blocs.Remove(bloc);
+        // Outside versus, every third brick broken gives one coin.
+        if(!VersusMode && (_blocCount - _blocs.Count) % 3 == 0)
+        {
+            CommonMiniGameHandler.Instance.Coins++;
+        }
+
         if(!VersusMode && _magnetDrop == null && Random.value < MagnetDropChance)
         {
             _magnetDrop = CreateBox("ArkanoidMagnet", bloc.transform.position, new Vector2(0.4f, 0.4f));

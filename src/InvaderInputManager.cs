@@ -32,11 +32,11 @@ public class InvaderInputManager : MonoBehaviour
                 // it, the pet moves at a fixed 10 units per second.
                 if (x > 0.5)
                 {
-                    MovePet(new Vector3(10, 0, 0));
+                    MovePet(new Vector3(10, 0, 0) * Time.deltaTime);
                 }
                 else if (x < -0.5)
                 {
-                    MovePet(new Vector3(-10, 0, 0));
+                    MovePet(new Vector3(-10, 0, 0) * Time.deltaTime);
                 }
             }
         }

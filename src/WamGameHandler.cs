@@ -200,6 +200,7 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
             return;
         Life = Mathf.Max(0, Life - 1);
         CommonMiniGameHandler.Instance.Score = Math.Max(CommonMiniGameHandler.Instance.Score - 10f, 0.0f);
+        WamUiController.Instance.UpdateScore();
         WamUiController.Instance.UpdateLife(Life);
         if (Life > 0)
             return;
@@ -223,6 +224,7 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
         m_lastLifeLooses = 2f;
         Life = Mathf.Max(0, Life - 1);
         CommonMiniGameHandler.Instance.Score = Math.Max(CommonMiniGameHandler.Instance.Score - 10f, 0.0f);
+        WamUiController.Instance.UpdateScore();
         WamUiController.Instance.UpdateLife(Life);
         if (Life <= 0)
             CommonMiniGameHandler.Instance.OnGameOver(false);

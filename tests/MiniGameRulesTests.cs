@@ -84,8 +84,8 @@ public class MiniGameRulesTests
 }
 
 /// <summary>
-/// Issues 16-18: rules of infinite jump, invader and shooter that need a piece placed in the round (the pet on a
-/// platform or at the goal, a bullet on a monster or on the pet); played in the game of this test process.
+/// Issues 16-18, 30: rules of the mini-games that need a piece placed in the round (the pet on a platform or at
+/// the goal, a bullet on a monster or on the pet, a bonus taken); played in the game of this test process.
 /// </summary>
 [Collection("InProcessGame")]
 public class MiniGamePlacedRulesTests
@@ -114,6 +114,68 @@ public class MiniGamePlacedRulesTests
         Assert.True(end.Contains("MiniGameEndDialog(Clone)"), end);
         Assert.Contains("scene: Scenes/main", InProcess.Run("click CloseButton\nwait 2\nls"));
         return end;
+    }
+
+    [Fact]
+    public void WhacAMoleABombOrAMissLowersTheScoreAndItsLabel()
+    {
+        lock (InProcess.Lock)
+        {
+            // (The first mole comes 3 s after the start: no miss yet.) Each costs 10 points and a life.
+            StartRound(0);
+            try
+            {
+                CommonMiniGameHandler.Instance.Score = 50;
+                WamGameHandler.Instance.KillBomb();
+                Assert.Contains("LblScore \"40\"", InProcess.Run("ls WamUiController"));
+                WamGameHandler.Instance.MissMole(Vector3.zero);
+                Assert.Contains("LblScore \"30\"", InProcess.Run("ls WamUiController"));
+            }
+            finally
+            {
+                // (Its end takes 3 s before the retry offer.)
+                CommonMiniGameHandler.Instance.OnGameOver(false);
+                InProcess.Run("wait 1");
+                EndDialog();
+            }
+        }
+    }
+
+    [Fact]
+    public void SnakeAShieldEndsAfterTenSecondsWithTheSnakeMovingOn()
+    {
+        lock (InProcess.Lock)
+        {
+            StartRound(2);
+            // A shield bonus taken: it blinks for its last 3 s and closes at 10 s; the snake goes on moving.
+            Snake snake = SnakeGameHandler.Instance.Snake;
+            snake.OnInvulnerability();
+            InProcess.Run("wait 8");
+            var cell = (snake.Head.X, snake.Head.Y);
+            InProcess.Run("wait 2.5");
+            Assert.NotEqual(cell, (snake.Head.X, snake.Head.Y));
+            Assert.False(snake.IsInvulnerable());
+            CommonMiniGameHandler.Instance.OnGameOver(false);
+            EndDialog();
+        }
+    }
+
+    [Fact]
+    public void ArkanoidEveryThirdBrickBrokenEarnsAKama()
+    {
+        lock (InProcess.Lock)
+        {
+            StartRound(6);
+            // Seven bricks broken: two kamas for the end dialog.
+            foreach (ArkanoidBloc bloc in UnityEngine.Object.FindObjectsOfType<ArkanoidBloc>().Take(7))
+            {
+                bloc.LifePoint = 0;
+                ArkanoidGameHandler.Instance.OnBlocHit(bloc);
+            }
+            Assert.Equal(2, CommonMiniGameHandler.Instance.Coins);
+            CommonMiniGameHandler.Instance.OnGameOver(false);
+            EndDialog();
+        }
     }
 
     /// <summary>Runs the round until the pet falls; returns the height it had reached.</summary>
@@ -299,13 +361,19 @@ public class MiniGamePlacedRulesTests
             int level = GameHandler.Instance.MiniGameLevel;
             ShooterPet.Instance.Invincible = true;
             // Every monster shot down as it comes: each wave is announced, then runs its patterns; the fifth
-            // is the boss's; its death ends the waves.
+            // is the boss's; its death ends the waves. The wave bar's pet steps right to each wave's checkpoint.
             var seen = new List<string>();
+            var bar = new List<float>();
+            Transform barPet = UnityEngine.Object.FindObjectOfType<ShooterProgress>().Pet.transform;
             for (int i = 0; i < 3000 && waves.state != ShooterWaveState.END; i++)
             {
                 string step = waves.WaveIndex + " " + waves.state;
                 if (seen.Count == 0 || seen[seen.Count - 1] != step)
+                {
                     seen.Add(step);
+                    if (waves.state == ShooterWaveState.RUNNING)
+                        bar.Add(barPet.localPosition.x);
+                }
                 foreach (ShooterMonster monster in ShooterMonsters())
                 {
                     monster.IsInvulnerable = false;
@@ -315,6 +383,8 @@ public class MiniGamePlacedRulesTests
             }
             Assert.Equal("0 BEGIN,0 RUNNING,1 BEGIN,1 RUNNING,2 BEGIN,2 RUNNING,3 BEGIN,3 RUNNING,4 BEGIN,4 RUNNING", string.Join(",", seen));
             Assert.Equal(ShooterWaveState.END, waves.state);
+            Assert.Equal(5, bar.Distinct().Count());
+            Assert.Equal(bar.OrderBy(x => x), bar);
             // 3 patterns a wave up to level 3, 4 up to 7, then 5; one for the boss.
             Assert.Equal(4 * (level <= 3 ? 3 : level <= 7 ? 4 : 5) + 1, waves.PatternsPlayed);
             Assert.Contains("VictoryPanel", EndDialog());
@@ -353,6 +423,11 @@ public class MiniGamePlacedRulesTests
             monsters[2].OnHit(1000);
             Assert.Equal(1, ShooterGameHandler.Instance.Combo);
             Assert.Equal(score + monsters[2].Score, CommonMiniGameHandler.Instance.Score);
+            // The label follows the combo past each tenth kill (where the kill chain plays).
+            ShooterGameHandler.Instance.Combo = 9;
+            InProcess.Run("wait 0.1");
+            ShooterGameHandler.Instance.Combo = 10;
+            Assert.Contains("ComboLabel \"x 10\"", InProcess.Run("wait 0.1\nls ShooterUI"));
 
             ShooterPet.Instance.enabled = true;
             ShooterBoard.Instance.SetDT(1);

@@ -96,11 +96,12 @@ public class MiniGameTests
         int score = Number(over, "LblScore \"(\\d+)\"");
         Assert.True(score >= 500, over);
 
-        // The timer ran out with lives left: a win; the end dialog shows the score and the gold won.
+        // The timer ran out with lives left: a win; the end dialog shows the score (a best one) and the gold won.
         string end = Step(steps, "ls MiniGameEndDialog(Clone)");
         Assert.Contains("VictoryPanel", end);
         Assert.DoesNotContain("DefeatPanel", end);
         Assert.Contains("ScoreText \"" + score.ToString("D8") + "\"", end);
+        Assert.Contains("BestScoreText \"New best score!\"", end);
         Assert.True(Number(end, "KamasGainText \"(\\d+) K\"") >= score / 10 / 3, end);
         Assert.Contains("CloseButton [button]", end);
         Assert.Contains("scene: Scenes/main", Step(steps, "ls"));
