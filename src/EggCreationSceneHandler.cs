@@ -105,12 +105,14 @@ public class EggCreationSceneHandler : MonoBehaviour
     {
         var petData = new PetData();
         petData.FromNetwork(menkoi);
-        // A new pet starts with its gauges full.
+        // A new pet starts with its gauges full, the default background and poo.
         float max = PetSettingsHandler.Instance.PetSettings.DEFAULT_MAX_VALUE;
         petData.Health = max;
         petData.Happiness = max;
         petData.Hungriness = max;
         petData.Energy = max;
+        petData.Background = PetSettingsHandler.Instance.PetSettings.DefaultBackgroundItemId;
+        petData.PooItemId = PetSettingsHandler.Instance.PetSettings.DefaultPooItemId;
 
         GameHandler.Instance.NewPet = true;
         GameHandler.Instance.SetPetData(petData);

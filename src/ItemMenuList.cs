@@ -119,6 +119,7 @@ public class ItemMenuList : MonoBehaviour
                 else
                 {
                     pet.EquipSkin(skin);
+                    PetDesireManager.Instance.CheckDesire(GameHandler.Instance.PetDataController, PetDesireManager.DesireType.Skins, skin.ItemId);
                 }
                 pet.OnPetNeedSave();
                 break;

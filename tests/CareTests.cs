@@ -272,3 +272,22 @@ public class CareTests
         Assert.Contains("no object PetDesireManager", steps[6]);
     }
 }
+
+/// <summary>Issue 31: a wish for a skin, in the game of this test process (the wish set by the test).</summary>
+[Collection("InProcessGame")]
+public class SkinWishTests
+{
+    [Fact]
+    public void PuttingOnTheWishedSkinFulfilsTheWish()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            Inventory.Instance.AddItem(304, 1);
+            PetDesireManager.Instance.OpenDesireManager(new PetDesire(PetDesireManager.DesireType.Skins) { LinkedItemId = 304 });
+            string output = InProcess.Run("wait 1\nls PetDesireManager\nclick SkinTab\nclick item_304\nwait 3\nclick item_304\nwait 1");
+            Assert.Contains("DesireIcon image \"304\"", output);
+            Assert.Matches("\"category\":\"Skins\",\"article_id\":304,[^}]*\"wish_realized\":true", output);
+        }
+    }
+}

@@ -101,6 +101,15 @@ public class PetLifeTests
     }
 
     [Fact]
+    public void ANewPetHasTheDefaultBackgroundAndPoo()
+    {
+        // As the game's own flow made and saved it (PetWorld's hatching).
+        JObject customization = (JObject) PetWorld.Pet(PetWorld.Store(PetWorld.With()))["Customization"];
+        Assert.Equal(500, (int) customization["Background"]);
+        Assert.Equal(410, (int) customization["PooItemId"]);
+    }
+
+    [Fact]
     public void TimeAwayIsReplayedOnceInDayAndNightSlices()
     {
         string folder = PetWorld.With((pet, account) =>
