@@ -23,6 +23,18 @@ public class BeautyContestHomePage : MonoBehaviour
         SubmitButton.gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// Shows the player's own entry of the current season, if there is one.
+    /// </summary>
+    void Start()
+    {
+        BeautyContestManager.Instance.CurrentSeason(season => BeautyContestManager.Instance.GetOwnCandidateInfo(candidate =>
+        {
+            CandidateView.InitPet(candidate.Pet);
+            EloText.text = candidate.Elo.GetValueOrDefault().ToString();
+        }), null);
+    }
+
     public BeautyContestPet TempCandidatePet
     {
         get { return _tempCandidatePet; }
@@ -34,6 +46,8 @@ public class BeautyContestHomePage : MonoBehaviour
 
         if (BeautyContestSceneController.Instance != null)
         {
+            // Camera mode is left without the back key: its back action goes too.
+            GlobalInputManager.Instance.OnBackCancel();
             BeautyContestSceneController.Instance.SwitchCameraMode(false);
         }
 

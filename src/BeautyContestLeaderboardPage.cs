@@ -108,6 +108,8 @@ public class BeautyContestLeaderboardPage : MonoBehaviour
                     {
                         Debug.LogWarning("Unable to create BeautyContestLeaderboard : " + e.ErrorCode + " > " + e.ErrorContent);
                         Destroy(_loadingCanvas);
+                        // No rows of the league shown before.
+                        FillLeaderboardWith(_globalCandidates);
 
                         var box = MessageBox2.Instance.Create(MessageBox2.BoxType.Default);
                         box.Message.text = TranslationBase.Instance.GetTranslationFor("BeautyContestNotEnoughCandidates");

@@ -23,6 +23,7 @@ public class BeautyContestSceneController : MonoBehaviour
             Destroy(gameObject);
 
         CameraModeButton.onClick.AddListener(() => SwitchCameraMode(true));
+        GlobalInputManager.Instance.OnBack(() => SceneHandler.Load(SceneHandler.Main));
     }
 
     public void SwitchCameraMode(bool toCamera)
@@ -30,5 +31,6 @@ public class BeautyContestSceneController : MonoBehaviour
         BeautyContestUIRoot.SetActive(!toCamera);
         CameraModeRoot.SetActive(toCamera);
         CameraModeUIRoot.SetActive(toCamera);
+        if (toCamera) GlobalInputManager.Instance.OnBack(() => SwitchCameraMode(false));
     }
 }

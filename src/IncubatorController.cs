@@ -63,6 +63,7 @@ public class IncubatorController : MonoBehaviour
     private int _currentIncubatorIndex = -1;
 
     private long _orderId;
+    private string _petName;
 
     public Button BuyButton;
     public Button SendToGardenButton;
@@ -225,17 +226,14 @@ public class IncubatorController : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs after payment or after an item is spent. An empty field gets a generated name;
-    /// otherwise surrounding spaces are trimmed.
+    /// Runs after payment or after an item is spent, with the name the confirmation showed.
     /// </summary>
     private void OnPurchaseSuccess()
     {
         Debug.Log("Purchase success !");
 
-        var petName = string.IsNullOrEmpty(NameField.text) ? NameGenerator.GenPetName() : NameField.text.Trim();
-
         DofusPetsApi.Instance.IncubatorCreate(
-            (int)_petType, (int)_evolutionType, petName, DateTime.Now
+            (int)_petType, (int)_evolutionType, _petName, DateTime.Now
         ).OnSuccess((result) =>
         {
             // Re-reads the price or item count and the incubator list, since one slot or item has
@@ -350,17 +348,18 @@ public class IncubatorController : MonoBehaviour
 
     /// <summary>
     /// Shows breed, look and name for confirmation. onSuccess runs only on YES, and NO is the
-    /// default button.
+    /// default button. An empty field gets a generated name; otherwise surrounding spaces are
+    /// trimmed.
     /// </summary>
     void OnPurchaseTrigger(Action onSuccess)
     {
-        var petName = string.IsNullOrEmpty(NameField.text) ? NameGenerator.GenPetName() : NameField.text.Trim();
+        _petName = string.IsNullOrEmpty(NameField.text) ? NameGenerator.GenPetName() : NameField.text.Trim();
 
         var c = MessageBox2.Instance.Create(MessageBox2.BoxType.Default);
         // The breed's enum name is used as its translation key.
         var evolutionTypeTranslated = TranslationBase.Instance.GetTranslationFor(Enum.GetName(typeof(NetworkMenkoiType), _petType));
         evolutionTypeTranslated += "\n" + TranslationBase.Instance.GetTranslationFor(GetPetTypeDesc());
-        evolutionTypeTranslated += "\n" + petName;
+        evolutionTypeTranslated += "\n" + _petName;
         c.Message.text = TranslationBase.Instance.GetTranslationFor("INCUBATOR_CONFIRMATION", evolutionTypeTranslated);
         c.AddButton(UiMessageBoxController.Color.Green, TranslationBase.Instance.GetTranslationFor("YES"),
             delegate

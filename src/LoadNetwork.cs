@@ -99,6 +99,7 @@ public class LoadNetwork
         FriendsManager.Instance.Refresh();
         VersusRequestManager.Instance.Refresh();
         VersusResultManager.Instance.Refresh();
+        IncubatorManager.Instance.Refresh();
         // The pet is requested only after the account merge, so the user data is in place when
         // StartGame runs.
         DofusPetsApi.Instance.MenkoiGet(null)

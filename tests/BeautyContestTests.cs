@@ -123,32 +123,38 @@ public class BeautyContestTests
     }
 
     [Fact]
-    public void LeaderboardsRankTheEntriesByElo()
+    public void LeaderboardsRankTheEntriesByEloAndHomeShowsThePlayersOwn()
     {
         Players p = TwoPlayers((data, a, b) =>
         {
-            ServerSeed.EnterContest(data, a, 300);
+            ServerSeed.EnterContest(data, a, 500);
             ServerSeed.EnterContest(data, b, 1200);
             ServerSeed.MakeFriends(data, (string)a["Uid"], (string)b["Uid"]);
         });
+        const string list = "ls " + Ui + "GlobalLeaderboard/LeaderBoardListParent\n";
         string[] steps = HostRun.Run(ServerSeed.WaitForMain + Contest + "ls " + Ui + "GlobalLeaderboard\nls " + Ui + "FriendsLeaderboard/LeaderBoardListParent\n"
-                                     + "click LeagueButtons[0]\nls " + Ui + "GlobalLeaderboard/LeaderBoardListParent\n", p.A, p.Server).Split("\n> ");
+                                     + "click LeagueButtons[1]\n" + list + "click LeagueButtons[0]\nls MessageBox\n" + list + "ls " + Ui + "Home\n", p.A, p.Server).Split("\n> ");
         string global = steps[3];
         Assert.Matches("RankText \"#1\"\n +NameText \"\\w+\"\n +EloText \"1200\"\n +PetNameText \"Beta\"", global);
-        Assert.Matches("RankText \"#2\"\n +NameText \"\\w+\"\n +EloText \"300\"\n +PetNameText \"Alpha\"", global);
+        Assert.Matches("RankText \"#2\"\n +NameText \"\\w+\"\n +EloText \"500\"\n +PetNameText \"Alpha\"", global);
         Assert.Equal(2, Regex.Matches(global, "CandidateViewPrefab\\(Clone\\)").Count);
         // The top one is shown.
         Assert.Matches("BeautyContestPetView(?:\n .*)*?\n +PlayerPetname \"Beta\"", global);
         // Among friends: Beta only.
         Assert.Contains("PetNameText \"Beta\"", steps[4]);
         Assert.DoesNotContain("Alpha", steps[4]);
-        // The bronze league (Elo up to 400 of a 0..2000 season): Alpha alone.
-        Assert.Matches("RankText \"#1\"\n +NameText \"\\w+\"\n +EloText \"300\"\n +PetNameText \"Alpha\"", steps[6]);
+        // The silver league (Elo up to 800 of a 0..2000 season): Alpha alone; the bronze one (up to 400): no one.
+        Assert.Matches("RankText \"#1\"\n +NameText \"\\w+\"\n +EloText \"500\"\n +PetNameText \"Alpha\"", steps[6]);
         Assert.DoesNotContain("Beta", steps[6]);
+        Assert.Contains("Message \"Not enough pets in the contest yet.\"", steps[8]);
+        Assert.DoesNotContain("CandidateViewPrefab", steps[9]);
+        // The home page: the player's own entry.
+        Assert.Contains("PlayerPetname \"Alpha\"", steps[10]);
+        Assert.Contains("EloText \"500\"", steps[10]);
     }
 
     [Fact]
-    public void MainShowsTheBestPetOnceADay()
+    public void MainShowsTheBestPetOnceADayAndBackLeadsHomeFromTheContest()
     {
         Players p = TwoPlayers((data, a, b) =>
         {
@@ -160,9 +166,15 @@ public class BeautyContestTests
         JObject saved = JObject.Parse(File.ReadAllText(prefs));
         saved["strings"]["BeautyContestBestDate"] = ServerSeed.Date(DateTime.Now.AddMinutes(-1));
         File.WriteAllText(prefs, saved.ToString());
-        string[] steps = HostRun.Run(ServerSeed.WaitForMain + "wait 3\nls BeautyContestBestDialogPrefab(Clone)\nclick GoButton\nls\n", p.A, p.Server).Split("\n> ");
+        string[] steps = HostRun.Run(ServerSeed.WaitForMain + "wait 3\nls BeautyContestBestDialogPrefab(Clone)\nclick GoButton\nls\n"
+                                     + "click CameraModeButton\nkey Escape\nls BeautyContestSceneController\nclick CameraModeButton\nclick TakePictureButton\nwait 1\n"
+                                     + "key Escape\nwait 3\nls\n", p.A, p.Server).Split("\n> ");
         Assert.Contains("PlayerPetname \"Beta\"", steps[3]);
         Assert.Contains("scene: Scenes/beautyContest", steps[5]);
+        // Back leaves camera mode, as a photo does; then it leaves the contest.
+        Assert.Contains("CameraModeButton [button]", steps[8]);
+        Assert.DoesNotContain("CameraModeUIRoot", steps[8]);
+        Assert.Contains("scene: Scenes/main", steps[14]);
 
         steps = HostRun.Run(ServerSeed.WaitForMain + "wait 3\nls\n", p.A, p.Server).Split("\n> ");
         Assert.Contains("scene: Scenes/main", steps[3]);

@@ -97,11 +97,14 @@ public class GardenTests
             ServerSeed.Retire(data, account, "G2", "Young", 10);
             account["Gems"] = 30;
         });
-        // One slot, taken by Young's mission: Elder gets the offer of a second slot for 50 gems.
-        string[] steps = Steps(HostRun.Run(ServerSeed.WaitForMain + "click GardenButton\nclick BtnActions\nclick MissionH2\nclick ItemPrefab(Clone)#1\nwait 2\n"
-                                           + "ls GardenDialog/Pet\nclick BtnBuy\nls\n", folder));
+        // One slot, taken by Young's mission: Elder gets the offer of a second slot for 50 gems; with 30, the gems tab opens over the garden.
+        string output = HostRun.Run(ServerSeed.WaitForMain + "click GardenButton\nclick BtnActions\nclick MissionH2\nclick ItemPrefab(Clone)#1\nwait 2\n"
+                                    + "ls GardenDialog/Pet\nclick BtnBuy\nls\n", folder);
+        string[] steps = Steps(output);
         Assert.Contains("TxtPrice \"50\"", steps[7]);
-        Assert.Contains("Shop(Clone)", steps[9]);
+        Assert.Contains("scene: Scenes/Garden", steps[9]);
+        Assert.Contains("BtnGems [button, not interactable]", steps[9]);
+        Assert.DoesNotContain("Exception", output);
         Assert.Equal(30, (int)ServerSeed.Account(folder)["Gems"]);
 
         ServerSeed.Change(folder, (data, account) => account["Gems"] = 100);

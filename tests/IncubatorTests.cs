@@ -45,11 +45,14 @@ public class IncubatorTests
             Egg(data, account, "Eggy", 0, 1, 15);
             Egg(data, account, "Later", 0, 1, 1);
         });
-        string[] steps = HostRun.Run(ServerSeed.WaitForMain + Open + "ls IncubatorPrefab(Clone)\nkey Escape\nls\n", folder).Split("\n> ");
-        Assert.Contains("FirstIncubatorImage", steps[3]);
-        Assert.Contains("SecondIncubatorImage", steps[3]);
-        Assert.DoesNotContain("IncubatorPrefab(Clone)", steps[5]);
-        Assert.Contains("IncubatorRedCount\n      CountText \"1\"", steps[5]);
+        string[] steps = HostRun.Run(ServerSeed.WaitForMain + "wait 1\nls InGameUIController/IncubatorButton\n" + Open + "ls IncubatorPrefab(Clone)\nkey Escape\nls\n", folder)
+            .Split("\n> ");
+        // Counted from the sign-in on.
+        Assert.Contains("CountText \"1\"", steps[3]);
+        Assert.Contains("FirstIncubatorImage", steps[5]);
+        Assert.Contains("SecondIncubatorImage", steps[5]);
+        Assert.DoesNotContain("IncubatorPrefab(Clone)", steps[7]);
+        Assert.Contains("IncubatorRedCount\n      CountText \"1\"", steps[7]);
     }
 
     [Fact]
@@ -111,5 +114,27 @@ public class IncubatorTests
 
         steps = HostRun.Run(ServerSeed.WaitForMain + "click GardenButton\nls GardenDialog/Pet\n", folder).Split("\n> ");
         Assert.Contains("PetName \"Eggy\"", steps[3]);
+    }
+}
+
+/// <summary>The incubator's rules reached in the game of this test process.</summary>
+[Collection("InProcessGame")]
+public class IncubatorInProcessTests
+{
+    [Fact]
+    public void AnEggOrderedWithNoNameGetsTheGeneratedNameTheConfirmationShowed()
+    {
+        lock (InProcess.Lock)
+        {
+            string folder = InProcess.Start();
+            // A box left by an earlier test (the rate prompt after a won round) goes first.
+            for (int i = 0; i < 3 && InProcess.Run("ls MessageBox").Contains("Message \""); i++)
+                InProcess.Run("key Escape");
+            Inventory.Instance.AddItem(PetSettingsHandler.Instance.PetSettings.IncubatorItemId, 1);
+            string box = InProcess.Run("click IncubatorButton\nclick BuyButton\nls MessageBox\nclick YES\nkey Escape");
+            string shown = System.Text.RegularExpressions.Regex.Match(box, "Message \"Order this egg\\?.*\\\\n(\\w+)\"").Groups[1].Value;
+            JObject egg = (JObject)JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "server.json")))["Incubators"].Last;
+            Assert.Equal(shown, (string)egg["Name"]);
+        }
     }
 }

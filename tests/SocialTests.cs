@@ -388,6 +388,7 @@ public class SocialTests
             Assert.Contains("WinnerScore \"50\"", gain);
             Assert.Contains("LoserPetname \"Bravo\"", gain);
             Assert.Contains("LoserScore \"20\"", gain);
+            Assert.Contains("DominationElements[0]", gain);
             // Opened once: gone from the list, and from the server.
             string again = Step(output, "ls Versus(Clone)/PanelResults", 2);
             Assert.DoesNotContain("ResultPrefab(Clone)", again);

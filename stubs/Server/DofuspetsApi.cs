@@ -1125,15 +1125,16 @@ namespace Com.Pelnerix.Dofuspets.Swagger.Api
             });
         }
 
-        /// <summary>A season's best entries at or below that Elo (null: all), at most 50.</summary>
+        /// <summary>A season's best entries at or below that Elo (null: all), at most 50 (404 with none).</summary>
         public List<BeautyContestCandidate> Ladder(string season, int? elo)
         {
             return ServerStore.Call(data =>
             {
                 data.Me(ApiClient);
                 var found = Contest.Find(data, season);
-                return data.Candidates.Where(c => c.Season == found.Uid && (elo == null || (c.Elo ?? 0) <= elo))
+                var ladder = data.Candidates.Where(c => c.Season == found.Uid && (elo == null || (c.Elo ?? 0) <= elo))
                     .OrderByDescending(c => c.Elo ?? 0).Take(50).ToList();
+                return ladder.Count > 0 ? ladder : throw ServerStore.NotFound("Candidates");
             });
         }
     }
