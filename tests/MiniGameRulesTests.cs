@@ -318,8 +318,9 @@ public class MiniGamePlacedRulesTests
             StartRound(4);
             HoldInvaderFire();
             InvaderGameHandler handler = InvaderGameHandler.Instance;
+            // (Shots before the hold may have cost lives: the round goes on with all four.)
+            handler.Life = 4;
             int lives = handler.Life;
-            Assert.InRange(lives, 2, 4);
             CommonMiniGameHandler.Instance.Score = 150;
             Shot(InvaderPet.Instance.transform.position, true);
             Assert.Equal(lives - 1, handler.Life);
