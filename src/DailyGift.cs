@@ -268,7 +268,7 @@ public class DailyGift : MonoBehaviour, IPointerClickHandler
     IEnumerator TutoCoroutine()
     {
         yield return new WaitForSeconds(0.5f);
-        // Tutorial 8 shows only until it is done. Its second page unlocks tutorial 3.
+        // Tutorial 8 shows only until it is done. Its second page ends it.
         if (!User.Instance.IsTutorialDone(8))
         {
             User.Instance.ShowTutorial(8, TextsTuto.DonjonQuest, DailyTuto2,GameHandler.Instance.PetDataController.Name);
@@ -279,7 +279,7 @@ public class DailyGift : MonoBehaviour, IPointerClickHandler
     {
         User.Instance.ShowTutorial(8, TextsTuto.DonjonQuest2,() =>
         {
-            User.Instance.UnlockTuto(3);
+            User.Instance.UnlockTuto(8);
         });
     }
 

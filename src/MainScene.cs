@@ -254,6 +254,9 @@ public class MainScene : MonoBehaviour
 		}
 
 		_dialog = Instantiate(GiftGo);
+		// Once opened, the gift gives back its tutorial lock and shows its own tutorial.
+		DailyGift gift = _dialog.GetComponent<DailyGift>();
+		gift.OnEnd = () => { Tutos.Instance.AllowTuto(0f); gift.TryShowTuto(); };
 		_futureBeautyBestDate = _futureBeautyBestDate.AddSeconds(10);
 	}
 

@@ -7,7 +7,8 @@ using UnityEngine;
 /// <summary>
 /// Wraps the PetData of one pet: clamps the gauges, tells listeners of each change with the
 /// change that was asked for, and holds the rules of needs, sickness, poos, growth, evolution
-/// rates and refusals. PetData may be null (no pet yet); the identity getters then give null.
+/// rates and refusals. PetData may be null (no pet yet, or one just deleted); the identity
+/// getters then give null, 0, or now for the birth date.
 /// </summary>
 public class PetDataController
 {
@@ -61,7 +62,7 @@ public class PetDataController
 
     public DateTime StartDate
     {
-        get { return PetData.StartDate; }
+        get { return PetData == null ? DateTime.Now : PetData.StartDate; }
     }
 
     public DateTime SaveDate

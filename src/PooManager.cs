@@ -19,14 +19,6 @@ public class PooManager : MonoBehaviour
         Instance = this;
     }
 
-    private void OnDestroy()
-    {
-        if (Instance == this)
-        {
-            Instance = null;
-        }
-    }
-
     public void EnableGesture(bool enable)
     {
         _gestureEnabled = enable;

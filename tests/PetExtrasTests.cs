@@ -72,6 +72,36 @@ public class DailyGiftTests
     }
 }
 
+/// <summary>Issue 36: the gift's tutorial, in the game of this test process (the gift dates set by the test).</summary>
+[Collection("InProcessGame")]
+public class DailyGiftTutorialTests
+{
+    [Fact]
+    public void TheFirstGiftShowsItsTutorialOnceAndLeavesTheBubblesFree()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            User.Instance.Tutorials.Remove(8);
+            GameHandler.Instance.PetDataController.LastGiftDate = DateTime.Now.AddHours(-30);
+            string first = InProcess.Run("pause\nresume\nwait 1\nclick GiftGo(Clone)\nwait 5\nls Tutos\nclick Bubble\nwait 1\nls Tutos\nclick Bubble");
+            Assert.Contains("BubbleText \"Mochi is glad you came back and gave you a gift!\"", first);
+            Assert.Contains("BubbleText \"A new gift waits every day: come back tomorrow!\"", first);
+
+            // A wish's tutorial that is due shows after it.
+            User.Instance.Tutorials.Remove(5);
+            PetDesireManager.Instance.OpenDesireManager(new PetDesire(PetDesireManager.DesireType.Eat));
+            Assert.Contains("BubbleText \"Mochi has a wish!", InProcess.Run("wait 1\nls Tutos\nclick Bubble\nwait 1\nclick Bubble"));
+
+            GameHandler.Instance.PetDataController.LastGiftDate = DateTime.Now.AddHours(-30);
+            // One gift a scene: the next is offered when main opens again.
+            string later = InProcess.Run("click ToEvolutionScene\nwait 3\nkey Escape\nwait 4\nclick GiftGo(Clone)\nwait 5\nls Tutos");
+            Assert.DoesNotContain("no object", later);
+            Assert.DoesNotContain("BubbleText", later);
+        }
+    }
+}
+
 /// <summary>Issue 8: the evolution screen.</summary>
 public class EvolutionScreenTests
 {
@@ -79,9 +109,12 @@ public class EvolutionScreenTests
     public void TheScreenShowsTheTimeLeftAndEachTypesPreviewThenBackReturnsToThePet()
     {
         string folder = PetWorld.With();
-        string[] steps = PetWorld.Steps(HostRun.Run(
+        string output = HostRun.Run(
             "wait 2\nclick ToEvolutionScene\nwait 4\nls EvolutionRoot\nclick Toggles[1]\nwait 2\nls EvolutionRoot\n" +
-            "key Escape\nwait 1\nls EvolutionRoot\nkey Escape\nwait 4\nls Pet\n", folder));
+            "key Escape\nwait 1\nls EvolutionRoot\nkey Escape\nwait 4\nls Pet\n", folder);
+        // Opening and leaving it reach the pet's gestures, which main's poos follow.
+        Assert.DoesNotContain("[exception]", output);
+        string[] steps = PetWorld.Steps(output);
         Assert.Contains("scene: Scenes/EvolutionScene", steps[4]);
         Assert.Contains("PersonalInformations", steps[4]);
         Assert.DoesNotContain("NextEvolutionInformation", steps[4]);

@@ -148,7 +148,10 @@ public class PetLifeTests
             pet["Evolution"] = new JObject { ["Age"] = 3, ["Type"] = 1 };
             pet["Meters"]["Evolution"] = 100;
         });
-        string[] steps = PetWorld.Steps(HostRun.Run("wait 3\nclick PetGestures\nwait 2\nls Tutos\nclick Bubble\nwait 1\nls Tutos\nclick Bubble\nwait 5\nls\n", folder));
+        string output = HostRun.Run("wait 3\nclick PetGestures\nwait 2\nls Tutos\nclick Bubble\nwait 1\nls Tutos\nclick Bubble\nwait 5\nls\n", folder);
+        // Main fades out with the pet already gone.
+        Assert.DoesNotContain("[exception]", output);
+        string[] steps = PetWorld.Steps(output);
         Assert.Contains("BubbleText \"Mochi has lived a full life and is ready to leave for the garden.\"", steps[4]);
         Assert.Contains("It will rest in the garden now", steps[7]);
         Assert.Matches("scene: Scenes/(EggCreation|Tutorial)", steps[10]);
@@ -180,7 +183,9 @@ public class PetLifeTests
             pet["Meters"]["Life"] = 0;
             account["Gems"] = 0;
         });
-        steps = PetWorld.Steps(HostRun.Run("wait 2\nls MessageBox\nclick OK\nwait 5\nls\n", lost));
+        string output = HostRun.Run("wait 2\nls MessageBox\nclick OK\nwait 5\nls\n", lost);
+        Assert.DoesNotContain("[exception]", output);
+        steps = PetWorld.Steps(output);
         Assert.Contains("You will have to start again with a new egg.", steps[2]);
         Assert.Matches("scene: Scenes/(EggCreation|Tutorial)", steps[5]);
         Assert.Null(PetWorld.Pet(PetWorld.Store(lost)));

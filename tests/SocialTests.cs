@@ -327,6 +327,7 @@ public class SocialTests
         Assert.Contains("PanelResults", Step(output, "ls Versus(Clone)", 2));
         // The chosen game starts in versus mode against the chosen friend.
         Assert.Contains("scene: Scenes/MiniGames/WhacAMole", Step(output, "ls WamGameHandler"));
+        Assert.DoesNotContain("[exception]", output);
     }
 
     [Fact]
