@@ -399,6 +399,9 @@ public class GameHandler : MonoBehaviour
         {
             {
                 PetDataController.PetData = null;
+                // Main runs on while it fades out: the deleted pet's timers and wishes stop here.
+                Pet.Instance.CancelInvoke();
+                Pet.Instance.enabled = false;
                 NewPet = true;
                 SceneHandler.Load(sceneToLoad);
             }
