@@ -30,6 +30,8 @@ public class OffersTests
     public void ThePacksTabListsThePacksAndTheDaysGondola()
     {
         string folder = ShopTests.Player(100, 10);
+        // An account 90.5 minutes old: the starter pack has 6d 22:29:30 left, less the seconds the start takes.
+        ServerSeed.Change(folder, (data, account) => account["CreationDate"] = ServerSeed.Date(DateTime.Now.AddSeconds(-5430)));
         // (A pack's remaining time shows after its first second on screen.)
         string[] steps = Steps(HostRun.Run("wait 1\nclick ShopButton\nwait 0.5\nls PanelPacks\nclick PackPrefab(Clone)\nls Header\n"
                                            + "click Gondola02\nls Header\nwait 2\nls PanelPacks\n", folder));
@@ -40,7 +42,7 @@ public class OffersTests
         Assert.Contains("Name \"Spooky pack\"", packs);
         Assert.Contains("Name \"Master pack II\"", packs);
         Assert.True(packs.IndexOf("Name \"Starter pack\"") < packs.IndexOf("Name \"Spooky pack\""));
-        Assert.Matches("RemainingTime \"6d 23:", packs);
+        Assert.Matches("RemainingTime \"6d 22:29:", packs);
         // The day's three gondola offers with their goods, and the countdown to midnight.
         Assert.Contains("TxtPrice \"$0.99\"", packs);
         Assert.Contains("TxtPrice \"$1.99\"", packs);
