@@ -127,9 +127,9 @@ public class MiniGames2Tests
             Assert.True(X(host.Do("hold 100 300 1\npos Racket\n")) < -1.5f);
 
             // The ball bounces off the walls and the racket; bricks go and score; when it falls the
-            // round is lost.
+            // round is lost. A caught magnet holds the ball on the racket until a tap, so each round taps.
             int fewest = 18, score = 0;
-            string end = PlayToEnd(host, "wait 1\n", "ArkanoidGameHandler", s =>
+            string end = PlayToEnd(host, "tap 540 960\nwait 1\n", "ArkanoidGameHandler", s =>
             {
                 fewest = Math.Min(fewest, MiniGameTests.Number(s, "BlocsLabel \"(\\d+) / 18\""));
                 score = Math.Max(score, MiniGameTests.Number(s, "ScoreLabel \"(\\d+)\""));
