@@ -116,7 +116,7 @@ public class MainScene : MonoBehaviour
 				User.Instance.ShowTutorial(6, 51,
 					() =>
 					{
-						User.Instance.UnlockTuto(3);
+						User.Instance.UnlockTuto(6);
 					});
 			}
 		}

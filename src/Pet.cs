@@ -1078,7 +1078,7 @@ public class Pet : MonoBehaviour, PetDataListener
             SaveManager.Instance.SavePet();
             User.Instance.UnlockEvolution(_petDataController.MenkoiTypeId, _petDataController.PetData.Age, _petDataController.PetData.EvolutionTypeId);
             SaveManager.Instance.SaveAccount();
-            User.Instance.UnlockTuto(2);
+            User.Instance.UnlockTuto(11);
             OnPetDead();
         });
     }

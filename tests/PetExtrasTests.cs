@@ -100,6 +100,31 @@ public class DailyGiftTutorialTests
             Assert.DoesNotContain("BubbleText", later);
         }
     }
+
+    /// <summary>Issue 39: the settling-in tutorial of a pet over ten minutes old ends itself.</summary>
+    [Fact]
+    public void TheSettlingInTutorialLeavesTheBubblesFree()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            PetData pet = GameHandler.Instance.PetDataController.PetData;
+            DateTime born = pet.StartDate;
+            User.Instance.Tutorials.Remove(6);
+            pet.StartDate = DateTime.Now.AddMinutes(-11);
+            try
+            {
+                Assert.Contains("BubbleText \"Your pet is settling in.", InProcess.Run("wait 1\nls Tutos\nclick Bubble"));
+            }
+            finally
+            {
+                pet.StartDate = born;
+            }
+            User.Instance.Tutorials.Remove(5);
+            PetDesireManager.Instance.OpenDesireManager(new PetDesire(PetDesireManager.DesireType.Eat));
+            Assert.Contains("BubbleText \"Mochi has a wish!", InProcess.Run("wait 1\nls Tutos\nclick Bubble\nwait 1\nclick Bubble"));
+        }
+    }
 }
 
 /// <summary>Issue 8: the evolution screen.</summary>

@@ -148,15 +148,19 @@ public class PetLifeTests
             pet["Evolution"] = new JObject { ["Age"] = 3, ["Type"] = 1 };
             pet["Meters"]["Evolution"] = 100;
         });
-        string output = HostRun.Run("wait 3\nclick PetGestures\nwait 2\nls Tutos\nclick Bubble\nwait 1\nls Tutos\nclick Bubble\nwait 5\nls\n", folder);
+        // The next pet, hatched in the same session, gets its wish's tutorial: the garden's has ended.
+        string output = HostRun.Run("wait 3\nclick PetGestures\nwait 2\nls Tutos\nclick Bubble\nwait 1\nls Tutos\nclick Bubble\nwait 5\nls\n" +
+            "click DragonButton\ntype PetName Tison\nclick ValidateButton\ntap 540 960\nwait 3\ntap 540 960\nwait 3\ntap 540 960\nwait 3\n" +
+            "tap 540 960\nwait 15\nls Tutos\n", folder);
         // Main fades out with the pet already gone.
         Assert.DoesNotContain("[exception]", output);
         string[] steps = PetWorld.Steps(output);
         Assert.Contains("BubbleText \"Mochi has lived a full life and is ready to leave for the garden.\"", steps[4]);
         Assert.Contains("It will rest in the garden now", steps[7]);
         Assert.Matches("scene: Scenes/(EggCreation|Tutorial)", steps[10]);
+        Assert.Contains("BubbleText \"Tison has a wish!", steps[22]);
         JObject store = PetWorld.Store(folder);
-        Assert.Null(PetWorld.Pet(store));
+        Assert.Equal("Tison", (string) PetWorld.Pet(store)["Creation"]["Name"]);
         JObject retired = (JObject) ((JArray) store["Garden"]).Single();
         Assert.Equal("Mochi", (string) retired["Creation"]["Name"]);
         Assert.Equal(4, (int) retired["Evolution"]["Age"]);
