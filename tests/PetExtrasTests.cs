@@ -76,6 +76,14 @@ public class DailyGiftTests
 [Collection("InProcessGame")]
 public class DailyGiftTutorialTests
 {
+    /// <summary>A wish's tutorial that is due shows: no other tutorial is left running.</summary>
+    private static void AWishShowsItsTutorial()
+    {
+        User.Instance.Tutorials.Remove(5);
+        PetDesireManager.Instance.OpenDesireManager(new PetDesire(PetDesireManager.DesireType.Eat));
+        Assert.Contains("BubbleText \"Mochi has a wish!", InProcess.Run("wait 1\nls Tutos\nclick Bubble\nwait 1\nclick Bubble"));
+    }
+
     [Fact]
     public void TheFirstGiftShowsItsTutorialOnceAndLeavesTheBubblesFree()
     {
@@ -89,9 +97,7 @@ public class DailyGiftTutorialTests
             Assert.Contains("BubbleText \"A new gift waits every day: come back tomorrow!\"", first);
 
             // A wish's tutorial that is due shows after it.
-            User.Instance.Tutorials.Remove(5);
-            PetDesireManager.Instance.OpenDesireManager(new PetDesire(PetDesireManager.DesireType.Eat));
-            Assert.Contains("BubbleText \"Mochi has a wish!", InProcess.Run("wait 1\nls Tutos\nclick Bubble\nwait 1\nclick Bubble"));
+            AWishShowsItsTutorial();
 
             GameHandler.Instance.PetDataController.LastGiftDate = DateTime.Now.AddHours(-30);
             // One gift a scene: the next is offered when main opens again.
@@ -120,9 +126,7 @@ public class DailyGiftTutorialTests
             {
                 pet.StartDate = born;
             }
-            User.Instance.Tutorials.Remove(5);
-            PetDesireManager.Instance.OpenDesireManager(new PetDesire(PetDesireManager.DesireType.Eat));
-            Assert.Contains("BubbleText \"Mochi has a wish!", InProcess.Run("wait 1\nls Tutos\nclick Bubble\nwait 1\nclick Bubble"));
+            AWishShowsItsTutorial();
         }
     }
 }
