@@ -114,13 +114,13 @@ public class InvaderMonster : MonoBehaviour
 
     public void Hit()
     {
-        // No damage once the game is over or while the shield or post-hit window is up.
+        // No damage once the game is over, once killed, or while the shield or post-hit window is up.
         if (InvaderGameHandler.Instance.IsGameOver())
         {
             return;
         }
 
-        if (m_isInvulnerable)
+        if (m_isInvulnerable || m_killed)
         {
             return;
         }

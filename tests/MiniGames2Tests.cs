@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -188,6 +190,69 @@ public class MiniGames2Tests
                 s => score = Math.Max(score, MiniGameTests.Number(s, "ScoreText \"(\\d+)\"")));
             Assert.True(score > 0, "no monster killed");
             ToEndDialog(host, end);
+        }
+    }
+}
+
+/// <summary>
+/// Issue 49: rules of the invader and the shooter that need a piece placed in the round; played in the
+/// game of this test process.
+/// </summary>
+[Collection("InProcessGame")]
+public class MiniGames2PlacedTests
+{
+    /// <summary>From main, the invader's round, started, with its formation placed and everyone's fire held.</summary>
+    private static void StartInvader()
+    {
+        InProcess.Start();
+        if (!InProcess.Run("ls").Contains("scene: Scenes/main"))
+        {
+            // (Left by a failed test.)
+            CommonMiniGameHandler.Instance.OnGameOver(false);
+            EndDialog();
+        }
+        GameHandler.Instance.PetDataController.PetData.Energy = 100;
+        Assert.Contains("scene: Scenes/MiniGames/Invader", InProcess.Run("wait 1\nclick PlayButton\nclick btn_game4\nclick PlayButton\ntap 540 960\nwait 3.5\nls CommonMiniGameHandler"));
+        InvaderPet.Instance.BaseShootCountdown = 1000;
+        InvaderPet.Instance.ResetShootTimer();
+        InvaderGameHandler handler = InvaderGameHandler.Instance;
+        handler.ShootCoolDownMin = handler.ShootCoolDownMax = handler.SpecialCoolDownMin = handler.SpecialCoolDownMax = 1000;
+        InProcess.Run("wait 2");
+    }
+
+    /// <summary>Ends the round (the retry offer's quit, if it is there) and closes its end dialog; back in main.</summary>
+    private static string EndDialog()
+    {
+        string end = InProcess.Run("wait 3\nls");
+        if (end.Contains("RelaunchPrefab(Clone)"))
+            end = InProcess.Run("click QuitButton\nwait 3\nls");
+        Assert.True(end.Contains("MiniGameEndDialog(Clone)"), end);
+        Assert.Contains("scene: Scenes/main", InProcess.Run("click CloseButton\nwait 2\nls"));
+        return end;
+    }
+
+    [Fact]
+    public void InvaderTwoShotsOnAOneLifeMonsterInOneStepKillItOnce()
+    {
+        lock (InProcess.Lock)
+        {
+            StartInvader();
+            InvaderMonster monster = UnityEngine.Object.FindObjectsOfType<InvaderMonster>()[0];
+            monster.LifePoint = 1;
+            float score = CommonMiniGameHandler.Instance.Score;
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject bullet = InvaderPet.Instance.BulletObjectPooler.GetPooledObject();
+                bullet.GetComponentInChildren<InvaderBullet>().Enemy = false;
+                bullet.transform.up = Vector3.up;
+                bullet.transform.position = monster.transform.position;
+                bullet.SetActive(true);
+            }
+            InProcess.Run("wait 0.3");
+            Assert.True(monster == null);
+            Assert.Equal(score + monster.Score, CommonMiniGameHandler.Instance.Score);
+            CommonMiniGameHandler.Instance.OnGameOver(false);
+            EndDialog();
         }
     }
 }
