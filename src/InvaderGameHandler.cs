@@ -536,7 +536,7 @@ public class InvaderGameHandler : MonoBehaviour, IMiniGameHandler
 
         }
 
-        if (InvaderBloc.Count <= 0 && win)
+        if (InvaderBloc.Count <= 0 && win && AchievementManager.Instance != null)
         {
             AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.InvaderNoDefense, 1);
         }

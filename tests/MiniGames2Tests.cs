@@ -255,4 +255,34 @@ public class MiniGames2PlacedTests
             EndDialog();
         }
     }
+
+    [Fact]
+    public void InvaderAWinWithNoBlockLeftAndNoAchievementManagerStillHidesThePet()
+    {
+        lock (InProcess.Lock)
+        {
+            StartInvader();
+            foreach (InvaderBloc bloc in UnityEngine.Object.FindObjectsOfType<InvaderBloc>())
+                UnityEngine.Object.Destroy(bloc.gameObject);
+            InProcess.Run("wait 0.1");
+            Assert.Equal(0, InvaderBloc.Count);
+            // The invader's own end of a won round, played with no achievement manager (the scene alone).
+            IEnumerator end = InvaderGameHandler.Instance.OnGameOver(true);
+            AchievementManager manager = AchievementManager.Instance;
+            AchievementManager.Instance = null;
+            try
+            {
+                while (end.MoveNext())
+                {
+                }
+            }
+            finally
+            {
+                AchievementManager.Instance = manager;
+            }
+            Assert.False(InvaderPet.Instance.gameObject.activeSelf);
+            CommonMiniGameHandler.Instance.OnGameOver(true);
+            Assert.Contains("VictoryPanel", EndDialog());
+        }
+    }
 }
