@@ -30,6 +30,12 @@ public class ShooterBoss2 : ShooterMonsterSniper
 
     public override void Advance(float dt)
     {
+        // A dying boss neither aims, shoots nor starts a move.
+        if (m_diying)
+        {
+            return;
+        }
+
         // While moving, the marker is turned to line up with the pet. The sign of the x offset
         // picks the rotation side.
         if (m_state == Boss2States.MOVING)
