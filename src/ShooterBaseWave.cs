@@ -75,13 +75,13 @@ public class ShooterBaseWave
         {
             if (matchingPatterns.Count > 0)
             {
-                int rndIdx = (int)(Random.value * matchingPatterns.Count);
+                int rndIdx = Random.Range(0, matchingPatterns.Count);
                 m_patternPool.Add(matchingPatterns[rndIdx]);
             }
             else
             {
                 // If no pattern fits the window, any pattern may be picked.
-                int rndIdx = (int)(Random.value * Patterns.Count);
+                int rndIdx = Random.Range(0, Patterns.Count);
                 m_patternPool.Add(Patterns[rndIdx]);
             }
         }
