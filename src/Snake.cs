@@ -443,6 +443,7 @@ public class Snake : MonoBehaviour
 		// 10 seconds. Any existing shield effect is replaced, and the new one is parented to the
 		// head so it follows it.
 		_invulnerabilityDuration = 10;
+		_shieldBlinking = false;
 
 		if (_fxShield != null)
 			Destroy(_fxShield);
