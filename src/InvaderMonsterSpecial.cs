@@ -8,6 +8,7 @@ public class InvaderMonsterSpecial : MonoBehaviour
     public int Score;
     public int Speed = 2;
     private Vector3 _screenSize;
+    private bool _killed;
     void Start()
     {
         // World position of the top-right screen corner.
@@ -42,6 +43,10 @@ public class InvaderMonsterSpecial : MonoBehaviour
 
     public void Kill()
     {
+        // Once only: two hits in one step come before Destroy takes effect.
+        if (_killed)
+            return;
+        _killed = true;
         Pelnerix.OMG.Audio.AudioManager.Play("event:/GAME/Invader/GAM_Invader_MobExplode");
         InvaderGameHandler.Instance.OnSpecialMonsterKilled(this);
         // Every special monster kill drops a bonus.
