@@ -51,7 +51,8 @@ public class Rocket : MonoBehaviour
                 explosion.GetComponent<Explosion>().MaxRadius = 0.6f;
                 Destroy(this.gameObject);
             }
-            Pelnerix.OMG.Audio.AudioManager.Play("event:/GAME/Invader/GAM_Invader_MobExplode");
+            if (otherGo.GetComponent<InvaderBloc>() || otherGo.GetComponent<InvaderPet>() || otherGo.GetComponent<InvaderGround>())
+                Pelnerix.OMG.Audio.AudioManager.Play("event:/GAME/Invader/GAM_Invader_MobExplode");
             if (otherGo.GetComponent<InvaderPet>())
             {
                 GameObject explosion = Instantiate(this.ExplosionPrefab);
