@@ -20,7 +20,8 @@ public class ShooterUI : MonoBehaviour
 
     private void OnDestroy()
     {
-        ShooterPet.Instance.OnLifeChanged -= OnLifeChange;
+        if (ShooterPet.Instance != null)
+            ShooterPet.Instance.OnLifeChanged -= OnLifeChange;
     }
 
     private void Update()
