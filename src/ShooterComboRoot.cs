@@ -32,14 +32,14 @@ public class ShooterComboRoot : MonoBehaviour
         {
             ComboLabel.transform.localScale = 1.5f * Vector3.one;
 
-            DOTween.Sequence().Insert(0, ComboLabel.transform.DOScale(Vector3.one, 0.3f).SetEase(Ease.InOutBounce, 1f, 0.6f)).SetAutoKill(false).Play();
+            DOTween.Sequence().Insert(0, ComboLabel.transform.DOScale(Vector3.one, 0.3f).SetEase(Ease.InOutBounce, 1f, 0.6f)).SetAutoKill(true).Play();
 
             // Integer division fires this once per multiple of ten crossed, e.g. 9→10 or 18→21,
             // but not 10→11.
             if (combo / 10 > m_previousCombo / 10)
             {
                 KillChain.GetComponent<Animator>().SetTrigger("Combo");
-                DOTween.Sequence().Insert(0, ComboLabel.transform.DOScale(Vector3.one, 0.3f).SetEase(Ease.InOutBounce, 1f, 0.6f)).SetAutoKill(false).Play();
+                DOTween.Sequence().Insert(0, ComboLabel.transform.DOScale(Vector3.one, 0.3f).SetEase(Ease.InOutBounce, 1f, 0.6f)).SetAutoKill(true).Play();
             }
         }
 
