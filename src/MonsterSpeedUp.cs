@@ -17,8 +17,8 @@ public class MonsterSpeedUp : MonoBehaviour
         if (_shooterMonster.FollowedMonster != null) return;
 
         // Exponential ease-in from 0 to 1 over _duration seconds, so the fall starts near still
-        // and approaches 5 units per second after 3 s.
-        double ratio = Expo.EaseIn(_time, 0, 1, _duration);
+        // and reaches 5 units per second at 3 s, then keeps it.
+        double ratio = Expo.EaseIn(Mathf.Min(_time, _duration), 0, 1, _duration);
         _time += Time.deltaTime;
         transform.position += Vector3.down * (float)(Time.deltaTime * ratio * 5);
     }
