@@ -69,8 +69,9 @@ public class GiftWheelDialog : MonoBehaviour
 
     private IEnumerator StopWheelInternal()
     {
-        // Kill(true) completes the running turn before killing it.
-        _wheelTweener.Kill(true);
+        // Kill(true) completes the running turn before killing it; the first turn's OnComplete is
+        // cleared first, so completing it starts no endless turn to wait on.
+        _wheelTweener.OnComplete(null).Kill(true);
         yield return _wheelTweener.WaitForKill();
         Debug.LogError("POUAIT");
         _wheelTweener = Panel.DOLocalRotate(Vector3.back*360, 1, RotateMode.LocalAxisAdd).SetEase(Ease.Linear)

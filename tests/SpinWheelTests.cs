@@ -150,3 +150,26 @@ public class SpinWheelPurseTests
         }
     }
 }
+
+/// <summary>Issue 50: the gift wheel dialog, which nothing opens yet, in the game of this test process.</summary>
+[Collection("InProcessGame")]
+public class GiftWheelTests
+{
+    [Fact]
+    public void StoppingDuringTheFirstTurnStopsTheWheel()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            GiftWheelDialog wheel = new UnityEngine.GameObject("GiftWheel").AddComponent<GiftWheelDialog>();
+            InProcess.Run("wait 0.5");
+            wheel.StopWheel();
+            // Three more turns, the last slowing down; then the wheel stands still.
+            InProcess.Run("wait 5");
+            float angle = wheel.Panel.localEulerAngles.z;
+            InProcess.Run("wait 0.5");
+            Assert.Equal(angle, wheel.Panel.localEulerAngles.z, 1);
+            UnityEngine.Object.Destroy(wheel.gameObject);
+        }
+    }
+}
