@@ -151,12 +151,13 @@ public class Decoration : MonoBehaviour
 
     /// <summary>
     /// Loops forever, 1 s to transparent black and 1 s back to white, until ResetSpriteRenderer
-    /// kills it. ItemId is left unchanged.
+    /// kills it (as the next FadeDecoration does first). ItemId is left unchanged.
     /// </summary>
     public void FadeDecoration(DecorationItemInfo decorationItemInfo)
     {
         Sprite sprite = decorationItemInfo.Icon;
         SpriteRenderer.sprite = sprite;
+        ResetSpriteRenderer();
         _sequence = DOTween.Sequence();
         _sequence.Append(SpriteRenderer.DOColor(new Color(0f, 0f, 0f, 0f), 1f))
             .Append(SpriteRenderer.DOColor(new Color(1f, 1f, 1f), 1f)).SetLoops(-1).Play();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -171,5 +172,31 @@ public class EvolutionScreenTests
         Assert.Contains("NextPetImage image \"tofu_brakmarien_mature\"", steps[6]);
         Assert.Contains("scene: Scenes/main", steps[10]);
         Assert.Contains("tofu_mature_charmant(Clone)", steps[10]);
+    }
+}
+
+/// <summary>Issue 50: a decoration slot's preview fade, in the game of this test process.</summary>
+[Collection("InProcessGame")]
+public class DecorationTests
+{
+    [Fact]
+    public void PlacingAfterTwoPreviewsStopsEveryFade()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            var slot = new UnityEngine.GameObject("DecorationSlot");
+            slot.AddComponent<UnityEngine.BoxCollider2D>();
+            Decoration decoration = slot.AddComponent<Decoration>();
+            decoration.ForcePosition = true;
+            DecorationItemInfo[] items = ItemManager.Instance.ItemsInfos.Values.OfType<DecorationItemInfo>().Take(2).ToArray();
+            decoration.FadeDecoration(items[0]);
+            InProcess.Run("wait 0.5");
+            decoration.FadeDecoration(items[1]);
+            decoration.InitWithItem(items[1].ItemId);
+            InProcess.Run("wait 0.5");
+            Assert.Equal(UnityEngine.Color.white, decoration.SpriteRenderer.color);
+            UnityEngine.Object.Destroy(slot);
+        }
     }
 }
