@@ -59,7 +59,7 @@ public class ShopGondolaManager : MonoBehaviour
 
         // Casts the day's integer (Sunday is 0) straight to EvolutionType, so every value must
         // have an entry in both dictionaries or the lookup throws.
-        EvolutionType evolution = (EvolutionType)today.DayOfWeek;
+        EvolutionType evolution = (EvolutionType)day;
         string key = _shopKeys[evolution];
 
         GondolaDay gd = new GondolaDay

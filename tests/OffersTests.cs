@@ -154,3 +154,23 @@ public class OffersPaidTests
         }
     }
 }
+
+/// <summary>Issue 50: the gondola offer of a given day.</summary>
+[Collection("InProcessGame")]
+public class GondolaDayTests
+{
+    [Fact]
+    public void TheGondolaOfAnotherDayIsThatDays()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            ShopGondolaManager manager = new UnityEngine.GameObject("Gondola").AddComponent<ShopGondolaManager>();
+            DayOfWeek tomorrow = (DayOfWeek)(((int)DateTime.Now.DayOfWeek + 1) % 7);
+            ShopGondolaManager.GondolaDay day = manager.GetDay(tomorrow);
+            Assert.Equal((EvolutionType)(int)tomorrow, day.Evolution);
+            Assert.NotEqual(manager.GetDay(DateTime.Now.DayOfWeek).Keys[0], day.Keys[0]);
+            UnityEngine.Object.Destroy(manager.gameObject);
+        }
+    }
+}
