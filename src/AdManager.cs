@@ -104,7 +104,7 @@ public class AdManager : MonoBehaviour
     void RewardedVideoAdShowFailedEvent(IronSourceError error)
     {
         Debug.LogWarning("[IronSource] RewardedVideoAdShowFailedEvent : " + error);
-        // Only a show failure reaches the fail callback. Closing without a reward calls neither.
+        // A show failure reaches the fail callback, as does closing without a reward.
         _onAdFailedOrSkipEvent?.Invoke();
     }
     
@@ -113,7 +113,9 @@ public class AdManager : MonoBehaviour
     void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
     {
         Debug.Log("[IronSource] RewardedVideoAdRewardedEvent with placement : " + placement);
-        // The callback is not cleared, so a later reward event calls it again.
+        // The callback is not cleared, so a later reward event calls it again. The skip callback
+        // is, so the close that follows the reward reports no skip.
+        _onAdFailedOrSkipEvent = null;
         _onVideoViewEvent?.Invoke(placement);
     }
     
@@ -142,6 +144,7 @@ public class AdManager : MonoBehaviour
     void RewardedVideoAdClosedEvent()
     {
         Debug.Log("[IronSource] RewardedVideoAdClosedEvent");
+        _onAdFailedOrSkipEvent?.Invoke();
     }
     
     //Invoked when the Rewarded Video ad view has opened.
