@@ -118,6 +118,7 @@ public class ShopArticleList : MonoBehaviour {
         yield return null;
         var scroll = ArticleScroll.GetComponent<ScrollRect>();
         yield return new WaitUntil(() => Mathf.Approximately(scroll.velocity.y, 0f));
+        ClearHighlight();
         _highlightArticle = Instantiate(ArticleSelectedPrefab, ArticleScroll.transform, false);
         _highlightArticle.transform.localScale = _highlightArticle.transform.localScale * 0.9f;
         _highlightArticle.transform.position = _selectArticle.transform.position;

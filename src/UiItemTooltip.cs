@@ -82,14 +82,14 @@ public class UiItemTooltip : MonoBehaviour
                     CharacsPanel.SetActive(true);
                 }
 
-                // A stat of zero hides its pane. Non-zero stats only set the text, so pane
-                // visibility carries over from earlier use.
+                // A stat of zero hides its pane; any other shows it with its value.
                 if (foodInfo.Health == 0)
                 {
                     HealthPane.gameObject.SetActive(false);
                 }
                 else
                 {
+                    HealthPane.gameObject.SetActive(true);
                     HealthPane.Value.text = GetCharacText(foodInfo.Health);
                 }
 
@@ -102,6 +102,7 @@ public class UiItemTooltip : MonoBehaviour
                     // Happiness and satiety are scaled by the current evolution's eating factors;
                     // energy and calories are shown raw. Satiety 10 with factor 1.5 shows "+15" in
                     // green.
+                    JoycePane.gameObject.SetActive(true);
                     JoycePane.Value.text = GetCharacText(foodInfo.Happiness, currentEvo.EatHappinessFactor);
                 }
 
@@ -111,6 +112,7 @@ public class UiItemTooltip : MonoBehaviour
                 }
                 else
                 {
+                    FoodPane.gameObject.SetActive(true);
                     FoodPane.Value.text = GetCharacText(foodInfo.Satiety, currentEvo.EatHungrinessFactor);
                 }
 
@@ -120,6 +122,7 @@ public class UiItemTooltip : MonoBehaviour
                 }
                 else
                 {
+                    EnergyPane.gameObject.SetActive(true);
                     EnergyPane.Value.text = (foodInfo.EnergyBonus > 0 ? "+" : string.Empty) + foodInfo.EnergyBonus;
                 }
 
@@ -129,6 +132,7 @@ public class UiItemTooltip : MonoBehaviour
                 }
                 else
                 {
+                    WeightPane.gameObject.SetActive(true);
                     WeightPane.Value.text = (foodInfo.Calories > 0 ? "+" : string.Empty) + foodInfo.Calories;
                 }
 

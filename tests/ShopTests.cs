@@ -1,4 +1,5 @@
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>Issue 9: the shop in Scenes/main, browsing and buying with kamas and gems, the tooltips.</summary>
@@ -150,5 +151,42 @@ public class ShopTests
             n++;
         }
         return n;
+    }
+}
+
+/// <summary>Issue 50: the shop's article list and item tooltip, in the game of this test process.</summary>
+[Collection("InProcessGame")]
+public class ShopInProcessTests
+{
+    [Fact]
+    public void TwoClicksWhileTheListMovesLeaveOneHighlight()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            InProcess.Run("click ShopButton\nclick BtnFood");
+            UnityEngine.UI.ScrollRect scroll = Object.FindObjectOfType<ShopMenuController>().PanelArticles.ArticleScroll;
+            scroll.velocity = new Vector2(0f, 100f);
+            InProcess.Run("click ArticlePrefab(Clone)\nclick ArticlePrefab(Clone)#1\nwait 0.2");
+            scroll.velocity = Vector2.zero;
+            string output = InProcess.Run("wait 0.2\nls ArticleScroll\nkey Escape");
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "ArticleSelectedPrefab\\(Clone\\)"));
+        }
+    }
+
+    [Fact]
+    public void AReusedTooltipShowsAStatThatTheItemBeforeLacked()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            UiItemTooltip tooltip = Object.Instantiate(GameHandler.Instance.TooltipPrefab);
+            // Bread has no happiness, the apple has some.
+            tooltip.InitTooltipWithItem(ItemManager.Instance.ItemsInfos[101]);
+            tooltip.ResetUI();
+            tooltip.InitTooltipWithItem(ItemManager.Instance.ItemsInfos[100]);
+            Assert.True(tooltip.JoycePane.gameObject.activeInHierarchy);
+            Object.Destroy(tooltip.gameObject);
+        }
     }
 }
