@@ -107,7 +107,7 @@ public class ShopArticleList : MonoBehaviour {
         var scrollHeight = ArticleScroll.GetComponent<RectTransform>().rect.height;
         var itemHeight = ArticleList.childCount > 0 ? ArticleList.GetChild(0).GetComponent<RectTransform>().rect.height : 0;
         var height = viewHeight - scrollHeight;
-        return itemHeight / height;
+        return height != 0 ? itemHeight / height : 0;
     }
 
     private IEnumerator Highlight() {
