@@ -180,7 +180,7 @@ public class UiItemTooltip : MonoBehaviour
     /// </summary>
     private string GetCharacText(float value, float factor = 1)
     {
-        return "<color=" + GetColorForFactor(factor) + ">" + (value > 0 ? "+" : "-") + (int)(value * factor) + "</color>";
+        return "<color=" + GetColorForFactor(factor) + ">" + (value > 0 ? "+" : string.Empty) + (int)(value * factor) + "</color>";
     }
 
     /// <summary>
