@@ -81,6 +81,6 @@ public class DemoHandler : MonoBehaviour
         // Example: 125.7 s gives 2 minutes with 5.7 left, shown as "02 : 05".
         int minutes = (int)time / 60;
         time %= 60;
-        return (minutes <= 9 ? "0" : "") + minutes + " : " + (time <= 9 ? "0" : "") + (int) time;
+        return (minutes <= 9 ? "0" : "") + minutes + " : " + (time < 10 ? "0" : "") + (int) time;
     }
 }
