@@ -53,7 +53,7 @@ public class ItemManager : MonoBehaviour
             {
                 MaxPriceByType[type] = 0;
             }
-            if (price > MaxPriceByType[type])
+            if (price >= MaxPriceByType[type])
             {
                 // Stored one above the price, so the most expensive item normally keeps a weight
                 // of 1 rather than 0.
