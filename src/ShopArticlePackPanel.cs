@@ -28,6 +28,7 @@ public class ShopArticlePackPanel : MonoBehaviour {
     private GameObject _waitingCanvas; 
 
     private ShopGondolaManager.GondolaDay _gondolaDay;
+    private readonly Dictionary<SelectionButton, Action> _gondolaSelects = new Dictionary<SelectionButton, Action>();
 
     private void Awake() {
         _btnGroup = GetComponent<SelectionButtonGroup>();
@@ -198,7 +199,10 @@ public class ShopArticlePackPanel : MonoBehaviour {
                 ui.InitWith(article, product);
 
                 var btn = ui.GetComponent<SelectionButton>();
-                btn.OnSelect += () => {
+                // The gondola buttons outlive a disable: the handler of an earlier enable is replaced.
+                if (_gondolaSelects.TryGetValue(btn, out var previous))
+                    btn.OnSelect -= previous;
+                btn.OnSelect += _gondolaSelects[btn] = () => {
                     // Gondola articles show no pet sprite in the header.
                     Header.InitWith(article, product, null);
                 };
