@@ -603,6 +603,7 @@ public class SpinWheel : MonoBehaviour
         DOTween.Sequence()
             .Append(TapToPassText.DOFade(1f, 1))
             .SetLoops(-1, LoopType.Yoyo)
+            .SetId(TapToPassText)
             .Play();
     }
 
