@@ -151,6 +151,28 @@ public class SpinWheelPurseTests
     }
 }
 
+/// <summary>Issue 50: the wheel's analytics, in the game of this test process (where the wheel can be held to food).</summary>
+[Collection("InProcessGame")]
+public class SpinWheelEventTests
+{
+    [Fact]
+    public void AnItemRewardKeptAtTheEndIsReportedItemByItem()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            User.Instance.Tokens = 1;
+            InProcess.Run("wait 1\nclick SpinWheelButton\nwait 2");
+            var rewards = (List<SpinWheelReward>)typeof(SpinWheel).GetField("SpinWheelRewards", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(UnityEngine.Object.FindObjectOfType<SpinWheel>());
+            rewards.RemoveAll(r => r.RewardType != SpinWheelRewardType.Food);
+            string output = InProcess.Run("click GoButton\nwait 8\ntap 540 960\nwait 4\ntap 540 960\nwait 1\nclick QuitButton\nclick BackButton\nwait 2\nls");
+            Assert.Equal(5, Regex.Matches(output, "Sent : PlayWheel\\{[^}]*\"article_id\":1\\d\\d,").Count);
+            Assert.Contains("scene: Scenes/main", output);
+        }
+    }
+}
+
 /// <summary>Issue 50: the gift wheel dialog, which nothing opens yet, in the game of this test process.</summary>
 [Collection("InProcessGame")]
 public class GiftWheelTests
