@@ -150,3 +150,48 @@ public class SpinWheelPurseTests
         }
     }
 }
+
+/// <summary>Issue 50: the wheel's analytics, in the game of this test process (where the wheel can be held to food).</summary>
+[Collection("InProcessGame")]
+public class SpinWheelEventTests
+{
+    [Fact]
+    public void AnItemRewardKeptAtTheEndIsReportedItemByItem()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            User.Instance.Tokens = 1;
+            InProcess.Run("wait 1\nclick SpinWheelButton\nwait 2");
+            var rewards = (List<SpinWheelReward>)typeof(SpinWheel).GetField("SpinWheelRewards", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(UnityEngine.Object.FindObjectOfType<SpinWheel>());
+            rewards.RemoveAll(r => r.RewardType != SpinWheelRewardType.Food);
+            string output = InProcess.Run("click GoButton\nwait 8\ntap 540 960\nwait 4\ntap 540 960\nwait 1\nclick QuitButton\nclick BackButton\nwait 2\nls");
+            Assert.Equal(5, Regex.Matches(output, "Sent : PlayWheel\\{[^}]*\"article_id\":1\\d\\d,").Count);
+            Assert.Contains("scene: Scenes/main", output);
+        }
+    }
+}
+
+/// <summary>Issue 50: the gift wheel dialog, which nothing opens yet, in the game of this test process.</summary>
+[Collection("InProcessGame")]
+public class GiftWheelTests
+{
+    [Fact]
+    public void StoppingDuringTheFirstTurnStopsTheWheel()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            GiftWheelDialog wheel = new UnityEngine.GameObject("GiftWheel").AddComponent<GiftWheelDialog>();
+            InProcess.Run("wait 0.5");
+            wheel.StopWheel();
+            // Three more turns, the last slowing down; then the wheel stands still.
+            InProcess.Run("wait 5");
+            float angle = wheel.Panel.localEulerAngles.z;
+            InProcess.Run("wait 0.5");
+            Assert.Equal(angle, wheel.Panel.localEulerAngles.z, 1);
+            UnityEngine.Object.Destroy(wheel.gameObject);
+        }
+    }
+}
