@@ -905,9 +905,9 @@ public class SpinWheel : MonoBehaviour
         float randomNumber = UnityEngine.Random.Range(0f, (float)inversedTotalPrice);
         float counter = 0f;
 
-        // An item's weight is maxPrice minus its price, so cheaper items come up more often. An
-        // item at the top price has weight 0 and is never picked. For example, with maxPrice 100,
-        // a price of 40 gives a weight of 60.
+        // An item's weight is maxPrice minus its price, so cheaper items come up more often.
+        // maxPrice is stored one above the top price, so an item at the top price has weight 1.
+        // For example, with maxPrice 100, a price of 40 gives a weight of 60.
         foreach (ItemInfo itemInfo in allItemInfos)
         {
             counter += (maxPrice - itemInfo.PonderatedPrice());
