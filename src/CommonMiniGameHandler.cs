@@ -132,10 +132,17 @@ public class CommonMiniGameHandler : MonoBehaviour
 				.OrderByDescending(element => AchievementManager.Instance.GetAchievementData(element).RewardValue)
 				.ToList();
 
-			// Three goals are needed. With two or fewer, the method returns before a tap handler
-			// is assigned.
+			// Three goals are needed. With two or fewer, no goal is shown and a tap starts the level.
 			if(achievements.Count <= 2)
 			{
+				effect.Activate(false);
+				GameObject tapGO =
+					(Instantiate(Resources.Load("MiniGames/TapToPass"), MainCanvas.transform) as GameObject);
+				OnTap = () =>
+				{
+					Destroy(tapGO);
+					StartGame(GameHandler.Instance.MiniGameLevel);
+				};
 				return;
 			}
 
