@@ -625,17 +625,20 @@ public class MiniGameEndDialogController : MonoBehaviour
         var miniGameView = MiniGameLibrary.Instance.GetMiniGameView((int) miniGameId);
 
         // Sorted by descending reward, so AchievementView3 gets the highest reward and is played
-        // last. The indexes 0 to 2 need at least three entries.
+        // last. With fewer than three entries the views without one are left as they are.
         var sortedAchievements = _newAchievements.Keys.ToList().OrderByDescending(element =>
                 AchievementManager.Instance.GetAchievementData(element).RewardValue)
             .ToList();
 
-        AchievementView1.Init(sortedAchievements[2],
-            (int) AchievementManager.Instance.GetAchievementData(sortedAchievements[2]).AchievementDifficulty);
-        AchievementView2.Init(sortedAchievements[1],
-            (int) AchievementManager.Instance.GetAchievementData(sortedAchievements[1]).AchievementDifficulty);
-        AchievementView3.Init(sortedAchievements[0],
-            (int) AchievementManager.Instance.GetAchievementData(sortedAchievements[0]).AchievementDifficulty);
+        if (sortedAchievements.Count > 2)
+            AchievementView1.Init(sortedAchievements[2],
+                (int) AchievementManager.Instance.GetAchievementData(sortedAchievements[2]).AchievementDifficulty);
+        if (sortedAchievements.Count > 1)
+            AchievementView2.Init(sortedAchievements[1],
+                (int) AchievementManager.Instance.GetAchievementData(sortedAchievements[1]).AchievementDifficulty);
+        if (sortedAchievements.Count > 0)
+            AchievementView3.Init(sortedAchievements[0],
+                (int) AchievementManager.Instance.GetAchievementData(sortedAchievements[0]).AchievementDifficulty);
 
         AchievementsPanel.SetPivot(new Vector2(0.5f, 0.0f));
         AchievementsPanel.DOAnchorPos(new Vector2(0, 10), 0.5f).SetEase(Ease.OutElastic, 1, 0.4f);
