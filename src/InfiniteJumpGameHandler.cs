@@ -103,7 +103,7 @@ public class InfiniteJumpGameHandler : MonoBehaviour, IMiniGameHandler
 
     /// <summary>
     /// Runs once. It stores the score and completion (0.5 in versus, 1 on a win, otherwise
-    /// progress), then after a second hides the end root and the pet.
+    /// progress), then after a second shows the end root and hides the pet.
     /// </summary>
     public IEnumerator OnGameOver(bool win)
     {
@@ -118,7 +118,8 @@ public class InfiniteJumpGameHandler : MonoBehaviour, IMiniGameHandler
         _gameOver = true;
 
         yield return new WaitForSeconds(1);
-        EndRoot.gameObject.SetActive(false);
+        EndRoot.SetVictory(win);
+        EndRoot.gameObject.SetActive(true);
         InfiniteJumpPet.Instance.gameObject.SetActive(false);
         yield return null;
     }
@@ -155,6 +156,7 @@ public class InfiniteJumpGameHandler : MonoBehaviour, IMiniGameHandler
     public void Restart()
     {
         _gameOver = false;
+        EndRoot.gameObject.SetActive(false);
         InfiniteJumpPet.Instance.PetCollider.enabled = true;
         InfiniteJumpPet.Instance.m_lifePoint = 1;
         InfiniteJumpPet.Instance.gameObject.SetActive(true);
