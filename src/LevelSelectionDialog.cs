@@ -125,9 +125,9 @@ public class LevelSelectionDialog : MonoBehaviour
         });
         yield return new WaitUntil(() => passed);
         int temp = 0;
-        // temp is the one-based position. With CurrentLevel 2 and 10 buttons, buttons 1 and 2 each
-        // advance the selection, buttons 3 to 9 shrink, and the last shrinks the gift image
-        // instead.
+        // temp is the one-based position. With CurrentLevel 2 and 10 buttons, button 4 (the next
+        // level) is unlocked and selected, buttons 5 to 9 shrink, and the last shrinks the gift
+        // image instead.
         foreach (Button button in _buttons)
         {
             temp++;
@@ -138,7 +138,7 @@ public class LevelSelectionDialog : MonoBehaviour
                 giftImage.transform.DOScale(0.5f, 1).OnComplete(() => { passed = true; });
                 yield return new WaitUntil(() => passed);
             }
-            else if (temp > CurrentLevel)
+            else if (temp > CurrentLevel + 2)
             {
                 giftButton.interactable = false;
 
@@ -151,7 +151,7 @@ public class LevelSelectionDialog : MonoBehaviour
                 });
                 yield return new WaitUntil(() => passed);
             }
-            else
+            else if (temp == CurrentLevel + 2)
             {
                 // Up the Level and unlock part for the
                 SetSelectedImageOn(false);
