@@ -248,7 +248,7 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
         CommonMiniGameHandler.Instance.MainCanvas.gameObject.SetActive(false);
         // Victory means the timer ran out, not that lives were lost.
         EndPanel.SetVictory(Timer <= 0.0);
-        EndPanel.gameObject.SetActive(false);
+        EndPanel.gameObject.SetActive(true);
     }
 
     public void Restart()
@@ -256,6 +256,7 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
         Life = 1;
         WamUiController.Instance.UpdateLife(Life);
         CommonMiniGameHandler.Instance.MainCanvas.gameObject.SetActive(true);
+        EndPanel.gameObject.SetActive(false);
     }
 
     public void Clean()
