@@ -14,10 +14,10 @@ public class WamInputManager : MonoBehaviour
 
     private static void ProcessEditorInput()
     {
-        if (!Input.GetMouseButtonDown(0))
+        if (!Input.GetMouseButtonDown(0) || Input.touchCount > 0)
             return;
         // A zero-direction raycast returns the collider under the point. This mouse path uses no
-        // layer mask.
+        // layer mask; a touch's simulated click is left to the touch path.
         var hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
         ProcessHit(hit);
     }
