@@ -361,9 +361,9 @@ public class CommonMiniGameHandler : MonoBehaviour
     {
 	    // The specific handler's own game-over sequence finishes first.
 	    yield return StartCoroutine(_specificMiniGameHandler.OnGameOver(win));
-        // && binds tighter than ||. The first loss always offers a retry because _relaunchHandler
-        // is still null.
-        if(GameHandler.Instance.MiniGameVersusInfo != null || win || _relaunchHandler != null && !_relaunchHandler.HasAvailableRelaunchType())
+        // && binds tighter than ||. Without a GameHandler the end shows at once, as in versus. The
+        // first solo loss always offers a retry because _relaunchHandler is still null.
+        if(GameHandler.Instance == null || GameHandler.Instance.MiniGameVersusInfo != null || win || _relaunchHandler != null && !_relaunchHandler.HasAvailableRelaunchType())
         {
             DisplayEndUi(win);
         }
@@ -382,8 +382,9 @@ public class CommonMiniGameHandler : MonoBehaviour
 		dialog.Win = win;
 		dialog.Coins = Coins;
 		dialog.Score = (long) _score;
-		// Versus results use the fixed VersusCompletionFactor instead of LevelCompletion.
-		dialog.LevelCompletion = GameHandler.Instance.MiniGameVersusInfo != null ? VersusCompletionFactor : LevelCompletion;
+		// Versus results (and rounds without a GameHandler) use the fixed VersusCompletionFactor
+		// instead of LevelCompletion.
+		dialog.LevelCompletion = GameHandler.Instance == null || GameHandler.Instance.MiniGameVersusInfo != null ? VersusCompletionFactor : LevelCompletion;
     }
 
     private void ShowRetry()
