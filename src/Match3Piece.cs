@@ -36,8 +36,9 @@ public class Match3Piece : MonoBehaviour
     void OnMouseDown()
     {
         // A drag counts only if the press started on this piece; the flag is cleared when a swap
-        // starts, so one press tries at most one swap.
+        // starts, so one press tries at most one swap. Each press takes its own anchor.
         m_isclicked = true;
+        _first = true;
     }
 
     void OnMouseUp()
