@@ -330,7 +330,7 @@ public class CommonMiniGameHandler : MonoBehaviour
         int valueByTick = (int) Math.Pow(10, (achievement.MaxValue - savedAchievementValue).ToString().Length - 1) + 1;
         while (currentValue < achievement.MaxValue)
         {
-            currentValue += Math.Min(achievement.MaxValue, valueByTick);
+            currentValue = Math.Min(achievement.MaxValue, currentValue + valueByTick);
             achievementView.ProgressionText.text = (int) currentValue + " / " + achievement.MaxValue.ToString(nfi);
             yield return new WaitForSeconds(0.01f);
         }
