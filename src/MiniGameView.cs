@@ -64,7 +64,9 @@ public class MiniGameView
             Debug.LogError("No matching achievement found to replace achievement id = "+ oldAchievement + " bad game setting");
         }
 
-        // When all draws are used up, the last draw is still added.
+        // When all draws are used up, the last draw is still added, unless it found no achievement.
+        if (achievementData == null)
+            return -1;
         Save.CurrentAchievements.Add(achievementData.Id);
 
         return achievementData.Id;
