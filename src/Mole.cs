@@ -99,8 +99,8 @@ public class Mole : MonoBehaviour
 
     public void Tap()
     {
-        // Taps while Hidding are accepted, so a retreating mole can still be hit.
-        if (State == MoleState.Spawning || State == MoleState.Hidden)
+        // Taps while Hidding are accepted, so a retreating mole can still be hit until it is fully in.
+        if (State == MoleState.Spawning || State == MoleState.Hidden || transform.localScale.y <= 0f)
             return;
         StartCoroutine(Hit());
     }
