@@ -158,6 +158,8 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
             return;
         CommonMiniGameHandler.Instance.Score += 50f;
         WamUiController.Instance.UpdateScore();
+        if (!(AchievementManager.Instance != null))
+            return;
         AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.Score, 50);
         AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.WhacAMoleKillShielded, 1);
     }
@@ -238,7 +240,7 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
     /// </summary>
     public IEnumerator OnGameOver(bool win)
     {
-        if (m_fullPrecision)
+        if (m_fullPrecision && AchievementManager.Instance != null)
             AchievementManager.Instance.SetAchievementValue(AchievementEvent.WhacAMoleAccuracy, 1);
         Timer = Mathf.Clamp(Timer, 0f, 60f);
         // Fraction of the 60 s used. Ending with 15 s left gives 1 − 15/60 = 0.75. Versus always
