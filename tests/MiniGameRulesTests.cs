@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Assets.Scripts.game.miniGames.WhacAMole;
 using UnityEngine;
 using Xunit;
 
@@ -84,7 +85,7 @@ public class MiniGameRulesTests
 }
 
 /// <summary>
-/// Issues 16-18, 30: rules of the mini-games that need a piece placed in the round (the pet on a platform or at
+/// Issues 16-18, 30, 46: rules of the mini-games that need a piece placed in the round (the pet on a platform or at
 /// the goal, a bullet on a monster or on the pet, a bonus taken); played in the game of this test process.
 /// </summary>
 [Collection("InProcessGame")]
@@ -174,6 +175,170 @@ public class MiniGamePlacedRulesTests
             }
             Assert.Equal(2, CommonMiniGameHandler.Instance.Coins);
             CommonMiniGameHandler.Instance.OnGameOver(false);
+            EndDialog();
+        }
+    }
+
+    [Fact]
+    public void WhacAMoleASaveWithTwoGoalsStartsOnATapAndItsEndDialogPlaysToTheEnd()
+    {
+        lock (InProcess.Lock)
+        {
+            // One goal saved: the menu's play tops it up to two, so no goal card shows.
+            InProcess.Start();
+            List<int> goals = MiniGameLibrary.Instance.GetMiniGameView(0).Save.CurrentAchievements;
+            List<int> saved = goals.ToList();
+            goals.RemoveRange(1, goals.Count - 1);
+            bool started;
+            float close;
+            try
+            {
+                StartRound(0);
+                started = CommonMiniGameHandler.Instance.GameStarted;
+                // Lost and quit: the dialog plays its two goals, then the share and close buttons fade in.
+                CommonMiniGameHandler.Instance.OnGameOver(false);
+                InProcess.Run("wait 4\nclick QuitButton\nwait 20");
+                close = UnityEngine.Object.FindObjectOfType<MiniGameEndDialogController>().CloseCanvas.alpha;
+                EndDialog();
+            }
+            finally
+            {
+                goals.Clear();
+                goals.AddRange(saved);
+            }
+            Assert.True(started);
+            Assert.True(close > 0.99f, "close " + close);
+        }
+    }
+
+    [Fact]
+    public void WhacAMoleTheEndOfTheRoundShowsItsEndPanel()
+    {
+        lock (InProcess.Lock)
+        {
+            // Lost: 3 s later the game's canvas goes and its end panel shows the defeat (before the retry offer).
+            StartRound(0);
+            CommonMiniGameHandler.Instance.OnGameOver(false);
+            InProcess.Run("wait 3.5");
+            EndGameRoot panel = WamGameHandler.Instance.EndPanel;
+            Assert.True(panel.gameObject.activeInHierarchy);
+            Assert.True(panel.Defeat.activeSelf && !panel.Victory.activeSelf);
+            EndDialog();
+        }
+    }
+
+    [Fact]
+    public void WhacAMoleOneTapOnAShieldedMoleOnlyBreaksItsShield()
+    {
+        lock (InProcess.Lock)
+        {
+            // (The first mole of the round comes 3 s after its start.) A shielded mole in the middle hole.
+            StartRound(0);
+            try
+            {
+                Hole hole = WamGameHandler.Instance.Board.Holes[4];
+                hole.SpawnMole(MoleType.Shield, 5f);
+                float score = CommonMiniGameHandler.Instance.Score;
+                InProcess.Run("wait 0.3\ntap 540 960\nwait 0.6");
+                Assert.Equal(score, CommonMiniGameHandler.Instance.Score);
+                Assert.Equal(MoleState.Spawned, hole.MyMole.State);
+                InProcess.Run("tap 540 960\nwait 0.6");
+                Assert.Equal(score + 50, CommonMiniGameHandler.Instance.Score);
+            }
+            finally
+            {
+                CommonMiniGameHandler.Instance.OnGameOver(false);
+                InProcess.Run("wait 1");
+                EndDialog();
+            }
+        }
+    }
+
+    [Fact]
+    public void Match3EachPressDragsFromWhereItStarts()
+    {
+        lock (InProcess.Lock)
+        {
+            StartRound(1);
+            try
+            {
+                // A piece whose swap up makes a line and whose swap right does not.
+                InProcess.Run("wait 1");
+                Match3Board board = Match3Board.Instance;
+                Func<Match3Piece, bool> free = c => c != null && c.Movable && c.PieceType != Match3PieceType.MONSTER;
+                Match3Piece piece = null;
+                for (int x = 0; x < 6 && piece == null; x++)
+                    for (int y = 0; y < 7 && piece == null; y++)
+                    {
+                        Match3Piece p = board.Get(x, y), up = board.Get(x, y + 1), right = board.Get(x + 1, y);
+                        if (free(p) && free(up) && free(right) && board.IsPossibleSwap(new Match3Board.PossibleSwap { From = p, To = up })
+                            && !board.IsPossibleSwap(new Match3Board.PossibleSwap { From = p, To = right }))
+                            piece = p;
+                    }
+                Assert.NotNull(piece);
+                Bounds cell = piece.GetComponent<Collider2D>().bounds;
+                Vector3 min = Camera.main.WorldToScreenPoint(cell.min), max = Camera.main.WorldToScreenPoint(cell.max);
+                int leftSide = (int)(min.x + (max.x - min.x) * 0.1f), rightSide = (int)(max.x - (max.x - min.x) * 0.1f);
+                int middle = (int)((min.y + max.y) / 2), above = (int)(middle + (max.y - min.y) * 1.5f);
+                int moves = MiniGameTests.Number(InProcess.Run("ls Match3GameHandler"), "MoveCountText \"(\\d+)\"");
+
+                // A short drag on its left side swaps nothing; a press on its right side dragged up swaps it up.
+                InProcess.Run("swipe " + leftSide + " " + middle + " " + (leftSide + 10) + " " + middle + "\nwait 0.5\n" +
+                              "swipe " + rightSide + " " + middle + " " + rightSide + " " + above + "\nwait 1");
+                Assert.Contains("MoveCountText \"" + (moves - 1) + "\"", InProcess.Run("ls Match3GameHandler"));
+            }
+            finally
+            {
+                // (The round's end waits for the board to settle.)
+                CommonMiniGameHandler.Instance.OnGameOver(false);
+                InProcess.Run("wait 5");
+                EndDialog();
+            }
+        }
+    }
+
+    [Fact]
+    public void TheLevelUpFeedbackOpensAndSelectsTheNextLevelOnly()
+    {
+        lock (InProcess.Lock)
+        {
+            // The whac-a-mole save at level 3 (index 2): the feedback opens and selects the fourth.
+            InProcess.Start();
+            MiniGameSave save = MiniGameLibrary.Instance.GetMiniGameView(0).Save;
+            int level = save.Level;
+            save.Level = 2;
+            try
+            {
+                InProcess.Run("wait 1\nclick PlayButton\nclick btn_game0");
+                LevelSelectionDialog dialog = GameObject.Find("LevelSelection").GetComponent<LevelSelectionDialog>();
+                Assert.Equal(2, dialog.SelectedLevel);
+                dialog.StartCoroutine(dialog.PlayLevelUpFeedback());
+                InProcess.Run("wait 20");
+                Assert.Equal(3, dialog.SelectedLevel);
+                string levels = InProcess.Run("ls LevelSelection");
+                Assert.Matches("btn_level3 \"4\".* \\[button\\]", levels);
+                Assert.Matches("btn_level4 \"5\".* \\[button, not interactable\\]", levels);
+            }
+            finally
+            {
+                save.Level = level;
+                Assert.Contains("scene: Scenes/main", InProcess.Run("key Escape\nwait 2\nls"));
+            }
+        }
+    }
+
+    [Fact]
+    public void InfiniteJumpTheEndOfTheRoundShowsItsEndRoot()
+    {
+        lock (InProcess.Lock)
+        {
+            // Lost: a second later the pet goes and the end root shows the defeat (before the retry offer).
+            StartRound(3);
+            CommonMiniGameHandler.Instance.OnGameOver(false);
+            InProcess.Run("wait 1.5");
+            EndGameRoot root = InfiniteJumpGameHandler.Instance.EndRoot;
+            Assert.True(root.gameObject.activeInHierarchy);
+            Assert.True(root.Defeat.activeSelf && !root.Victory.activeSelf);
             EndDialog();
         }
     }
