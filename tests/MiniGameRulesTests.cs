@@ -180,7 +180,7 @@ public class MiniGamePlacedRulesTests
     }
 
     [Fact]
-    public void WhacAMoleASaveWithTwoGoalsStartsOnATapAndItsEndDialogPlaysToTheEnd()
+    public void WhacAMoleASaveWithTwoGoalsStartsOnATapAndItsEndDialogShowsThem()
     {
         lock (InProcess.Lock)
         {
@@ -190,15 +190,15 @@ public class MiniGamePlacedRulesTests
             List<int> saved = goals.ToList();
             goals.RemoveRange(1, goals.Count - 1);
             bool started;
-            float close;
+            string end;
             try
             {
                 StartRound(0);
                 started = CommonMiniGameHandler.Instance.GameStarted;
-                // Lost and quit: the dialog plays its two goals, then the share and close buttons fade in.
+                // Lost and quit: the dialog shows and plays its two goals, then the close button fades in.
                 CommonMiniGameHandler.Instance.OnGameOver(false);
-                InProcess.Run("wait 4\nclick QuitButton\nwait 20");
-                close = UnityEngine.Object.FindObjectOfType<MiniGameEndDialogController>().CloseCanvas.alpha;
+                end = InProcess.Run("wait 4\nclick QuitButton\nwait 20\nls MiniGameEndDialog(Clone)");
+                Assert.True(UnityEngine.Object.FindObjectOfType<MiniGameEndDialogController>().CloseCanvas.alpha > 0.99f);
                 EndDialog();
             }
             finally
@@ -207,7 +207,7 @@ public class MiniGamePlacedRulesTests
                 goals.AddRange(saved);
             }
             Assert.True(started);
-            Assert.True(close > 0.99f, "close " + close);
+            Assert.Equal(2, Regex.Matches(end, "DescriptionText \"[^\"]+\"").Count);
         }
     }
 
