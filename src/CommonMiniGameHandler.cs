@@ -102,7 +102,7 @@ public class CommonMiniGameHandler : MonoBehaviour
 
 	/// <summary>
 	/// Without GameHandler, a tap starts level 0. Solo play shows three goals that leave on tap.
-	/// Versus play shows only the tap prompt.
+	/// Versus play, and solo play with fewer goals, shows only the tap prompt.
 	/// </summary>
 	private void PlayAchievementsIntro()
 	{
