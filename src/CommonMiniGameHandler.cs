@@ -102,7 +102,7 @@ public class CommonMiniGameHandler : MonoBehaviour
 
 	/// <summary>
 	/// Without GameHandler, a tap starts level 0. Solo play shows three goals that leave on tap.
-	/// Versus play shows only the tap prompt.
+	/// Versus play, and solo play with fewer goals, shows only the tap prompt.
 	/// </summary>
 	private void PlayAchievementsIntro()
 	{
@@ -132,10 +132,17 @@ public class CommonMiniGameHandler : MonoBehaviour
 				.OrderByDescending(element => AchievementManager.Instance.GetAchievementData(element).RewardValue)
 				.ToList();
 
-			// Three goals are needed. With two or fewer, the method returns before a tap handler
-			// is assigned.
+			// Three goals are needed. With two or fewer, no goal is shown and a tap starts the level.
 			if(achievements.Count <= 2)
 			{
+				effect.Activate(false);
+				GameObject tapGO =
+					(Instantiate(Resources.Load("MiniGames/TapToPass"), MainCanvas.transform) as GameObject);
+				OnTap = () =>
+				{
+					Destroy(tapGO);
+					StartGame(GameHandler.Instance.MiniGameLevel);
+				};
 				return;
 			}
 
@@ -323,7 +330,7 @@ public class CommonMiniGameHandler : MonoBehaviour
         int valueByTick = (int) Math.Pow(10, (achievement.MaxValue - savedAchievementValue).ToString().Length - 1) + 1;
         while (currentValue < achievement.MaxValue)
         {
-            currentValue += Math.Min(achievement.MaxValue, valueByTick);
+            currentValue = Math.Min(achievement.MaxValue, currentValue + valueByTick);
             achievementView.ProgressionText.text = (int) currentValue + " / " + achievement.MaxValue.ToString(nfi);
             yield return new WaitForSeconds(0.01f);
         }
@@ -354,9 +361,9 @@ public class CommonMiniGameHandler : MonoBehaviour
     {
 	    // The specific handler's own game-over sequence finishes first.
 	    yield return StartCoroutine(_specificMiniGameHandler.OnGameOver(win));
-        // && binds tighter than ||. The first loss always offers a retry because _relaunchHandler
-        // is still null.
-        if(GameHandler.Instance.MiniGameVersusInfo != null || win || _relaunchHandler != null && !_relaunchHandler.HasAvailableRelaunchType())
+        // && binds tighter than ||. Without a GameHandler the end shows at once, as in versus. The
+        // first solo loss always offers a retry because _relaunchHandler is still null.
+        if(GameHandler.Instance == null || GameHandler.Instance.MiniGameVersusInfo != null || win || _relaunchHandler != null && !_relaunchHandler.HasAvailableRelaunchType())
         {
             DisplayEndUi(win);
         }
@@ -375,8 +382,9 @@ public class CommonMiniGameHandler : MonoBehaviour
 		dialog.Win = win;
 		dialog.Coins = Coins;
 		dialog.Score = (long) _score;
-		// Versus results use the fixed VersusCompletionFactor instead of LevelCompletion.
-		dialog.LevelCompletion = GameHandler.Instance.MiniGameVersusInfo != null ? VersusCompletionFactor : LevelCompletion;
+		// Versus results (and rounds without a GameHandler) use the fixed VersusCompletionFactor
+		// instead of LevelCompletion.
+		dialog.LevelCompletion = GameHandler.Instance == null || GameHandler.Instance.MiniGameVersusInfo != null ? VersusCompletionFactor : LevelCompletion;
     }
 
     private void ShowRetry()
