@@ -148,11 +148,11 @@ public static class PetReloader
 			bool sleepTime = (energy - petDataControllerCopy.Energy) > 0;
 			if(sleepTime)
 			{
-				petDataControllerCopy.AddState(PetStates.SleepTime);
 				// while energy = 0, it will be increase by max bonus, The excess time is evaluated with this mechanic
 				var excessTime = replayDuration - (petDataControllerCopy.Energy * evolution.EnergyDelay) / Math.Abs(petDataControllerCopy.GetCurrentEnergyBonus());
+				petDataControllerCopy.AddState(PetStates.SleepTime);
 				var bonus = petDataControllerCopy.GetCurrentEnergyBonus();
-				petDataControllerCopy.Energy += (bonus * excessTime) / evolution.EnergyDelay;
+				petDataControllerCopy.Energy = (bonus * excessTime) / evolution.EnergyDelay;
 			}
 			else
 			{

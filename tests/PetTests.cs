@@ -129,6 +129,20 @@ public class PetLifeTests
     }
 
     [Fact]
+    public void AnExhaustedPetSleepsOffTheRestOfItsTimeAway()
+    {
+        // 10 points of energy last a baby 4320 s awake; the other 6480 s of 3 h, asleep, give 4
+        // points per 432 s: 60.
+        string folder = PetWorld.With((pet, account) =>
+        {
+            pet["SaveDate"] = DateTime.Now.AddHours(-3).ToString("yyyy-MM-ddTHH:mm:ss.fffffffzzz");
+            pet["Meters"]["Energy"] = 10;
+        });
+        string listing = PetWorld.Steps(HostRun.Run("wait 1\nls InGameUIController\n", folder))[2];
+        Assert.InRange(PetWorld.Gauge(listing, "Energy"), 59.5f, 60.6f);
+    }
+
+    [Fact]
     public void AFullEvolutionGaugeEvolvesThePetOnATap()
     {
         string folder = PetWorld.With((pet, account) => pet["Meters"]["Evolution"] = 100);
