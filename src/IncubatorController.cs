@@ -226,9 +226,10 @@ public class IncubatorController : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs after payment or after an item is spent, with the name the confirmation showed.
+    /// Runs after payment, or for an item with onCreated, which spends it once the incubator is
+    /// created; with the name the confirmation showed.
     /// </summary>
-    private void OnPurchaseSuccess()
+    private void OnPurchaseSuccess(Action onCreated = null)
     {
         Debug.Log("Purchase success !");
 
@@ -236,6 +237,10 @@ public class IncubatorController : MonoBehaviour
             (int)_petType, (int)_evolutionType, _petName, DateTime.Now
         ).OnSuccess((result) =>
         {
+            if (onCreated != null)
+            {
+                onCreated();
+            }
             // Re-reads the price or item count and the incubator list, since one slot or item has
             // just been used.
             InitIAP();
@@ -318,8 +323,7 @@ public class IncubatorController : MonoBehaviour
                 () => OnPurchaseTrigger(
                     () =>
                     {
-                        Inventory.Instance.RemoveItem(itemId, 1);
-                        OnPurchaseSuccess();
+                        OnPurchaseSuccess(() => Inventory.Instance.RemoveItem(itemId, 1));
                     }
                 )
             );
@@ -336,7 +340,7 @@ public class IncubatorController : MonoBehaviour
 
 
         var button = BuyButton.gameObject.AddComponent<PelnerixIapButton>();
-        button.OnPurchaseSuccess = OnPurchaseSuccess;
+        button.OnPurchaseSuccess = () => OnPurchaseSuccess();
         button.Article = article;
         button.ProductId = key;
         button.PrePurchaseAction = OnPurchaseTrigger;

@@ -137,4 +137,23 @@ public class IncubatorInProcessTests
             Assert.Equal(shown, (string)egg["Name"]);
         }
     }
+
+    [Fact]
+    public void AnItemIsSpentOnlyWhenItsEggIsOrdered()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            for (int i = 0; i < 3 && InProcess.Run("ls MessageBox").Contains("Message \""); i++)
+                InProcess.Run("key Escape");
+            int itemId = PetSettingsHandler.Instance.PetSettings.IncubatorItemId;
+            Inventory.Instance.AddItem(itemId, 1);
+            int held = Inventory.Instance.GetItemQuantity(itemId);
+            // The order fails (no network): the item stays.
+            string box = InProcess.Run("click IncubatorButton\nnetwork off\nclick BuyButton\nclick YES\nls MessageBox\nnetwork on\nclick OK\nkey Escape");
+            Assert.Contains("Message \"The egg could not be ordered.", box);
+            Assert.Equal(held, Inventory.Instance.GetItemQuantity(itemId));
+            Inventory.Instance.RemoveItem(itemId, 1);
+        }
+    }
 }
