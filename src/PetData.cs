@@ -179,7 +179,8 @@ public class PetData
         // A pet of age 0 always gets evolution type 0, whatever the server holds.
         EvolutionTypeId = Age == 0 ? 0 : menkoi.Evolution.Type.GetValueOrDefault();
         // A lifted comparison with a null value is false, so missing, 0 and -1 values are all
-        // skipped here.
+        // skipped here; the skins held before are replaced.
+        Skins = new List<SerializableSkin>();
         if (menkoi.Customization.Hat > 0)
         {
             Skins.Add(new SerializableSkin() { SkinType = SkinType.HEAD, ItemId = menkoi.Customization.Hat.GetValueOrDefault() });
@@ -258,6 +259,7 @@ public class PetData
         MenkoiTypeId = menkoi.Creation.Breed.GetValueOrDefault();
         Age = menkoi.Evolution.Age.GetValueOrDefault();
         EvolutionTypeId = Age == 0 ? 0 : menkoi.Evolution.Type.GetValueOrDefault();
+        Skins = new List<SerializableSkin>();
         if (menkoi.Customization.Hat > 0)
         {
             Skins.Add(new SerializableSkin() { SkinType = SkinType.HEAD, ItemId = menkoi.Customization.Hat.GetValueOrDefault() });

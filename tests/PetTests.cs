@@ -225,3 +225,24 @@ public class PetLifeTests
         Assert.Contains("Pet is dreaming", steps[3] + steps[5]);
     }
 }
+
+/// <summary>Issue 47: the pet's data read again from the server, in the game of this test process.</summary>
+[Collection("InProcessGame")]
+public class PetDataInProcessTests
+{
+    [Fact]
+    public void APetReadTwiceFromTheServerKeepsOneSkinASlotAndIsSentBack()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            var menkoi = GameHandler.Instance.PetDataController.PetData.ToNetwork();
+            menkoi.Customization.Hat = 300;
+            PetData pet = new PetData();
+            pet.FromNetwork(menkoi);
+            pet.FromNetwork(menkoi);
+            Assert.Single(pet.Skins);
+            Assert.Equal(300, pet.ToNetwork().Customization.Hat);
+        }
+    }
+}
