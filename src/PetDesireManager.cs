@@ -122,6 +122,8 @@ public class PetDesireManager : MonoBehaviour
 	private static bool _isBontarianDesire;
 
 	private bool _caressDone;
+	// Set once the open desire is fulfilled, so a repeated action during its feedback counts no more.
+	private bool _realized;
 
 	public void CloseDesireDialog(bool realized)
 	{
@@ -565,6 +567,7 @@ public class PetDesireManager : MonoBehaviour
 	public void OpenDesireManager(PetDesire desire)
 	{
 		Openned = true;
+		_realized = false;
 		
 		_currentDesire = desire;
 
@@ -653,6 +656,7 @@ public class PetDesireManager : MonoBehaviour
 	{
 		if (!IsActualDesire(desireType, linkedItemid))
 			return;
+		_realized = true;
 		
 		// State 4 is cleared by fulfilling any desire.
 		if (petDataController.HasState(4))
@@ -699,7 +703,7 @@ public class PetDesireManager : MonoBehaviour
 
 	private bool IsActualDesire(DesireType desireType, int linkedItemid = -1)
 	{
-		if (_closing || !Openned)
+		if (_closing || _realized || !Openned)
 			return false;
 		
 		return (_currentDesire.DesireType == desireType && (linkedItemid == -1 || linkedItemid == _currentDesire.LinkedItemId));

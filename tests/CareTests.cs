@@ -291,3 +291,25 @@ public class SkinWishTests
         }
     }
 }
+
+/// <summary>Issue 47: a wish fulfilled twice while its feedback plays, in the game of this test process.</summary>
+[Collection("InProcessGame")]
+public class WishRewardTests
+{
+    [Fact]
+    public void AWishFulfilledTwiceRewardsOnce()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            PetDataController pet = GameHandler.Instance.PetDataController;
+            PetDesireManager.Instance.OpenDesireManager(new PetDesire(PetDesireManager.DesireType.Eat) { LinkedItemId = 100 });
+            float traits = pet.Kindness + pet.Malice;
+            // The second meal comes while the first one's particles play.
+            PetDesireManager.Instance.CheckDesire(pet, PetDesireManager.DesireType.Eat, 100);
+            PetDesireManager.Instance.CheckDesire(pet, PetDesireManager.DesireType.Eat, 100);
+            Assert.Equal(traits + PetSettingsHandler.Instance.PetSettings.KINDNESS_AND_MALICE_DESIRE_BONUS, pet.Kindness + pet.Malice, 3);
+            InProcess.Run("wait 3");
+        }
+    }
+}
