@@ -20,9 +20,9 @@ public class Achievement
         get { return _value; }
         set
         {
-            // While the stored value is at most MaxValue, input is clamped to -1..MaxValue. With
+            // A mask is stored raw, as saved. Other input is clamped to -1..MaxValue. With
             // MaxValue 10, an input of 15 is stored as 10.
-            _value = Mathf.Clamp(value,_value <= MaxValue ? -1 : MaxValue,_value <= MaxValue ? MaxValue : -1);
+            _value = IsMask ? value : Mathf.Clamp(value, -1, MaxValue);
         }
     }
     

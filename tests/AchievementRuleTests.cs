@@ -88,4 +88,24 @@ public class AchievementRuleTests
         Assert.Equal(3, achievement.Value);
         Assert.True(achievement.IsComplete());
     }
+
+    [Fact]
+    public void ASavedMaskIsReadBackAsSavedAndThenCollected()
+    {
+        Manager();
+        AchievementData data = ScriptableObject.CreateInstance<AchievementData>();
+        data.Id = 99002;
+        data.MaxValue = 3;
+        data.IsMask = true;
+        Achievement played = new Achievement(data);
+        played.AddToMaskValue(0);
+        played.AddToMaskValue(2);
+
+        // The raw mask (flags 0 and 2, above MaxValue as a number) comes back unchanged.
+        Achievement loaded = new Achievement(data) { SavedValue = played.SavedValue };
+        Assert.Equal(played.SavedValue, loaded.SavedValue);
+        Assert.Equal(2, loaded.Value);
+        loaded.SavedValue = -1;
+        Assert.True(loaded.IsCollected());
+    }
 }
