@@ -19,8 +19,7 @@ public class GardenBuy : MonoBehaviour
     private void OnEnable()
     {
         var nextSlot = User.Instance.GardenSlots + 1;
-        // The label is computed only on enable, so it is not refreshed after a purchase while the
-        // object stays enabled.
+        // The label is computed on enable, and again after a purchase for the slot after it.
         TxtPrice.text = (SlotPrice * nextSlot).ToString();
 
         // Paired with the removal in OnDisable, so repeated enables do not stack handlers.
@@ -43,6 +42,7 @@ public class GardenBuy : MonoBehaviour
 
         User.Instance.Gems -= SlotPrice * nextSlot;
         User.Instance.GardenSlots = nextSlot;
+        TxtPrice.text = (SlotPrice * (nextSlot + 1)).ToString();
         SaveManager.Instance.SaveAccount();
 
         if (OnSlotBougth != null)

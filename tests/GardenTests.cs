@@ -114,4 +114,32 @@ public class GardenTests
         Assert.Equal(50, (int)saved["Gems"]);
         Assert.Equal(2, (int)saved["Garden"]["Slots"]);
     }
+
+    [Fact]
+    public void TheSlotPriceShownAfterABuyIsTheNextOnes()
+    {
+        // One slot, two missions: after the second slot is bought, the third is offered for 75.
+        string folder = Player((data, account) =>
+        {
+            foreach (string pet in new[] { "G1", "G2", "G3" })
+            {
+                ServerSeed.Retire(data, account, pet, "Pet" + pet, pet == "G3" ? 5 : 40);
+            }
+            foreach (string pet in new[] { "G1", "G2" })
+            {
+                ((JArray)data["Missions"]).Add(new JObject
+                {
+                    ["Uid"] = "M" + pet, ["Account"] = account["Uid"], ["Pet"] = pet, ["Type"] = "H2", ["Ads"] = 0,
+                    ["Date"] = ServerSeed.Date(System.DateTime.Now), ["End"] = ServerSeed.Date(System.DateTime.Now.AddHours(2))
+                });
+            }
+            account["Gems"] = 200;
+        });
+        string[] steps = Steps(HostRun.Run(ServerSeed.WaitForMain + "click GardenButton\nclick BtnActions\nclick ItemPrefab(Clone)#2\nwait 2\n"
+                                           + "ls GardenDialog/Pet\nclick BtnBuy\nls GardenDialog/Pet\n", folder));
+        Assert.Contains("PetName \"PetG3\"", steps[6]);
+        Assert.Contains("TxtPrice \"50\"", steps[6]);
+        Assert.Contains("TxtPrice \"75\"", steps[8]);
+        Assert.Equal(150, (int)ServerSeed.Account(folder)["Gems"]);
+    }
 }
