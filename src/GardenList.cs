@@ -186,8 +186,10 @@ public class GardenList : MonoBehaviour
 
     private void Clean()
     {
+        // Hidden at once, so that the lookups before the end of the frame skip the removed items.
         foreach (Transform child in List.transform)
         {
+            child.gameObject.SetActive(false);
             Destroy(child.gameObject);
         }
     }

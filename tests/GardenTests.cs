@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
+using Com.Pelnerix.Dofuspets.Swagger.Model;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>Issue 24: the garden of retired pets, their missions and gifts, the slots.</summary>
@@ -141,5 +144,41 @@ public class GardenTests
         Assert.Contains("TxtPrice \"50\"", steps[6]);
         Assert.Contains("TxtPrice \"75\"", steps[8]);
         Assert.Equal(150, (int)ServerSeed.Account(folder)["Gems"]);
+    }
+}
+
+/// <summary>Issue 47: the garden's list filled again, in the game of this test process.</summary>
+[Collection("InProcessGame")]
+public class GardenListInProcessTests
+{
+    private static GardenPet Pet(string uid, int daysOld)
+    {
+        return new GardenPet
+        {
+            Uid = uid, Creation = new Creation { Name = uid, Breed = 0, BirthDate = ServerSeed.Date(System.DateTime.Now.AddDays(-daysOld)) },
+            Evolution = new Evolution { Age = 4, Type = 1 }, Customization = new Customization()
+        };
+    }
+
+    [Fact]
+    public void AListFilledAgainSelectsOneOfItsNewPets()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            GardenList list = new GameObject("GardenList").AddComponent<GardenList>();
+            // Its own request finds no pet in this player's garden: the box that says so is closed.
+            string box = "";
+            for (int i = 0; i < 5 && !box.Contains("Message \""); i++)
+                box = InProcess.Run("wait 1\nls MessageBox");
+            InProcess.Run("click OK");
+            GardenListItem picked = null;
+            list.OnSelected = item => picked = item;
+            list.FillWith(new List<GardenPet> { Pet("Young", 1) });
+            list.FillWith(new List<GardenPet> { Pet("Elder", 40) });
+            Assert.Equal("Elder", picked.Pet.Uid);
+            Object.Destroy(list.gameObject);
+            InProcess.Run("wait 1");
+        }
     }
 }
