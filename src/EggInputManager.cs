@@ -22,7 +22,7 @@ public class EggInputManager : MonoBehaviour {
     private void ProcessTouchDeviceInput() {
         if (Input.touchCount <= 0)
             return;
-        var over = EventSystem.current.IsPointerOverGameObject();
+        var over = EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId);
         // Skips the frame when the EventSystem reports the pointer over UI.
         if (over)
             return;
