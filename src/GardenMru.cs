@@ -25,7 +25,7 @@ public class GardenMru : MonoBehaviour
     void Awake()
     {
         // One full turn every 60 seconds, looping forever.
-        Circle.transform.DORotate(Vector3.forward * 360, 60).SetLoops(-1);
+        Circle.transform.DORotate(Vector3.forward * 360, 60, RotateMode.FastBeyond360).SetLoops(-1);
 
         _buttons = Actions.GetComponentsInChildren<GardenMissionButton>();
     }
