@@ -250,7 +250,7 @@ public static class PetReloader
 
 		// Dirtiness grows half as fast while the sick state is SickDiarrhea.
 		float dirtinessModifier = restTime / PetSettingsHandler.Instance.PetSettings.DIRTINESS_DURATION / (petDataControllerCopy.GetSickStateId() == PetStates.SickDiarrhea ? 2 : 1);
-		float dirtinessCount = (oldPooCount + petDataControllerCopy.PooCount) / 2;
+		float dirtinessCount = (oldPooCount + petDataControllerCopy.PooCount) / 2f;
 		petDataControllerCopy.Dirtiness += dirtinessCount * dirtinessModifier;
 		petDataControllerCopy.DirtinessTendency += dirtinessCount * dirtinessModifier;
 		
