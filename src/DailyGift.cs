@@ -127,6 +127,8 @@ public class DailyGift : MonoBehaviour, IPointerClickHandler
 
                 yield return new WaitForSeconds(0.25f);
             }
+            else
+                Destroy(gift.ItemGo);
         }
 
         transform.DOScale(new Vector3(baseGiftScale, baseGiftScale, 1f), 0.125f);
@@ -237,7 +239,7 @@ public class DailyGift : MonoBehaviour, IPointerClickHandler
         go.transform.position = transform.position + Vector3.forward * 0.1f;
         var position = go.transform.position;
         // Lands within 2 units and never below the start height. The fade starts at 0.5 s, so the
-        // gift vanishes before the 1 s jump ends.
+        // gift vanishes before the 1 s jump ends, and is destroyed then.
         Vector2 insideUnitCircle = UnityEngine.Random.insideUnitCircle * 2f;
         float jumpPower = UnityEngine.Random.Range(2f, 2.5f);
         Vector3 endValue =
@@ -247,6 +249,7 @@ public class DailyGift : MonoBehaviour, IPointerClickHandler
         go.transform.DOJump(endValue, jumpPower, 1, 1f);
         yield return new WaitForSeconds(0.5f);
         DOTween.ToAlpha(() => spriteRenderer.color, x => spriteRenderer.color = x, 0f, 0.25f);
+        Destroy(go, 0.5f);
     }
 
     public struct GiftItem
