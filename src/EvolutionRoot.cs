@@ -69,7 +69,7 @@ public class EvolutionRoot : MonoBehaviour
 
         if (data.CurrentLocalEvolution.AgeType == AgeType.GARDEN)
         {
-            EvolutionTitleText.text = "IDENTITY_finalised";
+            EvolutionTitleText.text = TranslationBase.Instance.GetTranslationFor("IDENTITY_finalised");
         }
 
         EvolutionText.text = TranslationBase.Instance.GetTranslationFor("FormatedDayHourSecond",
