@@ -81,7 +81,7 @@ public class GardenMissionLooter
                                  .Where(i => i.GardenMissionExclusive)
                                  .ToList();
 
-        _dialog.AddItem(customs[(int)UnityEngine.Random.Range(0f, customs.Count)], 1);
+        _dialog.AddItem(customs[UnityEngine.Random.Range(0, customs.Count)], 1);
     }
 
     private void AddDecoration()
@@ -96,7 +96,7 @@ public class GardenMissionLooter
                                      .Where(i => i.GardenMissionExclusive)
                                      .ToList();
 
-        _dialog.AddItem(decorations[(int)UnityEngine.Random.Range(0f, decorations.Count)], 1);
+        _dialog.AddItem(decorations[UnityEngine.Random.Range(0, decorations.Count)], 1);
     }
 
     /// <summary>
