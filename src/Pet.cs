@@ -1152,7 +1152,7 @@ public class Pet : MonoBehaviour, PetDataListener
         // A null position is ignored without any change.
         if (position != null)
         {
-            _petDataController.Happiness += _petDataController.CurrentLocalEvolution.CleanHappinessFactor * PetSettingsHandler.Instance.PetSettings.CLEAN_HAPPINESS_MALUS;
+            _petDataController.Happiness += _petDataController.CurrentLocalEvolution.CleanHappinessFactor * PetSettingsHandler.Instance.PetSettings.CLEAN_HAPPINESS_BONUS;
             _petDataController.Beauty += PetSettingsHandler.Instance.PetSettings.CLEAN_BEAUTY_BONUS;
             _petDataController.PooPositions.Remove(position);
             PetAnimationHandler.UpdateStaticAnim();
