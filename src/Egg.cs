@@ -33,6 +33,10 @@ public class Egg : MonoBehaviour {
         _shakeTween = transform.DOShakeScale(1f, 0.1f).SetAutoKill(false).Pause();
     }
 
+    private void OnDestroy() {
+        _shakeTween.Kill();
+    }
+
     public void OnTouch() {
         _shakeTween.Restart();
         // Taps during a touch animation only shake the egg.
