@@ -54,6 +54,11 @@ public class GardenDialog : MonoBehaviour
         StartCoroutine(PlayStars());
     }
 
+    private void OnDestroy()
+    {
+        _planetRotateSequence.Kill();
+    }
+
     public void SwitchToGarden()
     {
         Mode = GardenDialogMode.Garden;
