@@ -50,6 +50,11 @@ public class GardenListItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
                                   .Pause();
     }
 
+    private void OnDestroy()
+    {
+        _tooltipSequence.Kill();
+    }
+
     public void Init(GardenPet pet)
     {
         Pet = pet;
