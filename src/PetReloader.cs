@@ -148,11 +148,11 @@ public static class PetReloader
 			bool sleepTime = (energy - petDataControllerCopy.Energy) > 0;
 			if(sleepTime)
 			{
-				petDataControllerCopy.AddState(PetStates.SleepTime);
 				// while energy = 0, it will be increase by max bonus, The excess time is evaluated with this mechanic
 				var excessTime = replayDuration - (petDataControllerCopy.Energy * evolution.EnergyDelay) / Math.Abs(petDataControllerCopy.GetCurrentEnergyBonus());
+				petDataControllerCopy.AddState(PetStates.SleepTime);
 				var bonus = petDataControllerCopy.GetCurrentEnergyBonus();
-				petDataControllerCopy.Energy += (bonus * excessTime) / evolution.EnergyDelay;
+				petDataControllerCopy.Energy = (bonus * excessTime) / evolution.EnergyDelay;
 			}
 			else
 			{
@@ -250,7 +250,7 @@ public static class PetReloader
 
 		// Dirtiness grows half as fast while the sick state is SickDiarrhea.
 		float dirtinessModifier = restTime / PetSettingsHandler.Instance.PetSettings.DIRTINESS_DURATION / (petDataControllerCopy.GetSickStateId() == PetStates.SickDiarrhea ? 2 : 1);
-		float dirtinessCount = (oldPooCount + petDataControllerCopy.PooCount) / 2;
+		float dirtinessCount = (oldPooCount + petDataControllerCopy.PooCount) / 2f;
 		petDataControllerCopy.Dirtiness += dirtinessCount * dirtinessModifier;
 		petDataControllerCopy.DirtinessTendency += dirtinessCount * dirtinessModifier;
 		

@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
+using Com.Pelnerix.Dofuspets.Swagger.Model;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>Issue 24: the garden of retired pets, their missions and gifts, the slots.</summary>
@@ -113,5 +116,69 @@ public class GardenTests
         JObject saved = ServerSeed.Account(folder);
         Assert.Equal(50, (int)saved["Gems"]);
         Assert.Equal(2, (int)saved["Garden"]["Slots"]);
+    }
+
+    [Fact]
+    public void TheSlotPriceShownAfterABuyIsTheNextOnes()
+    {
+        // One slot, two missions: after the second slot is bought, the third is offered for 75.
+        string folder = Player((data, account) =>
+        {
+            foreach (string pet in new[] { "G1", "G2", "G3" })
+            {
+                ServerSeed.Retire(data, account, pet, "Pet" + pet, pet == "G3" ? 5 : 40);
+            }
+            foreach (string pet in new[] { "G1", "G2" })
+            {
+                ((JArray)data["Missions"]).Add(new JObject
+                {
+                    ["Uid"] = "M" + pet, ["Account"] = account["Uid"], ["Pet"] = pet, ["Type"] = "H2", ["Ads"] = 0,
+                    ["Date"] = ServerSeed.Date(System.DateTime.Now), ["End"] = ServerSeed.Date(System.DateTime.Now.AddHours(2))
+                });
+            }
+            account["Gems"] = 200;
+        });
+        string[] steps = Steps(HostRun.Run(ServerSeed.WaitForMain + "click GardenButton\nclick BtnActions\nclick ItemPrefab(Clone)#2\nwait 2\n"
+                                           + "ls GardenDialog/Pet\nclick BtnBuy\nls GardenDialog/Pet\n", folder));
+        Assert.Contains("PetName \"PetG3\"", steps[6]);
+        Assert.Contains("TxtPrice \"50\"", steps[6]);
+        Assert.Contains("TxtPrice \"75\"", steps[8]);
+        Assert.Equal(150, (int)ServerSeed.Account(folder)["Gems"]);
+    }
+}
+
+/// <summary>Issue 47: the garden's list filled again, in the game of this test process.</summary>
+[Collection("InProcessGame")]
+public class GardenListInProcessTests
+{
+    private static GardenPet Pet(string uid, int daysOld)
+    {
+        return new GardenPet
+        {
+            Uid = uid, Creation = new Creation { Name = uid, Breed = 0, BirthDate = ServerSeed.Date(System.DateTime.Now.AddDays(-daysOld)) },
+            Evolution = new Evolution { Age = 4, Type = 1 }, Customization = new Customization()
+        };
+    }
+
+    [Fact]
+    public void AListFilledAgainSelectsOneOfItsNewPets()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            GardenList list = new GameObject("GardenList").AddComponent<GardenList>();
+            // Its own request finds no pet in this player's garden: the box that says so is closed.
+            string box = "";
+            for (int i = 0; i < 5 && !box.Contains("Message \""); i++)
+                box = InProcess.Run("wait 1\nls MessageBox");
+            InProcess.Run("click OK");
+            GardenListItem picked = null;
+            list.OnSelected = item => picked = item;
+            list.FillWith(new List<GardenPet> { Pet("Young", 1) });
+            list.FillWith(new List<GardenPet> { Pet("Elder", 40) });
+            Assert.Equal("Elder", picked.Pet.Uid);
+            Object.Destroy(list.gameObject);
+            InProcess.Run("wait 1");
+        }
     }
 }

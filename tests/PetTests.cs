@@ -129,6 +129,20 @@ public class PetLifeTests
     }
 
     [Fact]
+    public void AnExhaustedPetSleepsOffTheRestOfItsTimeAway()
+    {
+        // 10 points of energy last a baby 4320 s awake; the other 6480 s of 3 h, asleep, give 4
+        // points per 432 s: 60.
+        string folder = PetWorld.With((pet, account) =>
+        {
+            pet["SaveDate"] = DateTime.Now.AddHours(-3).ToString("yyyy-MM-ddTHH:mm:ss.fffffffzzz");
+            pet["Meters"]["Energy"] = 10;
+        });
+        string listing = PetWorld.Steps(HostRun.Run("wait 1\nls InGameUIController\n", folder))[2];
+        Assert.InRange(PetWorld.Gauge(listing, "Energy"), 59.5f, 60.6f);
+    }
+
+    [Fact]
     public void AFullEvolutionGaugeEvolvesThePetOnATap()
     {
         string folder = PetWorld.With((pet, account) => pet["Meters"]["Evolution"] = 100);
@@ -209,5 +223,26 @@ public class PetLifeTests
         string[] steps = PetWorld.Steps(HostRun.Run("wait 1\ntap 540 480\nwait 4\nls Tutos\nwait 30\n", folder));
         Assert.Contains("Bubble [button]", steps[4]);
         Assert.Contains("Pet is dreaming", steps[3] + steps[5]);
+    }
+}
+
+/// <summary>Issue 47: the pet's data read again from the server, in the game of this test process.</summary>
+[Collection("InProcessGame")]
+public class PetDataInProcessTests
+{
+    [Fact]
+    public void APetReadTwiceFromTheServerKeepsOneSkinASlotAndIsSentBack()
+    {
+        lock (InProcess.Lock)
+        {
+            InProcess.Start();
+            var menkoi = GameHandler.Instance.PetDataController.PetData.ToNetwork();
+            menkoi.Customization.Hat = 300;
+            PetData pet = new PetData();
+            pet.FromNetwork(menkoi);
+            pet.FromNetwork(menkoi);
+            Assert.Single(pet.Skins);
+            Assert.Equal(300, pet.ToNetwork().Customization.Hat);
+        }
     }
 }
