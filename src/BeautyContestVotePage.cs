@@ -258,12 +258,15 @@ public class BeautyContestVotePage : MonoBehaviour
 
     public void VoteForLeft()
     {
-        VoteFor(_pair[0], BeautyContextPetViewLeft);
+        // No pair has been received yet (its request failed): nothing to vote for.
+        if (_pair != null)
+            VoteFor(_pair[0], BeautyContextPetViewLeft);
     }
 
     public void VoteForRight()
     {
-        VoteFor(_pair[1], BeautyContextPetViewRight);
+        if (_pair != null)
+            VoteFor(_pair[1], BeautyContextPetViewRight);
     }
 
     private void UpdateVoteBonusButtons()

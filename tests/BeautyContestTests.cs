@@ -197,3 +197,58 @@ public class BeautyContestTests
         Assert.Equal(1, manager.GetSubLeagueFromElo(799));
     }
 }
+
+/// <summary>The contest's vote page and camera, in the game of this test process: its player is the only entry, so no pair comes.</summary>
+[Collection("InProcessGame")]
+public class BeautyContestPageTests
+{
+    private const string Vote = "BeautyContestSceneController/BeautyContestUIRoot/VotePage/";
+
+    /// <summary>From main, the contest with these votes left today (the box of the missing pair closed).</summary>
+    private static void Open(int votes)
+    {
+        InProcess.Start();
+        User.Instance.BeautyContestVoteCount = votes;
+        User.Instance.BeautyContestVoteStartDate = DateTime.Today;
+        User.Instance.BeautyContestVoteBonusMask = 0;
+        Assert.Contains("scene: Scenes/main", InProcess.Run("ls"));
+        Assert.Contains("Not enough pets in the contest yet.", InProcess.Run("click BeautyContestButton\nls MessageBox"));
+        CloseBoxes();
+    }
+
+    private static void CloseBoxes()
+    {
+        for (int i = 0; i < 6 && InProcess.Run("ls MessageBox").Contains("Message \""); i++)
+            InProcess.Run("click OK");
+    }
+
+    /// <summary>Back to main (each page shown again asks for a pair again: its box first).</summary>
+    private static void Leave()
+    {
+        for (int i = 0; i < 6 && !InProcess.Run("ls").Contains("scene: Scenes/main"); i++)
+        {
+            CloseBoxes();
+            InProcess.Run("key Escape\nwait 3");
+        }
+    }
+
+    [Fact]
+    public void AVoteTapWithNoPairDoesNothing()
+    {
+        lock (InProcess.Lock)
+        {
+            Open(10);
+            try
+            {
+                string output = InProcess.Run("ls " + Vote + "VoteLeft\nclick " + Vote + "VoteLeft\nclick " + Vote + "VoteRight\nls " + Vote + "VoteCountText");
+                Assert.Contains("VoteLeft [button]", output);
+                Assert.DoesNotContain("[exception]", output);
+                Assert.Contains("VoteCountText \"Votes restants : 10\"", output);
+            }
+            finally
+            {
+                Leave();
+            }
+        }
+    }
+}
