@@ -428,18 +428,20 @@ public class BeautyContestVotePage : MonoBehaviour
         if (!AdManager.Instance.IsAdAvailable() || _displayingAd)
             return;
 
-        // Blocks repeated taps while the video is up. It is cleared only in RefillVoteCount.
+        // Blocks repeated taps while the video is up. It is cleared in RefillVoteCount, or when
+        // the video fails.
         _displayingAd = true;
-        // The ad use is recorded before the video is shown.
-        if (!GetCurrentAdStatus(true))
+        // The ad use is recorded once the video has rewarded the player.
+        if (!GetCurrentAdStatus())
         {
             return;
         }
 
         AdManager.Instance.ShowRewardedVideo(p =>
         {
+            GetCurrentAdStatus(true);
             RefillVoteCount();
-        }, null, null);
+        }, () => _displayingAd = false, null);
     }
 
     private void VoteFor(BeautyContestCandidate beautyContestCandidate, BeautyContestPetView beautyContextPetViewLeft)

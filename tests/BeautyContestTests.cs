@@ -251,4 +251,29 @@ public class BeautyContestPageTests
             }
         }
     }
+
+    [Fact]
+    public void AFailedAdLeavesItsTierForTheNextAd()
+    {
+        lock (InProcess.Lock)
+        {
+            Open(0);
+            FieldInfo appKey = typeof(IronSource).GetField("_appKey", BindingFlags.NonPublic | BindingFlags.Instance);
+            object key = appKey.GetValue(IronSource.Agent);
+            try
+            {
+                // The first video fails to show; the second is watched.
+                appKey.SetValue(IronSource.Agent, null);
+                InProcess.Run("click " + Vote + "VoteRefillAd");
+                appKey.SetValue(IronSource.Agent, key);
+                Assert.Contains("VoteCountText \"Votes restants : 10\"", InProcess.Run("click " + Vote + "VoteRefillAd\nls " + Vote + "VoteCountText"));
+                Assert.Equal(1 << 4, User.Instance.BeautyContestVoteBonusMask & (7 << 4));
+            }
+            finally
+            {
+                appKey.SetValue(IronSource.Agent, key);
+                Leave();
+            }
+        }
+    }
 }
