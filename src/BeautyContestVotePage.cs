@@ -245,6 +245,9 @@ public class BeautyContestVotePage : MonoBehaviour
         // 18:15:30 gives 05:44:30. Days are not shown, and each field is clamped at 0 once the
         // time has passed.
         var timeSpan = User.Instance.BeautyContestVoteStartDate.AddDays(1) - DateTime.Now;
+        // Once the refill time has passed, the date check runs again and refills the votes.
+        if (timeSpan <= TimeSpan.Zero)
+            CheckVoteCountDates();
 
         FreeVoteInText.text = "Votes gratuits dans : " + string.Format("{0:00}:{1:00}:{2:00}", Math.Max(0, timeSpan.Hours), Math.Max(0, timeSpan.Minutes), Math.Max(0, timeSpan.Seconds));
     }

@@ -253,6 +253,25 @@ public class BeautyContestPageTests
     }
 
     [Fact]
+    public void VotesRefillWhenTheDayEndsWithThePageOpen()
+    {
+        lock (InProcess.Lock)
+        {
+            Open(0);
+            try
+            {
+                Assert.DoesNotContain("Votes restants", InProcess.Run("ls " + Vote + "VoteCountText"));
+                User.Instance.BeautyContestVoteStartDate = DateTime.Today.AddDays(-1);
+                Assert.Contains("VoteCountText \"Votes restants : 10\"", InProcess.Run("wait 2\nls " + Vote + "VoteCountText"));
+            }
+            finally
+            {
+                Leave();
+            }
+        }
+    }
+
+    [Fact]
     public void AFailedAdLeavesItsTierForTheNextAd()
     {
         lock (InProcess.Lock)
