@@ -27,6 +27,7 @@ public class VersusCreateFriend : MonoBehaviour
 
 	Friend _friend;
 	List<Domination> _dominations;
+	int? _game;
 	Action _callback;
 
 	/// <summary>
@@ -93,15 +94,20 @@ public class VersusCreateFriend : MonoBehaviour
 	{
 		_dominations = dom;
 
-		// Defaults to the first listed game. First() throws if the game list is empty.
+		// Shows the game chosen while the row was loading, else the first listed game. First()
+		// throws if the game list is empty.
 		var firstGame = MiniGameLibrary.Instance.MiniGameList.MiniGameInfosList.First().Id;
-		ChangeCurrentGame(firstGame);
+		ChangeCurrentGame(_game ?? firstGame);
 
 		_callback();
 	}
 
 	public void ChangeCurrentGame(int game)
 	{
+		// A row still loading keeps the game for InitDomination.
+		_game = game;
+		if (_dominations == null) return;
+
 		// Having no record for this game resets the row to a hidden medal and "-".
 		var domination = _dominations.FirstOrDefault(d => d.Game == game && d.Game != null);
 		if (domination == null)

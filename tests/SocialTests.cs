@@ -497,3 +497,51 @@ public class SocialTests
         Assert.Empty(Store(server)["VersusResults"]);
     }
 }
+
+/// <summary>A friend row of the versus create tab, in the game of this test process.</summary>
+[Collection("InProcessGame")]
+public class VersusRowTests
+{
+    [Fact]
+    public void AGameChosenWhileTheRowLoadsIsTheOneItShows()
+    {
+        lock (InProcess.Lock)
+        {
+            string folder = InProcess.Start();
+            // The player dominates F1 at the second game (once the game's own request has let go of the store).
+            int second = MiniGameLibrary.Instance.MiniGameList.MiniGameInfosList[1].Id;
+            string file = Path.Combine(folder, "server.json");
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    JObject data = JObject.Parse(File.ReadAllText(file));
+                    ((JArray)data["Dominations"]).Add(new JObject { ["Game"] = second, ["AccountWin"] = User.Instance.Uid, ["AccountLose"] = "F1", ["Score"] = 42 });
+                    File.WriteAllText(file, data.ToString());
+                    break;
+                }
+                catch (IOException) when (attempt < 100)
+                {
+                    System.Threading.Thread.Sleep(50);
+                }
+            }
+
+            var row = new UnityEngine.GameObject("VersusRow").AddComponent<VersusCreateFriend>();
+            bool loaded = false;
+            row.InitWith(new Com.Pelnerix.Dofuspets.Swagger.Model.Friend { Account = "F1", NickName = "Fox", Pelnerix = 1 }, () => loaded = true);
+            try
+            {
+                row.ChangeCurrentGame(second);
+                // (The row loads avatar, pet, then dominations, each a request of its own.)
+                for (int i = 0; i < 20 && !loaded; i++)
+                    InProcess.Run("wait 0.5");
+                Assert.True(loaded);
+                Assert.Equal("42", row.DominationScore.text);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(row.gameObject);
+            }
+        }
+    }
+}
