@@ -182,7 +182,7 @@ public class PelnerixApi {
 		var api = new GameApi(this.ApiClient);
 		// The session id and timestamp are read each time the request runs, so a retry after a
 		// timeout carries a fresh time.
-		return new ApiVoidBuilder(() => api.SendEvent(DofusPetsGameId, this.GameSessionId, eventId, data, DateTime.UtcNow));
+		return new ApiVoidBuilder(() => api.SendEvent(DofusPetsGameId, this.GameSessionId, eventId, data, DateTime.Now));
 	}
 
 	public ApiResultBuilder<RShopApi<ShopBuyResult>> ShopBuy(long articleId, long quantity, float? amount, string currency) {
