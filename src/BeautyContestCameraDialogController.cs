@@ -82,7 +82,7 @@ public class BeautyContestCameraDialogController : MonoBehaviour
         PetView.InitPet(_beautyContestPet);
 
         // Rotate smiley circle
-        SmileysCircle.transform.DORotate(Vector3.forward * 360, 60, RotateMode.Fast).SetLoops(-1);
+        SmileysCircle.transform.DORotate(Vector3.forward * 360, 60, RotateMode.FastBeyond360).SetLoops(-1);
 
         // Attach smiley clicked callback
         var smileyButtons = SmileysParent.GetComponentsInChildren<SmileyButton>();

@@ -295,4 +295,23 @@ public class BeautyContestPageTests
             }
         }
     }
+
+    [Fact]
+    public void TheCameraSmileyCircleTurns()
+    {
+        lock (InProcess.Lock)
+        {
+            Open(10);
+            try
+            {
+                InProcess.Run("click CameraModeButton\nwait 3");
+                float angle = UnityEngine.Object.FindObjectOfType<BeautyContestCameraDialogController>().SmileysCircle.transform.eulerAngles.z;
+                Assert.InRange(angle, 1f, 359f);
+            }
+            finally
+            {
+                Leave();
+            }
+        }
+    }
 }
