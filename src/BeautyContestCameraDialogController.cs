@@ -176,7 +176,7 @@ public class BeautyContestCameraDialogController : MonoBehaviour
                     BeautyContestDialogController.Instance.HomePageRoot.SetTempCandidatePet(_beautyContestPet);
 
                     MenuCanvasGroup.DOFade(1, 0.25f);
-                    SmileyCanvasGroup.DOFade(1, 0.25f);
+                    SmileyCanvasGroup.DOFade(_visibility ? 1 : 0, 0.25f);
                     _screenShotRunning = false;
                 });
         });
