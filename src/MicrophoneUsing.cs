@@ -15,8 +15,8 @@ public class MicrophoneUsing : MonoBehaviour
 
 	public void Record()
 	{
-		// Loops a 10-second clip at 44100 Hz, overwriting the oldest audio.
-		record = Microphone.Start("Built-in Microphone", true, 10, 44100);
+		// Loops a 10-second clip at 44100 Hz from the default device, overwriting the oldest audio.
+		record = Microphone.Start(null, true, 10, 44100);
 	}
 
 	public void Play()

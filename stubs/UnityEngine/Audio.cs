@@ -77,6 +77,8 @@ namespace UnityEngine
 
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {
+            // As the engine: a name that is not one of the devices records nothing (null is the default device).
+            if (deviceName != null && System.Array.IndexOf(devices, deviceName) < 0) return null;
             Recording.Add(deviceName ?? "");
             return AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);
         }
