@@ -43,6 +43,7 @@ public class BeautyContestLeaderboardPage : MonoBehaviour
     public List<Button> LeagueButtons = new List<Button>();
 
     private GameObject _loadingCanvas;
+    private BeautyContestLeaderboardCandidate _selectedCandidate;
     void Start()
     {
         _fakePet.PetData = new PetData();
@@ -251,6 +252,9 @@ public class BeautyContestLeaderboardPage : MonoBehaviour
     private void SelectCandidate(BeautyContestLeaderboardCandidate beautyContestLeaderboardCandidate)
     {
         var pet = beautyContestLeaderboardCandidate.Pet;
+        if (_selectedCandidate)
+            _selectedCandidate.Selected(false);
+        _selectedCandidate = beautyContestLeaderboardCandidate;
         _fakePet.PetData.Age = pet.Evolution.Age.GetValueOrDefault();
         _fakePet.PetData.EvolutionTypeId = pet.Evolution.Type.GetValueOrDefault();
         _fakePet.PetData.MenkoiTypeId = pet.Creation.Breed.GetValueOrDefault();
