@@ -74,8 +74,12 @@ public class FriendsWaitingPanel : MonoBehaviour
 		DofusPetsApi.Instance.FriendAccept(friend.Friend.Pelnerix.GetValueOrDefault())
 			.OnSuccess(() =>
 				{
-					_btnGroup.Buttons.Remove(friend.GetComponent<SelectionButton>());
-					Destroy(friend.gameObject);
+					// The row is gone if the panel was rebuilt while the call was pending.
+					if (friend)
+					{
+						_btnGroup.Buttons.Remove(friend.GetComponent<SelectionButton>());
+						Destroy(friend.gameObject);
+					}
 					// The badge counts this same list, so removing here lowers it on its next
 					// poll.
 					FriendsManager.Instance.Requests().Remove(friend.Friend);
@@ -110,8 +114,12 @@ public class FriendsWaitingPanel : MonoBehaviour
 		DofusPetsApi.Instance.FriendRefuse(friend.Friend.Pelnerix.GetValueOrDefault())
 			.OnSuccess(() =>
 				{
-					_btnGroup.Buttons.Remove(friend.GetComponent<SelectionButton>());
-					Destroy(friend.gameObject);
+					// The row is gone if the panel was rebuilt while the call was pending.
+					if (friend)
+					{
+						_btnGroup.Buttons.Remove(friend.GetComponent<SelectionButton>());
+						Destroy(friend.gameObject);
+					}
 					FriendsManager.Instance.Requests().Remove(friend.Friend);
 					if (List.transform.childCount <= 1)
 					{
