@@ -145,6 +145,7 @@ public class LoginGlobal
         // then takes the guest key path instead of logging in with the password again.
         PlayerPrefs.SetString(PrefPelnerixGuestApiKey, apiKey.Key);
         PlayerPrefs.SetString(PrefPelnerixGuestRefreshToken, apiKey.RefreshToken);
+        PlayerPrefs.Save();
 
         CreateToken();
     }
