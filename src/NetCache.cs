@@ -243,7 +243,9 @@ public class NetCache {
         Texture2D texture = new Texture2D(96, 96);
         www.LoadImageIntoTexture(texture);
         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-        _dofusPetsAvatars[pelnerixId] = sprite;
+        // A failed download is handed on but not kept, so the next call tries again.
+        if (string.IsNullOrEmpty(www.error))
+            _dofusPetsAvatars[pelnerixId] = sprite;
         callback.Invoke(sprite);
     }
 
@@ -265,7 +267,8 @@ public class NetCache {
         Texture2D texture = new Texture2D(96, 96);
         www.LoadImageIntoTexture(texture);
         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-        _dofusAvatars[pelnerixId] = sprite;
+        if (string.IsNullOrEmpty(www.error))
+            _dofusAvatars[pelnerixId] = sprite;
         callback.Invoke(sprite);
     }
 }
