@@ -82,7 +82,7 @@ public class BeautyContestCameraDialogController : MonoBehaviour
         PetView.InitPet(_beautyContestPet);
 
         // Rotate smiley circle
-        SmileysCircle.transform.DORotate(Vector3.forward * 360, 60, RotateMode.Fast).SetLoops(-1);
+        SmileysCircle.transform.DORotate(Vector3.forward * 360, 60, RotateMode.FastBeyond360).SetLoops(-1);
 
         // Attach smiley clicked callback
         var smileyButtons = SmileysParent.GetComponentsInChildren<SmileyButton>();
@@ -176,7 +176,7 @@ public class BeautyContestCameraDialogController : MonoBehaviour
                     BeautyContestDialogController.Instance.HomePageRoot.SetTempCandidatePet(_beautyContestPet);
 
                     MenuCanvasGroup.DOFade(1, 0.25f);
-                    SmileyCanvasGroup.DOFade(1, 0.25f);
+                    SmileyCanvasGroup.DOFade(_visibility ? 1 : 0, 0.25f);
                     _screenShotRunning = false;
                 });
         });

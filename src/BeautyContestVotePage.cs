@@ -245,6 +245,9 @@ public class BeautyContestVotePage : MonoBehaviour
         // 18:15:30 gives 05:44:30. Days are not shown, and each field is clamped at 0 once the
         // time has passed.
         var timeSpan = User.Instance.BeautyContestVoteStartDate.AddDays(1) - DateTime.Now;
+        // Once the refill time has passed, the date check runs again and refills the votes.
+        if (timeSpan <= TimeSpan.Zero)
+            CheckVoteCountDates();
 
         FreeVoteInText.text = "Votes gratuits dans : " + string.Format("{0:00}:{1:00}:{2:00}", Math.Max(0, timeSpan.Hours), Math.Max(0, timeSpan.Minutes), Math.Max(0, timeSpan.Seconds));
     }
@@ -258,12 +261,15 @@ public class BeautyContestVotePage : MonoBehaviour
 
     public void VoteForLeft()
     {
-        VoteFor(_pair[0], BeautyContextPetViewLeft);
+        // No pair has been received yet (its request failed): nothing to vote for.
+        if (_pair != null)
+            VoteFor(_pair[0], BeautyContextPetViewLeft);
     }
 
     public void VoteForRight()
     {
-        VoteFor(_pair[1], BeautyContextPetViewRight);
+        if (_pair != null)
+            VoteFor(_pair[1], BeautyContextPetViewRight);
     }
 
     private void UpdateVoteBonusButtons()
@@ -425,18 +431,20 @@ public class BeautyContestVotePage : MonoBehaviour
         if (!AdManager.Instance.IsAdAvailable() || _displayingAd)
             return;
 
-        // Blocks repeated taps while the video is up. It is cleared only in RefillVoteCount.
+        // Blocks repeated taps while the video is up. It is cleared in RefillVoteCount, or when
+        // the video fails.
         _displayingAd = true;
-        // The ad use is recorded before the video is shown.
-        if (!GetCurrentAdStatus(true))
+        // The ad use is recorded once the video has rewarded the player.
+        if (!GetCurrentAdStatus())
         {
             return;
         }
 
         AdManager.Instance.ShowRewardedVideo(p =>
         {
+            GetCurrentAdStatus(true);
             RefillVoteCount();
-        }, null, null);
+        }, () => _displayingAd = false, null);
     }
 
     private void VoteFor(BeautyContestCandidate beautyContestCandidate, BeautyContestPetView beautyContextPetViewLeft)
