@@ -15,6 +15,7 @@ public class VersusCreateFriendPanel : MonoBehaviour
 	public event Action<Friend> OnCreateVersus;
 
 	SelectionButtonGroup _btnGroup;
+	int? _game;
 
 	void Awake()
 	{
@@ -60,6 +61,8 @@ public class VersusCreateFriendPanel : MonoBehaviour
 	{
 		var ui = Instantiate(FriendPrefab, List.transform, false);
 		ui.transform.localScale = Vector3.one;
+		// A row made after a game was chosen shows that game once loaded.
+		if (_game != null) ui.ChangeCurrentGame(_game.Value);
 
 		ui.InitWith(friend, callback);
 		ui.OnCreateVersus += () =>
@@ -76,6 +79,7 @@ public class VersusCreateFriendPanel : MonoBehaviour
 	/// </summary>
 	public void ChangeCurrentGame(MiniGame game)
 	{
+		_game = game.Id;
 		foreach (Transform child in List.transform)
 		{
 			var ui = child.GetComponent<VersusCreateFriend>();
