@@ -92,7 +92,7 @@ public class MiniGameRulesTests
 public class MiniGamePlacedRulesTests
 {
     /// <summary>From main, the round of game btn_game<paramref name="game"/>, started, with a rested pet.</summary>
-    private static void StartRound(int game)
+    internal static void StartRound(int game)
     {
         InProcess.Start();
         if (!InProcess.Run("ls").Contains("scene: Scenes/main"))
@@ -107,7 +107,7 @@ public class MiniGamePlacedRulesTests
     }
 
     /// <summary>Ends the round (the retry offer's quit, if it is there) and closes its end dialog; back in main.</summary>
-    private static string EndDialog()
+    internal static string EndDialog()
     {
         string end = InProcess.Run("wait 3\nls");
         if (end.Contains("RelaunchPrefab(Clone)"))

@@ -204,31 +204,13 @@ public class MiniGames2PlacedTests
     /// <summary>From main, the invader's round, started, with its formation placed and everyone's fire held.</summary>
     private static void StartInvader()
     {
-        InProcess.Start();
-        if (!InProcess.Run("ls").Contains("scene: Scenes/main"))
-        {
-            // (Left by a failed test.)
-            CommonMiniGameHandler.Instance.OnGameOver(false);
-            EndDialog();
-        }
-        GameHandler.Instance.PetDataController.PetData.Energy = 100;
-        Assert.Contains("scene: Scenes/MiniGames/Invader", InProcess.Run("wait 1\nclick PlayButton\nclick btn_game4\nclick PlayButton\ntap 540 960\nwait 3.5\nls CommonMiniGameHandler"));
+        MiniGamePlacedRulesTests.StartRound(4);
+        Assert.Contains("scene: Scenes/MiniGames/Invader", InProcess.Run("wait 2\nls CommonMiniGameHandler"));
         InvaderPet.Instance.BaseShootCountdown = 1000;
         InvaderPet.Instance.ResetShootTimer();
         InvaderGameHandler handler = InvaderGameHandler.Instance;
         handler.ShootCoolDownMin = handler.ShootCoolDownMax = handler.SpecialCoolDownMin = handler.SpecialCoolDownMax = 1000;
         InProcess.Run("wait 2");
-    }
-
-    /// <summary>Ends the round (the retry offer's quit, if it is there) and closes its end dialog; back in main.</summary>
-    private static string EndDialog()
-    {
-        string end = InProcess.Run("wait 3\nls");
-        if (end.Contains("RelaunchPrefab(Clone)"))
-            end = InProcess.Run("click QuitButton\nwait 3\nls");
-        Assert.True(end.Contains("MiniGameEndDialog(Clone)"), end);
-        Assert.Contains("scene: Scenes/main", InProcess.Run("click CloseButton\nwait 2\nls"));
-        return end;
     }
 
     [Fact]
@@ -252,7 +234,7 @@ public class MiniGames2PlacedTests
             Assert.True(monster == null);
             Assert.Equal(score + monster.Score, CommonMiniGameHandler.Instance.Score);
             CommonMiniGameHandler.Instance.OnGameOver(false);
-            EndDialog();
+            MiniGamePlacedRulesTests.EndDialog();
         }
     }
 
@@ -282,7 +264,7 @@ public class MiniGames2PlacedTests
             }
             Assert.False(InvaderPet.Instance.gameObject.activeSelf);
             CommonMiniGameHandler.Instance.OnGameOver(true);
-            Assert.Contains("VictoryPanel", EndDialog());
+            Assert.Contains("VictoryPanel", MiniGamePlacedRulesTests.EndDialog());
         }
     }
 }
