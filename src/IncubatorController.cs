@@ -323,7 +323,11 @@ public class IncubatorController : MonoBehaviour
                 () => OnPurchaseTrigger(
                     () =>
                     {
-                        OnPurchaseSuccess(() => Inventory.Instance.RemoveItem(itemId, 1));
+                        OnPurchaseSuccess(() =>
+                        {
+                            Inventory.Instance.RemoveItem(itemId, 1);
+                            SaveManager.Instance.SaveAccount();
+                        });
                     }
                 )
             );

@@ -113,7 +113,8 @@ public class InfiniteJumpGameHandler : MonoBehaviour, IMiniGameHandler
         }
         int t_score = GetScore();
         CommonMiniGameHandler.Instance.Score = t_score;
-        AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.Score, t_score);
+        if (AchievementManager.Instance != null)
+            AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.Score, t_score);
         CommonMiniGameHandler.Instance.LevelCompletion = VersusMode ? 0.5f : (win ? 1 : _levelPercent);
         _gameOver = true;
 

@@ -130,11 +130,16 @@ public class IncubatorInProcessTests
             // A box left by an earlier test (the rate prompt after a won round) goes first.
             for (int i = 0; i < 3 && InProcess.Run("ls MessageBox").Contains("Message \""); i++)
                 InProcess.Run("key Escape");
-            Inventory.Instance.AddItem(PetSettingsHandler.Instance.PetSettings.IncubatorItemId, 1);
+            int itemId = PetSettingsHandler.Instance.PetSettings.IncubatorItemId;
+            Inventory.Instance.AddItem(itemId, 1);
+            SaveManager.Instance.SaveAccount();
             string box = InProcess.Run("click IncubatorButton\nclick BuyButton\nls MessageBox\nclick YES\nkey Escape");
             string shown = System.Text.RegularExpressions.Regex.Match(box, "Message \"Order this egg\\?.*\\\\n(\\w+)\"").Groups[1].Value;
             JObject egg = (JObject)JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "server.json")))["Incubators"].Last;
             Assert.Equal(shown, (string)egg["Name"]);
+            // The spent item is saved with the order.
+            JToken saved = ServerSeed.Account(folder)["Inventory"]?[itemId.ToString()];
+            Assert.Equal(Inventory.Instance.GetItemQuantity(itemId), saved == null ? 0 : (int)saved);
         }
     }
 

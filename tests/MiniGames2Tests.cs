@@ -213,6 +213,23 @@ public class MiniGames2PlacedTests
         InProcess.Run("wait 2");
     }
 
+    /// <summary>Runs a game's own end routine through, with no achievement manager (the scene alone).</summary>
+    private static void RunWithoutAchievementManager(IEnumerator end)
+    {
+        AchievementManager manager = AchievementManager.Instance;
+        AchievementManager.Instance = null;
+        try
+        {
+            while (end.MoveNext())
+            {
+            }
+        }
+        finally
+        {
+            AchievementManager.Instance = manager;
+        }
+    }
+
     [Fact]
     public void InvaderTwoShotsOnAOneLifeMonsterInOneStepKillItOnce()
     {
@@ -249,20 +266,22 @@ public class MiniGames2PlacedTests
             InProcess.Run("wait 0.1");
             Assert.Equal(0, InvaderBloc.Count);
             // The invader's own end of a won round, played with no achievement manager (the scene alone).
-            IEnumerator end = InvaderGameHandler.Instance.OnGameOver(true);
-            AchievementManager manager = AchievementManager.Instance;
-            AchievementManager.Instance = null;
-            try
-            {
-                while (end.MoveNext())
-                {
-                }
-            }
-            finally
-            {
-                AchievementManager.Instance = manager;
-            }
+            RunWithoutAchievementManager(InvaderGameHandler.Instance.OnGameOver(true));
             Assert.False(InvaderPet.Instance.gameObject.activeSelf);
+            CommonMiniGameHandler.Instance.OnGameOver(true);
+            Assert.Contains("VictoryPanel", MiniGamePlacedRulesTests.EndDialog());
+        }
+    }
+
+    [Fact]
+    public void InfiniteJumpARoundEndedWithNoAchievementManagerStillShowsItsEndRoot()
+    {
+        lock (InProcess.Lock)
+        {
+            MiniGamePlacedRulesTests.StartRound(3);
+            RunWithoutAchievementManager(InfiniteJumpGameHandler.Instance.OnGameOver(true));
+            Assert.True(InfiniteJumpGameHandler.Instance.EndRoot.gameObject.activeInHierarchy);
+            Assert.False(InfiniteJumpPet.Instance.gameObject.activeSelf);
             CommonMiniGameHandler.Instance.OnGameOver(true);
             Assert.Contains("VictoryPanel", MiniGamePlacedRulesTests.EndDialog());
         }
