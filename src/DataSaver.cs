@@ -83,14 +83,14 @@ public static class DataSaver
         
         
         List<EvolutionTypeToJson> evolutionTypesToJson = new List<EvolutionTypeToJson>();
-        foreach (EvolutionType age in Enum.GetValues(typeof(EvolutionType)))
+        foreach (EvolutionType evolutionType in Enum.GetValues(typeof(EvolutionType)))
         {
-            evolutionTypesToJson.Add(new EvolutionTypeToJson(age));
+            evolutionTypesToJson.Add(new EvolutionTypeToJson(evolutionType));
         }
         
-        string evoltuionTypes = JsonConvert.SerializeObject(evolutionTypesToJson, new JsonSerializerSettings { ContractResolver = new MYContractResolver() });
+        string evolutionTypes = JsonConvert.SerializeObject(evolutionTypesToJson, new JsonSerializerSettings { ContractResolver = new MYContractResolver() });
 
-        File.WriteAllText(DataRoot + "EvolutionTypes.json", evoltuionTypes);
+        File.WriteAllText(DataRoot + "EvolutionTypes.json", evolutionTypes);
     }
     
     /// <summary>

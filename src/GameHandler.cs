@@ -304,9 +304,9 @@ public class GameHandler : MonoBehaviour
         _petDataListeners.Clear();
     }
 
-    void OnLevelLoaded(Scene scene, LoadSceneMode arg1)
+    void OnLevelLoaded(Scene scene, LoadSceneMode mode)
     {
-        int tmp = _currentLevel;
+        int previousLevel = _currentLevel;
 
         _currentLevel = scene.buildIndex;
 
@@ -319,7 +319,7 @@ public class GameHandler : MonoBehaviour
         {
             // Saves only when leaving main for a scene with a higher build index. With main at 2,
             // going from 2 to 5 saves, but going from 2 to 1 does not.
-            if (tmp == _mainLevelIndex && _currentLevel > _mainLevelIndex)
+            if (previousLevel == _mainLevelIndex && _currentLevel > _mainLevelIndex)
             {
                 Debug.Log("Scene after than main loaded, saving...");
                 SaveManager.Instance.SavePet();

@@ -484,7 +484,7 @@ public class User
         
         TransferSaveEntries.ToList().ForEach(p =>
         {
-            var evolutionSaveList = new PbLocalSave.Types.PbAccount.Types.TransferSaveList();
+            var transferSaveList = new PbLocalSave.Types.PbAccount.Types.TransferSaveList();
             
             p.Value.ToList().ForEach(p2 =>
             {
@@ -494,13 +494,13 @@ public class User
                     saveGame.GamesCount.Add(gameCount.Key, gameCount.Value);
                 }
 
-                evolutionSaveList.Games.Add(p2.Key, saveGame);
+                transferSaveList.Games.Add(p2.Key, saveGame);
                 // Setting MaxCount after the map insert still reaches the stored message, since
                 // the map holds the same object.
                 saveGame.MaxCount = p2.Value.MaxCount;
             });
             
-            save.TransferSaves.Add(p.Key, evolutionSaveList);
+            save.TransferSaves.Add(p.Key, transferSaveList);
         });
 
         return save;
@@ -542,7 +542,7 @@ public class User
                         var breedId = p.Creation.Breed ?? 0;
                         var evolutionId = p.Evolution.Type ?? 0;
 
-                        var collectionEntries = new CollectionEvolutionEntry
+                        var collectionEntry = new CollectionEvolutionEntry
                         {
                             Age = 4,
                             Evolution = evolutionId,
@@ -551,8 +551,8 @@ public class User
                         if (CollectionEvolutionEntries.ContainsKey(breedId))
                         {
                             var list = CollectionEvolutionEntries[breedId];
-                            if (list.Contains(collectionEntries) == false) // Not already added by recompute in backoffice
-                                list.Add(collectionEntries);
+                            if (list.Contains(collectionEntry) == false) // Not already added by recompute in backoffice
+                                list.Add(collectionEntry);
 
                             var instances = list.Where(i => i.Age == 4).ToList();
                             // The count is taken after the add, so the sixth distinct age-4
@@ -574,7 +574,7 @@ public class User
                         {
                             CollectionEvolutionEntries.Add(breedId, new List<CollectionEvolutionEntry>
                             {
-                                collectionEntries
+                                collectionEntry
                             });
                         }
 
@@ -840,7 +840,7 @@ public class User
 
         if (TransferSaveEntries[petType].ContainsKey(petDataEvolutionTypeId) == false)
         {
-            var transferGameData = new Dictionary<long, int>
+            var gameCounts = new Dictionary<long, int>
             {
                 {1, 1},
                 {3, 1},
@@ -848,7 +848,7 @@ public class User
                 {18, 1}
             };
             
-            TransferSaveEntries[petType].Add(petDataEvolutionTypeId, new TransferGameData(){GameCounts = transferGameData, MaxCount = 1});
+            TransferSaveEntries[petType].Add(petDataEvolutionTypeId, new TransferGameData(){GameCounts = gameCounts, MaxCount = 1});
         }
         else
         {
@@ -882,7 +882,7 @@ public class User
 
         if (TransferSaveEntries[petType].ContainsKey(-1) == false)
         {
-            var transferGameData = new Dictionary<long, int>
+            var gameCounts = new Dictionary<long, int>
             {
                 {1, 1},
                 {3, 1},
@@ -890,7 +890,7 @@ public class User
                 {18, 1}
             };
             
-            TransferSaveEntries[petType].Add(-1, new TransferGameData(){MaxCount = 1, GameCounts = transferGameData});
+            TransferSaveEntries[petType].Add(-1, new TransferGameData(){MaxCount = 1, GameCounts = gameCounts});
         }
         else
         {
