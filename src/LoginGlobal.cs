@@ -178,19 +178,17 @@ public class LoginGlobal
 
         // The session uid becomes the bearer token for later DofusPets requests. It must be set
         // before LoadNetwork starts, because its calls depend on it.
-        var authorization = "Bearer " + session.Uid;
-        DofusPetsApi.Instance.ApiClient.DefaultHeader["Authorization"] = authorization;
+        DofusPetsApi.Instance.ApiClient.DefaultHeader["Authorization"] = "Bearer " + session.Uid;
 
         // The navigation actions are passed on unchanged, so the online load reports the same
         // outcomes to the same handlers.
-        var loadNetwork = new LoadNetwork
+        new LoadNetwork
         {
             GoToEggCreation = GoToEggCreation,
             GoToMain = GoToMain,
             GoToLogin = GoToLogin,
             OnNoNetwork = OnNoNetwork
-        };
-        loadNetwork.Start();
+        }.Start();
     }
 
     private void OnError(ApiException e)

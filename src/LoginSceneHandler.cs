@@ -138,9 +138,8 @@ public class LoginSceneHandler : MonoBehaviour
         PelnerixApi.Instance.StartGameSession();
 
         //First api call, start login to server by getting basic user info
-        var key = "Bearer " + session.Uid;
         // Set before LoadNetwork starts so its API calls carry the session's bearer token.
-        DofusPetsApi.Instance.ApiClient.DefaultHeader["Authorization"] = key;
+        DofusPetsApi.Instance.ApiClient.DefaultHeader["Authorization"] = "Bearer " + session.Uid;
         new LoadNetwork()
         {
             GoToEggCreation = GoToEggCreation,

@@ -279,7 +279,7 @@ public class User
         MiniGameSaves = account.Games.ToList().ConvertAll(a =>
         {
             Game game = a.Value;
-            var save = new MiniGameSave(int.Parse(a.Key))
+            return new MiniGameSave(int.Parse(a.Key))
             {
                 Level = game.Level ?? 0,
                 BestScore = game.BestScore ?? 0,
@@ -287,8 +287,6 @@ public class User
                 Level5Date = string.IsNullOrEmpty(game.Level5Date) ? DateTime.Now : DateTime.Parse(game.Level5Date),
                 Level10Date = string.IsNullOrEmpty(game.Level10Date) ? DateTime.Now : DateTime.Parse(game.Level10Date)
             };
-
-            return save;
         });
         Tutorials = (account.Tutorials ?? new List<int?>()).ConvertAll(a => a ?? 0);
         AchievementManager.Instance.SetAchievementList((account.Achievements ?? new Dictionary<string, int?>()).ToDictionary(
@@ -298,8 +296,7 @@ public class User
                 AchievementData baseData = AchievementManager.Instance.GetAchievementData(int.Parse(a.Key));
                 // Ids with no AchievementData stay in the map with a null value.
                 if (baseData == null) return null;
-                var achievement = new Achievement(baseData) { Value = a.Value ?? 0 };
-                return achievement;
+                return new Achievement(baseData) { Value = a.Value ?? 0 };
             }));
 
         var serializedItems = account.Inventory
