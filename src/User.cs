@@ -279,7 +279,7 @@ public class User
         MiniGameSaves = account.Games.ToList().ConvertAll(a =>
         {
             Game game = a.Value;
-            var save = new MiniGameSave(int.Parse(a.Key))
+            return new MiniGameSave(int.Parse(a.Key))
             {
                 Level = game.Level ?? 0,
                 BestScore = game.BestScore ?? 0,
@@ -287,8 +287,6 @@ public class User
                 Level5Date = string.IsNullOrEmpty(game.Level5Date) ? DateTime.Now : DateTime.Parse(game.Level5Date),
                 Level10Date = string.IsNullOrEmpty(game.Level10Date) ? DateTime.Now : DateTime.Parse(game.Level10Date)
             };
-
-            return save;
         });
         Tutorials = (account.Tutorials ?? new List<int?>()).ConvertAll(a => a ?? 0);
         AchievementManager.Instance.SetAchievementList((account.Achievements ?? new Dictionary<string, int?>()).ToDictionary(
@@ -298,8 +296,7 @@ public class User
                 AchievementData baseData = AchievementManager.Instance.GetAchievementData(int.Parse(a.Key));
                 // Ids with no AchievementData stay in the map with a null value.
                 if (baseData == null) return null;
-                var achievement = new Achievement(baseData) { Value = a.Value ?? 0 };
-                return achievement;
+                return new Achievement(baseData) { Value = a.Value ?? 0 };
             }));
 
         var serializedItems = account.Inventory
@@ -484,7 +481,7 @@ public class User
         
         TransferSaveEntries.ToList().ForEach(p =>
         {
-            var evolutionSaveList = new PbLocalSave.Types.PbAccount.Types.TransferSaveList();
+            var transferSaveList = new PbLocalSave.Types.PbAccount.Types.TransferSaveList();
             
             p.Value.ToList().ForEach(p2 =>
             {
@@ -494,13 +491,13 @@ public class User
                     saveGame.GamesCount.Add(gameCount.Key, gameCount.Value);
                 }
 
-                evolutionSaveList.Games.Add(p2.Key, saveGame);
+                transferSaveList.Games.Add(p2.Key, saveGame);
                 // Setting MaxCount after the map insert still reaches the stored message, since
                 // the map holds the same object.
                 saveGame.MaxCount = p2.Value.MaxCount;
             });
             
-            save.TransferSaves.Add(p.Key, evolutionSaveList);
+            save.TransferSaves.Add(p.Key, transferSaveList);
         });
 
         return save;
@@ -542,7 +539,7 @@ public class User
                         var breedId = p.Creation.Breed ?? 0;
                         var evolutionId = p.Evolution.Type ?? 0;
 
-                        var collectionEntries = new CollectionEvolutionEntry
+                        var collectionEntry = new CollectionEvolutionEntry
                         {
                             Age = 4,
                             Evolution = evolutionId,
@@ -551,8 +548,8 @@ public class User
                         if (CollectionEvolutionEntries.ContainsKey(breedId))
                         {
                             var list = CollectionEvolutionEntries[breedId];
-                            if (list.Contains(collectionEntries) == false) // Not already added by recompute in backoffice
-                                list.Add(collectionEntries);
+                            if (list.Contains(collectionEntry) == false) // Not already added by recompute in backoffice
+                                list.Add(collectionEntry);
 
                             var instances = list.Where(i => i.Age == 4).ToList();
                             // The count is taken after the add, so the sixth distinct age-4
@@ -574,7 +571,7 @@ public class User
                         {
                             CollectionEvolutionEntries.Add(breedId, new List<CollectionEvolutionEntry>
                             {
-                                collectionEntries
+                                collectionEntry
                             });
                         }
 
@@ -840,7 +837,7 @@ public class User
 
         if (TransferSaveEntries[petType].ContainsKey(petDataEvolutionTypeId) == false)
         {
-            var transferGameData = new Dictionary<long, int>
+            var gameCounts = new Dictionary<long, int>
             {
                 {1, 1},
                 {3, 1},
@@ -848,7 +845,7 @@ public class User
                 {18, 1}
             };
             
-            TransferSaveEntries[petType].Add(petDataEvolutionTypeId, new TransferGameData(){GameCounts = transferGameData, MaxCount = 1});
+            TransferSaveEntries[petType].Add(petDataEvolutionTypeId, new TransferGameData(){GameCounts = gameCounts, MaxCount = 1});
         }
         else
         {
@@ -882,7 +879,7 @@ public class User
 
         if (TransferSaveEntries[petType].ContainsKey(-1) == false)
         {
-            var transferGameData = new Dictionary<long, int>
+            var gameCounts = new Dictionary<long, int>
             {
                 {1, 1},
                 {3, 1},
@@ -890,7 +887,7 @@ public class User
                 {18, 1}
             };
             
-            TransferSaveEntries[petType].Add(-1, new TransferGameData(){MaxCount = 1, GameCounts = transferGameData});
+            TransferSaveEntries[petType].Add(-1, new TransferGameData(){MaxCount = 1, GameCounts = gameCounts});
         }
         else
         {
