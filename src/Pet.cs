@@ -319,10 +319,10 @@ public class Pet : MonoBehaviour, PetDataListener
         Debug.Log("Pet is dreaming");
         if (!(PetDream == null) && !PetDream.gameObject.activeSelf)
         {
-            LocalEvolution nextEvolutionFor = EvolutionManager.Instance.GetNextEvolutionFor(_petDataController);
-            if (nextEvolutionFor != null)
+            LocalEvolution nextEvolution = EvolutionManager.Instance.GetNextEvolutionFor(_petDataController);
+            if (nextEvolution != null)
             {
-                PetDream.SetSprite(_petDataController.PetType, nextEvolutionFor);
+                PetDream.SetSprite(_petDataController.PetType, nextEvolution);
             }
         }
     }
@@ -453,19 +453,19 @@ public class Pet : MonoBehaviour, PetDataListener
     {
         // The sides are crossed. A desire that IsADesire reports for true refuses only when the
         // pet is brakmarian-angry, and one reported for false only when it is bontarian-angry.
-        bool flag = PetDesireManager.Instance.IsADesire(desireType, true);
-        bool flag2 = PetDesireManager.Instance.IsADesire(desireType, false);
+        bool isBontarianDesire = PetDesireManager.Instance.IsADesire(desireType, true);
+        bool isBrakmarianDesire = PetDesireManager.Instance.IsADesire(desireType, false);
         // A desire reported for both sides is treated as no refusal, and an error is logged.
-        if (flag && flag2)
+        if (isBontarianDesire && isBrakmarianDesire)
         {
             Debug.LogError("Can't be bontarian AND brakmarian ! for desire");
             return AngryEvolutionType.None;
         }
-        if (flag && _petDataController.IsBrakmarianAngry())
+        if (isBontarianDesire && _petDataController.IsBrakmarianAngry())
         {
             return AngryEvolutionType.Brakmarian;
         }
-        if (flag2 && _petDataController.IsBontarianAngry())
+        if (isBrakmarianDesire && _petDataController.IsBontarianAngry())
         {
             return AngryEvolutionType.Bontarian;
         }
@@ -580,7 +580,7 @@ public class Pet : MonoBehaviour, PetDataListener
     {
         // Overfeeding is read before this meal changes Hungriness, so it reflects the state before
         // eating. An overfed pet gains 2 × calories.
-        bool flag = _petDataController.IsOverFeed();
+        bool wasOverfed = _petDataController.IsOverFeed();
         PetAnimationHandler.PlayAnimOneShot(AnimationSequences.EatSequence);
         PetAnimationHandler.UpdateStaticAnim();
         LocalEvolution currentLocalEvolution = _petDataController.CurrentLocalEvolution;
@@ -603,7 +603,7 @@ public class Pet : MonoBehaviour, PetDataListener
         {
             _petDataController.DirtinessTendency += Mathf.Min(_petDataController.Dirtiness - PetSettingsHandler.Instance.PetSettings.DIRTINESS_MIN_THRESHOLD, PetSettingsHandler.Instance.PetSettings.DIRTINESS_WITH_EAT);
         }
-        if (!flag)
+        if (!wasOverfed)
         {
             _petDataController.Weight += calories;
         }
@@ -767,13 +767,13 @@ public class Pet : MonoBehaviour, PetDataListener
                         return;
                     }
                     int growthStateFromTreatment = GetGrowthStateFromTreatment(treatmentType);
-                    int growthStateFromTreatment2 = _petDataController.GetGrowthState();
+                    int currentGrowthState = _petDataController.GetGrowthState();
                     _petDataController.RemoveGrowthStates();
                     // The new growth state adds the treatment's step to the one already held. With
                     // no growth state, AccelerateGrowth20 gives 7. With state 6,
                     // AccelerateGrowth10 gives 6 + (6 - 6 + 1) = 7. With state 6,
                     // AccelerateGrowth20 gives 6 + 2 = 8.
-                    int growthState = (growthStateFromTreatment2 > 0) ? (growthStateFromTreatment2 + (growthStateFromTreatment - GetGrowthStateFromTreatment(TreatmentType.AccelerateGrowth10) + 1)) : growthStateFromTreatment;
+                    int growthState = (currentGrowthState > 0) ? (currentGrowthState + (growthStateFromTreatment - GetGrowthStateFromTreatment(TreatmentType.AccelerateGrowth10) + 1)) : growthStateFromTreatment;
                     _petDataController.AddState(growthState);
                     InGameUiController.RefreshEvolutionFactor(true);
                     break;
@@ -824,7 +824,7 @@ public class Pet : MonoBehaviour, PetDataListener
     {
         // Sickness is read before the removal. The achievement, the closing of the status and the
         // end of the sick animation therefore happen only when this call cures the last disease.
-        bool flag = _petDataController.IsSick();
+        bool wasSick = _petDataController.IsSick();
         switch (treatmentType)
         {
             case TreatmentType.RemoveCoughDisease:
@@ -842,7 +842,7 @@ public class Pet : MonoBehaviour, PetDataListener
         }
         // The malus applies even when the pet did not have this disease.
         _petDataController.Happiness -= _petDataController.CurrentLocalEvolution.HealHappinessMalusFactor * PetSettingsHandler.Instance.PetSettings.HEAL_HAPPINESS_MALUS;
-        if (flag && !_petDataController.IsSick())
+        if (wasSick && !_petDataController.IsSick())
         {
             AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.Heal);
             SicknessStatus.Instance.CloseSickness();
@@ -930,9 +930,9 @@ public class Pet : MonoBehaviour, PetDataListener
             // Each tick moves the same amount from Weight into WeightTendency. With a tick of 10
             // and an average duration of 600, that is 1/60 per tick. Weight only has to be above
             // zero before the step, so it can end just below zero.
-            float num = PetSettingsHandler.Instance.PetSettings.GLOBAL_TICK_DURATION / PetSettingsHandler.Instance.PetSettings.WEIGHT_AVERAGE_DURATION;
-            _petDataController.WeightTendency += num;
-            _petDataController.Weight += 0f - num;
+            float weightStep = PetSettingsHandler.Instance.PetSettings.GLOBAL_TICK_DURATION / PetSettingsHandler.Instance.PetSettings.WEIGHT_AVERAGE_DURATION;
+            _petDataController.WeightTendency += weightStep;
+            _petDataController.Weight += 0f - weightStep;
         }
     }
 
@@ -1025,11 +1025,11 @@ public class Pet : MonoBehaviour, PetDataListener
             {
                 case AgeType.CHILD:
                     {
-                        Achievement achievement2 = AchievementManager.Instance.GetAchievement(5010);
-                        if (achievement2 != null && !achievement2.IsFinished())
+                        Achievement achievement = AchievementManager.Instance.GetAchievement(5010);
+                        if (achievement != null && !achievement.IsFinished())
                         {
-                            com.adjust.sdk.AdjustEvent adjustEvent2 = new com.adjust.sdk.AdjustEvent("ADJUST_EVENT_TOKEN_CHILD");
-                            com.adjust.sdk.Adjust.trackEvent(adjustEvent2);
+                            com.adjust.sdk.AdjustEvent adjustEvent = new com.adjust.sdk.AdjustEvent("ADJUST_EVENT_TOKEN_CHILD");
+                            com.adjust.sdk.Adjust.trackEvent(adjustEvent);
                         }
                         AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.Child);
                         break;
@@ -1296,11 +1296,11 @@ public class Pet : MonoBehaviour, PetDataListener
     public void FadeMainSceneElements(bool fade, bool butPetAndDecorations = false)
     {
         float endValue = fade ? 0f : 1f;
-        CanvasGroup component = InGameUiController.GetComponent<CanvasGroup>();
-        component.DOFade(endValue, 0.25f);
+        CanvasGroup uiCanvasGroup = InGameUiController.GetComponent<CanvasGroup>();
+        uiCanvasGroup.DOFade(endValue, 0.25f);
         // Input is cut or restored at once, while the alpha takes 0.25 s to fade.
-        component.interactable = !fade;
-        component.blocksRaycasts = !fade;
+        uiCanvasGroup.interactable = !fade;
+        uiCanvasGroup.blocksRaycasts = !fade;
         CharacFeedbackManager.Instance.SetActive(!fade);
         PetGestures.Instance.Activate(!fade);
         // Disabling the animation handler also pauses the dream and desire countdowns, because
@@ -1318,13 +1318,13 @@ public class Pet : MonoBehaviour, PetDataListener
             BackgroundManager.Instance.BottomLeftDecoration.SpriteRenderer.DOFade(endValue, 0.25f);
             BackgroundManager.Instance.BottomRightDecoration.SpriteRenderer.DOFade(endValue, 0.25f);
         }
-        CanvasGroup component2 = DecorationCanvas.GetComponent<CanvasGroup>();
-        component2.DOFade(endValue, 0.25f);
-        component2.interactable = !fade;
-        component2.blocksRaycasts = !fade;
-        CanvasGroup component3 = InGameUiController.Menu.transform.parent.GetComponent<CanvasGroup>();
-        component3.DOFade(endValue, 0.25f);
-        component3.interactable = !fade;
-        component3.blocksRaycasts = !fade;
+        CanvasGroup decorationCanvasGroup = DecorationCanvas.GetComponent<CanvasGroup>();
+        decorationCanvasGroup.DOFade(endValue, 0.25f);
+        decorationCanvasGroup.interactable = !fade;
+        decorationCanvasGroup.blocksRaycasts = !fade;
+        CanvasGroup menuCanvasGroup = InGameUiController.Menu.transform.parent.GetComponent<CanvasGroup>();
+        menuCanvasGroup.DOFade(endValue, 0.25f);
+        menuCanvasGroup.interactable = !fade;
+        menuCanvasGroup.blocksRaycasts = !fade;
     }
 }
