@@ -755,8 +755,7 @@ public class Pet : MonoBehaviour, PetDataListener
                     // Blocked when state 8 is already held, when AccelerateGrowth30 meets any
                     // growth factor above 0, or when AccelerateGrowth20 meets a factor above 0.1.
                     // AccelerateGrowth10 is only blocked by state 8.
-                    bool flag = _petDataController.HasState(8) || (treatmentType == TreatmentType.AccelerateGrowth30 && _petDataController.GetGrowthFactor() > 0f) || (treatmentType == TreatmentType.AccelerateGrowth20 && _petDataController.GetGrowthFactor() > 0.1f);
-                    if (flag)
+                    if (_petDataController.HasState(8) || (treatmentType == TreatmentType.AccelerateGrowth30 && _petDataController.GetGrowthFactor() > 0f) || (treatmentType == TreatmentType.AccelerateGrowth20 && _petDataController.GetGrowthFactor() > 0.1f))
                     {
                         UiMessageBoxController box = MessageBox2.Instance.Create(MessageBox2.BoxType.Default);
                         box.Message.text = TranslationBase.Instance.GetTranslationFor("MUSHROOM_LIMIT_REACHED");
@@ -899,33 +898,25 @@ public class Pet : MonoBehaviour, PetDataListener
         string text = string.Empty;
         text = text + _petDataController.Name + "\n";
         text = text + "Time " + GameHandler.Instance.PetDataController.GetFormatedTime() + "\n";
-        string str = text;
-        text = str + "Evolution " + _petDataController.Evolution + " bonus = +" + _petDataController.GetGrowthFactor() * 100f + "%\n";
-        str = text;
-        text = str + "Poos : " + _petDataController.PooCount + "\n";
+        text = text + "Evolution " + _petDataController.Evolution + " bonus = +" + _petDataController.GetGrowthFactor() * 100f + "%\n";
+        text = text + "Poos : " + _petDataController.PooCount + "\n";
         text = text + "LocalEvolution : " + _petDataController.CurrentLocalEvolution.AnimName + "\n";
         text = text + "Bonta : " + _petDataController.Kindness.ToString("F2") + "\n";
         text = text + "Brakmar : " + _petDataController.Malice.ToString("F2") + "\n";
-        str = text;
-        text = str + "Weight : " + _petDataController.Weight.ToString("F2") + " / " + _petDataController.WeightTendency.ToString("F2") + ")\n";
-        str = text;
-        text = str + "Dirtiness : " + _petDataController.Dirtiness.ToString("F2") + " / " + _petDataController.DirtinessTendency.ToString("F2") + "\n";
+        text = text + "Weight : " + _petDataController.Weight.ToString("F2") + " / " + _petDataController.WeightTendency.ToString("F2") + ")\n";
+        text = text + "Dirtiness : " + _petDataController.Dirtiness.ToString("F2") + " / " + _petDataController.DirtinessTendency.ToString("F2") + "\n";
         text = text + "Beauty : " + _petDataController.Beauty.ToString("F2") + "\n";
-        str = text;
-        text = str + "Ill : " + _petDataController.IsSick() + "\n";
+        text = text + "Ill : " + _petDataController.IsSick() + "\n";
         text = text + "Health : " + _petDataController.Health.ToString("F2") + "\n";
         text = text + "Hungriness : " + _petDataController.Hungriness.ToString("F2") + "\n";
-        str = text;
-        text = str + "Happiness : " + _petDataController.Happiness.ToString("F2") + " mel=" + _petDataController.HasState(4) + "\n";
-        str = text;
-        text = str + "Energy : " + _petDataController.Energy.ToString("F2") + " sleep " + _petDataController.HasState(5) + "\n";
+        text = text + "Happiness : " + _petDataController.Happiness.ToString("F2") + " mel=" + _petDataController.HasState(4) + "\n";
+        text = text + "Energy : " + _petDataController.Energy.ToString("F2") + " sleep " + _petDataController.HasState(5) + "\n";
         LblDebug.text = text;
     }
 
     private void CheckWeight()
     {
-        bool flag = _petDataController.Weight > 0f;
-        if (flag)
+        if (_petDataController.Weight > 0f)
         {
             // Each tick moves the same amount from Weight into WeightTendency. With a tick of 10
             // and an average duration of 600, that is 1/60 per tick. Weight only has to be above
@@ -993,8 +984,7 @@ public class Pet : MonoBehaviour, PetDataListener
         }
         PetAnimationHandler.KillEvolutionCharge();
         _mWaitForEvolution = false;
-        LocalEvolution nextEvolutionFor = EvolutionManager.Instance.GetNextEvolutionFor(_petDataController);
-        SetEvolution(nextEvolutionFor);
+        SetEvolution(EvolutionManager.Instance.GetNextEvolutionFor(_petDataController));
     }
 
     public void SetEvolution(LocalEvolution evolution)
