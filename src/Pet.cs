@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Pelnerix.OMG.Audio;
 using DG.Tweening;
 using GooglePlayGames;
+using Com.Pelnerix.Swf;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -157,8 +158,8 @@ public class Pet : MonoBehaviour, PetDataListener
         }).Insert(0.2f, base.transform.DOJump(worldPos, 1f, 1, 0.5f)).Pause().SetAutoKill(false);
         // The 0, 1 and 2 second delays stagger the three 10 second loops. The 10 passed to each
         // gauge update matches that interval.
-        InvokeRepeating("UpdateGauges", 0f, 10f);
-        InvokeRepeating("UpdateCaress", 1f, 10f);
+        InvokeRepeating("UpdateGauges", 0f, DeltaUpdateGauges);
+        InvokeRepeating("UpdateCaress", 1f, DeltaUpdateCaress);
         InvokeRepeating("CheckStatus", 2f, 10f);
         InvokeRepeating("UpdateUi", 1f, 1f);
         InvokeRepeating("UpdatePetRefusals", 1f, 1f);
@@ -220,11 +221,11 @@ public class Pet : MonoBehaviour, PetDataListener
         {
             return;
         }
-        _petDataController.UpdateEvolution(10f);
-        _petDataController.UpdateHealth(10f);
-        _petDataController.UpdateHappiness(10f);
-        _petDataController.UpdateHungriness(10f);
-        _petDataController.UpdateEnergy(10f);
+        _petDataController.UpdateEvolution(DeltaUpdateGauges);
+        _petDataController.UpdateHealth(DeltaUpdateGauges);
+        _petDataController.UpdateHappiness(DeltaUpdateGauges);
+        _petDataController.UpdateHungriness(DeltaUpdateGauges);
+        _petDataController.UpdateEnergy(DeltaUpdateGauges);
         PetAnimationHandler.UpdateStaticAnim();
         if (_petDataController.Health <= 0f)
         {
@@ -253,14 +254,14 @@ public class Pet : MonoBehaviour, PetDataListener
     {
         // The dream countdown runs only while asleep (state 5), not frozen, with the animation
         // handler enabled and no dream shown. It then restarts at a random 5 to 30 seconds.
-        if (!PetAnimationHandler.enabled || !_petDataController.HasState(5) || _petDataController.HasState(9) || PetDream.isActiveAndEnabled)
+        if (!PetAnimationHandler.enabled || !_petDataController.HasState(PetStates.SleepTime) || _petDataController.HasState(9) || PetDream.isActiveAndEnabled)
         {
             return;
         }
         _dreamDuration -= Time.deltaTime;
         if (!(_dreamDuration > 0f))
         {
-            _dreamDuration = UnityEngine.Random.Range(5f, 30f);
+            _dreamDuration = UnityEngine.Random.Range(DreamMinDuration, DreamMaxDuration);
             OnPetDreaming();
         }
     }
@@ -269,14 +270,14 @@ public class Pet : MonoBehaviour, PetDataListener
     {
         // The awake counterpart of CheckDream. It pauses while the desire panel is open and
         // restarts at a random 30 to 120 seconds.
-        if (!PetAnimationHandler.enabled || _petDataController.HasState(5) || _petDataController.HasState(9) || PetDesireManager.Instance.Openned)
+        if (!PetAnimationHandler.enabled || _petDataController.HasState(PetStates.SleepTime) || _petDataController.HasState(9) || PetDesireManager.Instance.Openned)
         {
             return;
         }
         _desireDuration -= Time.deltaTime;
         if (!(_desireDuration > 0f))
         {
-            _desireDuration = UnityEngine.Random.Range(30f, 120f);
+            _desireDuration = UnityEngine.Random.Range(DesireMinDuration, DesireMaxDuration);
             PetDesireManager.Instance.OpenDesireManager(_petDataController.IsBontarianDesire());
         }
     }
@@ -523,7 +524,7 @@ public class Pet : MonoBehaviour, PetDataListener
     /// </summary>
     public bool CheckPetStateForAction()
     {
-        if (_petDataController.HasState(5))
+        if (_petDataController.HasState(PetStates.SleepTime))
         {
             MakePetAwake();
             return true;
@@ -612,7 +613,7 @@ public class Pet : MonoBehaviour, PetDataListener
             _petDataController.Weight += 2 * calories;
         }
         // Eating can trigger disease 1, and only when the pet is not already sick.
-        CheckIllnessApparitionByBehaviour(1);
+        CheckIllnessApparitionByBehaviour(PetStates.SickDiarrhea);
         PetDesireManager.Instance.CheckDesire(_petDataController, PetDesireManager.DesireType.Eat, foodItem.ItemId);
         PetDesireManager.Instance.CheckDesire(_petDataController, PetDesireManager.DesireType.SweetFood, foodItem.ItemId);
         PetDesireManager.Instance.CheckDesire(_petDataController, PetDesireManager.DesireType.Life, foodItem.ItemId);
@@ -910,7 +911,7 @@ public class Pet : MonoBehaviour, PetDataListener
         text = text + "Health : " + _petDataController.Health.ToString("F2") + "\n";
         text = text + "Hungriness : " + _petDataController.Hungriness.ToString("F2") + "\n";
         text = text + "Happiness : " + _petDataController.Happiness.ToString("F2") + " mel=" + _petDataController.HasState(4) + "\n";
-        text = text + "Energy : " + _petDataController.Energy.ToString("F2") + " sleep " + _petDataController.HasState(5) + "\n";
+        text = text + "Energy : " + _petDataController.Energy.ToString("F2") + " sleep " + _petDataController.HasState(PetStates.SleepTime) + "\n";
         LblDebug.text = text;
     }
 
@@ -949,12 +950,12 @@ public class Pet : MonoBehaviour, PetDataListener
         if (sleeping)
         {
             PetDesireManager.Instance.CheckDesire(_petDataController, PetDesireManager.DesireType.Sleep, -1);
-            _petDataController.AddState(5);
+            _petDataController.AddState(PetStates.SleepTime);
             DataAnalyzeManager.Instance.Send(new PetSleeping());
         }
         else
         {
-            _petDataController.RemoveState(5);
+            _petDataController.RemoveState(PetStates.SleepTime);
             DataAnalyzeManager.Instance.Send(new PetWakeUp());
         }
         PetAnimationHandler.UpdateStaticAnim();
@@ -1087,7 +1088,7 @@ public class Pet : MonoBehaviour, PetDataListener
     {
         if (!_petDataController.IsSick() && _petDataController.IsFallingIllByTime())
         {
-            SetPetSickness(3);
+            SetPetSickness(PetStates.Sick);
         }
     }
 
@@ -1219,7 +1220,7 @@ public class Pet : MonoBehaviour, PetDataListener
         // The popup flag is cleared first so the wake-up dialog can open again, even if the pet
         // was no longer asleep.
         _mAwakePopup = false;
-        if (!_petDataController.HasState(5))
+        if (!_petDataController.HasState(PetStates.SleepTime))
         {
             return;
         }
