@@ -48,11 +48,11 @@ public class Egg : MonoBehaviour {
         int index = _baseLife - _life + 1;
         // The first tap plays "Touche_Oeuf". Later taps add 02, 03 and 04 as life drops from 3 to
         // 1.
-        string touchEggSequence = "Touche_Oeuf" + (_life < 4 ? "0" + index : string.Empty);
+        string touchEggSequence = "Touche_Oeuf" + (_life < _baseLife ? "0" + index : string.Empty);
         Debug.Log("sequence = " + touchEggSequence);
         _gafBakedMovieClip.setSequence(touchEggSequence, true);
         // Subscribed once, on the first tap, and kept for every later animation end.
-        if (_life == 4)
+        if (_life == _baseLife)
             _gafBakedMovieClip.on_stop_play += OnTouchAnimationEnd;
     }
 

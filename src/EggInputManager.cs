@@ -32,7 +32,7 @@ public class EggInputManager : MonoBehaviour {
         // colliders. It acts only on Began, so a held finger counts once, and the hit object needs
         // an Egg component.
         RaycastHit2D targetObject =
-            Physics2D.Raycast(Camera.main.ScreenToWorldPoint(position), Vector2.zero, Mathf.Infinity, 1 << 8);
+            Physics2D.Raycast(Camera.main.ScreenToWorldPoint(position), Vector2.zero, Mathf.Infinity, PetConstants.PetLayerMask);
         switch (currentTouch.phase) {
             case TouchPhase.Began:
                 if (targetObject.collider == null)
