@@ -28,10 +28,10 @@ public class EvolutionRoot : MonoBehaviour
 
         GlobalInputManager.Instance.OnBack(QuitEvolution);
 
-        int i = GameHandler.Instance.PetDataController.MenkoiTypeId;
+        int breed = GameHandler.Instance.PetDataController.MenkoiTypeId;
 
-        InfoPanel.SetSprites(i);
-        ButtonControler.SetSprites(i);
+        InfoPanel.SetSprites(breed);
+        ButtonControler.SetSprites(breed);
 
         InfoPanel.SetPersonnalPanel();
         ButtonControler.SetTypeDescription(EvolutionType.None);

@@ -62,8 +62,8 @@ public static class GAFBaseClipExtension
 	{
 		VerifyMovieClip(movieClip, GetSymbolNameMethod, true);
 
-		GAFTimelineData gAFTimelineProxy = movieClip.asset.getTimeline(movieClip.timelineID);
-		return gAFTimelineProxy.linkageName;
+		GAFTimelineData timeline = movieClip.asset.getTimeline(movieClip.timelineID);
+		return timeline.linkageName;
 	}
 
 	/// <summary>
@@ -147,10 +147,10 @@ public static class GAFBaseClipExtension
 		VerifyMovieClip(movieClip, GetTimelineIDMethod);
 
 		List<GAFTimelineData> timelines = movieClip.asset.getTimelines();
-		foreach (GAFTimelineData gAFTimelineProxy in timelines)
+		foreach (GAFTimelineData timeline in timelines)
 		{
-			if (gAFTimelineProxy.linkageName == symbolName)
-				return (int)gAFTimelineProxy.id;
+			if (timeline.linkageName == symbolName)
+				return (int)timeline.id;
 		}
 
 		return -1;

@@ -491,9 +491,9 @@ public class IncubatorController : MonoBehaviour
                     User.Instance.UnlockEvolution(breedId, 4, typeId);
                     SaveManager.Instance.SaveAccount();
 
-                    var c1 = MessageBox2.Instance.Create(MessageBox2.BoxType.Default);
-                    c1.Message.text = TranslationBase.Instance.GetTranslationFor("IncubatorSentPet");
-                    c1.AddButton(UiMessageBoxController.Color.Green, TranslationBase.Instance.GetTranslationFor("OK"),
+                    var box = MessageBox2.Instance.Create(MessageBox2.BoxType.Default);
+                    box.Message.text = TranslationBase.Instance.GetTranslationFor("IncubatorSentPet");
+                    box.AddButton(UiMessageBoxController.Color.Green, TranslationBase.Instance.GetTranslationFor("OK"),
                         () =>
                         {
                             // The list shrinks after the finish, so the view returns to the first
@@ -507,18 +507,18 @@ public class IncubatorController : MonoBehaviour
 
                             Destroy(_loadingCanvas);
                         });
-                    c1.ScrollIn();
+                    box.ScrollIn();
                 }
             )
             .OnError(
                 e =>
                 {
                     Debug.LogWarning("Unable to send garden : " + e.ErrorCode + " > " + e.ErrorContent);
-                    var c1 = MessageBox2.Instance.Create(MessageBox2.BoxType.Default);
-                    c1.Message.text = TranslationBase.Instance.GetTranslationFor("IncubatorSentPetError") + ' ' +
+                    var box = MessageBox2.Instance.Create(MessageBox2.BoxType.Default);
+                    box.Message.text = TranslationBase.Instance.GetTranslationFor("IncubatorSentPetError") + ' ' +
                                       e.ErrorCode;
-                    c1.AddButton(UiMessageBoxController.Color.Red, TranslationBase.Instance.GetTranslationFor("OK"));
-                    c1.ScrollIn();
+                    box.AddButton(UiMessageBoxController.Color.Red, TranslationBase.Instance.GetTranslationFor("OK"));
+                    box.ScrollIn();
 
                     Destroy(_loadingCanvas);
                 }

@@ -28,13 +28,13 @@ public static class PetReloader
 	    
 	    DateTime startDate = instance.StartDate;
 	    DateTime saveDate = instance.SaveDate;
-	    float fullDayDuration = instance.GetTime();
+	    float timeSinceBirth = instance.GetTime();
 	    _petWasSick = instance.IsSick();
 	    
 	    // The seconds to replay are GetTime() less the span from StartDate to SaveDate. If the
 	    // result is zero or negative, nothing is replayed but the pet is still saved.
-	    float totalOfflineDuration = (float) (saveDate - startDate).TotalSeconds;
-	    float restOfflineDuration = (long)fullDayDuration - totalOfflineDuration;
+	    float timeUntilSave = (float) (saveDate - startDate).TotalSeconds;
+	    float restOfflineDuration = (long)timeSinceBirth - timeUntilSave;
 	    
 		LocalEvolution currentEvo = EvolutionManager.Instance.GetEvolution(instance.PetData.Age, instance.PetData.EvolutionTypeId);
 		DateTime reloadDateTime = saveDate;
@@ -276,8 +276,8 @@ public static class PetReloader
 				if(twice)
 				{
 					float chance = UnityEngine.Random.Range(0f, 1f);
-					float sickMalice = replayDuration / PetSettingsHandler.Instance.PetSettings.ILLNESS_AVERAGE_DURATION;
-					if(chance <= sickMalice)
+					float illnessChance = replayDuration / PetSettingsHandler.Instance.PetSettings.ILLNESS_AVERAGE_DURATION;
+					if(chance <= illnessChance)
 					{
 						petDataControllerCopy.AddState(PetStates.Sick);
 					}
