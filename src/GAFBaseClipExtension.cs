@@ -62,8 +62,7 @@ public static class GAFBaseClipExtension
 	{
 		VerifyMovieClip(movieClip, GetSymbolNameMethod, true);
 
-		GAFTimelineData timeline = movieClip.asset.getTimeline(movieClip.timelineID);
-		return timeline.linkageName;
+		return movieClip.asset.getTimeline(movieClip.timelineID).linkageName;
 	}
 
 	/// <summary>
