@@ -62,8 +62,7 @@ public static class GAFBaseClipExtension
 	{
 		VerifyMovieClip(movieClip, GetSymbolNameMethod, true);
 
-		GAFTimelineData gAFTimelineProxy = movieClip.asset.getTimeline(movieClip.timelineID);
-		return gAFTimelineProxy.linkageName;
+		return movieClip.asset.getTimeline(movieClip.timelineID).linkageName;
 	}
 
 	/// <summary>
@@ -147,10 +146,10 @@ public static class GAFBaseClipExtension
 		VerifyMovieClip(movieClip, GetTimelineIDMethod);
 
 		List<GAFTimelineData> timelines = movieClip.asset.getTimelines();
-		foreach (GAFTimelineData gAFTimelineProxy in timelines)
+		foreach (GAFTimelineData timeline in timelines)
 		{
-			if (gAFTimelineProxy.linkageName == symbolName)
-				return (int)gAFTimelineProxy.id;
+			if (timeline.linkageName == symbolName)
+				return (int)timeline.id;
 		}
 
 		return -1;

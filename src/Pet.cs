@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Pelnerix.OMG.Audio;
 using DG.Tweening;
 using GooglePlayGames;
+using Com.Pelnerix.Swf;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -157,8 +158,8 @@ public class Pet : MonoBehaviour, PetDataListener
         }).Insert(0.2f, base.transform.DOJump(worldPos, 1f, 1, 0.5f)).Pause().SetAutoKill(false);
         // The 0, 1 and 2 second delays stagger the three 10 second loops. The 10 passed to each
         // gauge update matches that interval.
-        InvokeRepeating("UpdateGauges", 0f, 10f);
-        InvokeRepeating("UpdateCaress", 1f, 10f);
+        InvokeRepeating("UpdateGauges", 0f, DeltaUpdateGauges);
+        InvokeRepeating("UpdateCaress", 1f, DeltaUpdateCaress);
         InvokeRepeating("CheckStatus", 2f, 10f);
         InvokeRepeating("UpdateUi", 1f, 1f);
         InvokeRepeating("UpdatePetRefusals", 1f, 1f);
@@ -220,11 +221,11 @@ public class Pet : MonoBehaviour, PetDataListener
         {
             return;
         }
-        _petDataController.UpdateEvolution(10f);
-        _petDataController.UpdateHealth(10f);
-        _petDataController.UpdateHappiness(10f);
-        _petDataController.UpdateHungriness(10f);
-        _petDataController.UpdateEnergy(10f);
+        _petDataController.UpdateEvolution(DeltaUpdateGauges);
+        _petDataController.UpdateHealth(DeltaUpdateGauges);
+        _petDataController.UpdateHappiness(DeltaUpdateGauges);
+        _petDataController.UpdateHungriness(DeltaUpdateGauges);
+        _petDataController.UpdateEnergy(DeltaUpdateGauges);
         PetAnimationHandler.UpdateStaticAnim();
         if (_petDataController.Health <= 0f)
         {
@@ -253,14 +254,14 @@ public class Pet : MonoBehaviour, PetDataListener
     {
         // The dream countdown runs only while asleep (state 5), not frozen, with the animation
         // handler enabled and no dream shown. It then restarts at a random 5 to 30 seconds.
-        if (!PetAnimationHandler.enabled || !_petDataController.HasState(5) || _petDataController.HasState(9) || PetDream.isActiveAndEnabled)
+        if (!PetAnimationHandler.enabled || !_petDataController.HasState(PetStates.SleepTime) || _petDataController.HasState(9) || PetDream.isActiveAndEnabled)
         {
             return;
         }
         _dreamDuration -= Time.deltaTime;
         if (!(_dreamDuration > 0f))
         {
-            _dreamDuration = UnityEngine.Random.Range(5f, 30f);
+            _dreamDuration = UnityEngine.Random.Range(DreamMinDuration, DreamMaxDuration);
             OnPetDreaming();
         }
     }
@@ -269,14 +270,14 @@ public class Pet : MonoBehaviour, PetDataListener
     {
         // The awake counterpart of CheckDream. It pauses while the desire panel is open and
         // restarts at a random 30 to 120 seconds.
-        if (!PetAnimationHandler.enabled || _petDataController.HasState(5) || _petDataController.HasState(9) || PetDesireManager.Instance.Openned)
+        if (!PetAnimationHandler.enabled || _petDataController.HasState(PetStates.SleepTime) || _petDataController.HasState(9) || PetDesireManager.Instance.Openned)
         {
             return;
         }
         _desireDuration -= Time.deltaTime;
         if (!(_desireDuration > 0f))
         {
-            _desireDuration = UnityEngine.Random.Range(30f, 120f);
+            _desireDuration = UnityEngine.Random.Range(DesireMinDuration, DesireMaxDuration);
             PetDesireManager.Instance.OpenDesireManager(_petDataController.IsBontarianDesire());
         }
     }
@@ -319,10 +320,10 @@ public class Pet : MonoBehaviour, PetDataListener
         Debug.Log("Pet is dreaming");
         if (!(PetDream == null) && !PetDream.gameObject.activeSelf)
         {
-            LocalEvolution nextEvolutionFor = EvolutionManager.Instance.GetNextEvolutionFor(_petDataController);
-            if (nextEvolutionFor != null)
+            LocalEvolution nextEvolution = EvolutionManager.Instance.GetNextEvolutionFor(_petDataController);
+            if (nextEvolution != null)
             {
-                PetDream.SetSprite(_petDataController.PetType, nextEvolutionFor);
+                PetDream.SetSprite(_petDataController.PetType, nextEvolution);
             }
         }
     }
@@ -453,19 +454,19 @@ public class Pet : MonoBehaviour, PetDataListener
     {
         // The sides are crossed. A desire that IsADesire reports for true refuses only when the
         // pet is brakmarian-angry, and one reported for false only when it is bontarian-angry.
-        bool flag = PetDesireManager.Instance.IsADesire(desireType, true);
-        bool flag2 = PetDesireManager.Instance.IsADesire(desireType, false);
+        bool isBontarianDesire = PetDesireManager.Instance.IsADesire(desireType, true);
+        bool isBrakmarianDesire = PetDesireManager.Instance.IsADesire(desireType, false);
         // A desire reported for both sides is treated as no refusal, and an error is logged.
-        if (flag && flag2)
+        if (isBontarianDesire && isBrakmarianDesire)
         {
             Debug.LogError("Can't be bontarian AND brakmarian ! for desire");
             return AngryEvolutionType.None;
         }
-        if (flag && _petDataController.IsBrakmarianAngry())
+        if (isBontarianDesire && _petDataController.IsBrakmarianAngry())
         {
             return AngryEvolutionType.Brakmarian;
         }
-        if (flag2 && _petDataController.IsBontarianAngry())
+        if (isBrakmarianDesire && _petDataController.IsBontarianAngry())
         {
             return AngryEvolutionType.Bontarian;
         }
@@ -523,7 +524,7 @@ public class Pet : MonoBehaviour, PetDataListener
     /// </summary>
     public bool CheckPetStateForAction()
     {
-        if (_petDataController.HasState(5))
+        if (_petDataController.HasState(PetStates.SleepTime))
         {
             MakePetAwake();
             return true;
@@ -580,7 +581,7 @@ public class Pet : MonoBehaviour, PetDataListener
     {
         // Overfeeding is read before this meal changes Hungriness, so it reflects the state before
         // eating. An overfed pet gains 2 × calories.
-        bool flag = _petDataController.IsOverFeed();
+        bool wasOverfed = _petDataController.IsOverFeed();
         PetAnimationHandler.PlayAnimOneShot(AnimationSequences.EatSequence);
         PetAnimationHandler.UpdateStaticAnim();
         LocalEvolution currentLocalEvolution = _petDataController.CurrentLocalEvolution;
@@ -603,7 +604,7 @@ public class Pet : MonoBehaviour, PetDataListener
         {
             _petDataController.DirtinessTendency += Mathf.Min(_petDataController.Dirtiness - PetSettingsHandler.Instance.PetSettings.DIRTINESS_MIN_THRESHOLD, PetSettingsHandler.Instance.PetSettings.DIRTINESS_WITH_EAT);
         }
-        if (!flag)
+        if (!wasOverfed)
         {
             _petDataController.Weight += calories;
         }
@@ -612,7 +613,7 @@ public class Pet : MonoBehaviour, PetDataListener
             _petDataController.Weight += 2 * calories;
         }
         // Eating can trigger disease 1, and only when the pet is not already sick.
-        CheckIllnessApparitionByBehaviour(1);
+        CheckIllnessApparitionByBehaviour(PetStates.SickDiarrhea);
         PetDesireManager.Instance.CheckDesire(_petDataController, PetDesireManager.DesireType.Eat, foodItem.ItemId);
         PetDesireManager.Instance.CheckDesire(_petDataController, PetDesireManager.DesireType.SweetFood, foodItem.ItemId);
         PetDesireManager.Instance.CheckDesire(_petDataController, PetDesireManager.DesireType.Life, foodItem.ItemId);
@@ -755,8 +756,7 @@ public class Pet : MonoBehaviour, PetDataListener
                     // Blocked when state 8 is already held, when AccelerateGrowth30 meets any
                     // growth factor above 0, or when AccelerateGrowth20 meets a factor above 0.1.
                     // AccelerateGrowth10 is only blocked by state 8.
-                    bool flag = _petDataController.HasState(8) || (treatmentType == TreatmentType.AccelerateGrowth30 && _petDataController.GetGrowthFactor() > 0f) || (treatmentType == TreatmentType.AccelerateGrowth20 && _petDataController.GetGrowthFactor() > 0.1f);
-                    if (flag)
+                    if (_petDataController.HasState(8) || (treatmentType == TreatmentType.AccelerateGrowth30 && _petDataController.GetGrowthFactor() > 0f) || (treatmentType == TreatmentType.AccelerateGrowth20 && _petDataController.GetGrowthFactor() > 0.1f))
                     {
                         UiMessageBoxController box = MessageBox2.Instance.Create(MessageBox2.BoxType.Default);
                         box.Message.text = TranslationBase.Instance.GetTranslationFor("MUSHROOM_LIMIT_REACHED");
@@ -767,13 +767,13 @@ public class Pet : MonoBehaviour, PetDataListener
                         return;
                     }
                     int growthStateFromTreatment = GetGrowthStateFromTreatment(treatmentType);
-                    int growthStateFromTreatment2 = _petDataController.GetGrowthState();
+                    int currentGrowthState = _petDataController.GetGrowthState();
                     _petDataController.RemoveGrowthStates();
                     // The new growth state adds the treatment's step to the one already held. With
                     // no growth state, AccelerateGrowth20 gives 7. With state 6,
                     // AccelerateGrowth10 gives 6 + (6 - 6 + 1) = 7. With state 6,
                     // AccelerateGrowth20 gives 6 + 2 = 8.
-                    int growthState = (growthStateFromTreatment2 > 0) ? (growthStateFromTreatment2 + (growthStateFromTreatment - GetGrowthStateFromTreatment(TreatmentType.AccelerateGrowth10) + 1)) : growthStateFromTreatment;
+                    int growthState = (currentGrowthState > 0) ? (currentGrowthState + (growthStateFromTreatment - GetGrowthStateFromTreatment(TreatmentType.AccelerateGrowth10) + 1)) : growthStateFromTreatment;
                     _petDataController.AddState(growthState);
                     InGameUiController.RefreshEvolutionFactor(true);
                     break;
@@ -824,7 +824,7 @@ public class Pet : MonoBehaviour, PetDataListener
     {
         // Sickness is read before the removal. The achievement, the closing of the status and the
         // end of the sick animation therefore happen only when this call cures the last disease.
-        bool flag = _petDataController.IsSick();
+        bool wasSick = _petDataController.IsSick();
         switch (treatmentType)
         {
             case TreatmentType.RemoveCoughDisease:
@@ -842,7 +842,7 @@ public class Pet : MonoBehaviour, PetDataListener
         }
         // The malus applies even when the pet did not have this disease.
         _petDataController.Happiness -= _petDataController.CurrentLocalEvolution.HealHappinessMalusFactor * PetSettingsHandler.Instance.PetSettings.HEAL_HAPPINESS_MALUS;
-        if (flag && !_petDataController.IsSick())
+        if (wasSick && !_petDataController.IsSick())
         {
             AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.Heal);
             SicknessStatus.Instance.CloseSickness();
@@ -899,40 +899,32 @@ public class Pet : MonoBehaviour, PetDataListener
         string text = string.Empty;
         text = text + _petDataController.Name + "\n";
         text = text + "Time " + GameHandler.Instance.PetDataController.GetFormatedTime() + "\n";
-        string str = text;
-        text = str + "Evolution " + _petDataController.Evolution + " bonus = +" + _petDataController.GetGrowthFactor() * 100f + "%\n";
-        str = text;
-        text = str + "Poos : " + _petDataController.PooCount + "\n";
+        text = text + "Evolution " + _petDataController.Evolution + " bonus = +" + _petDataController.GetGrowthFactor() * 100f + "%\n";
+        text = text + "Poos : " + _petDataController.PooCount + "\n";
         text = text + "LocalEvolution : " + _petDataController.CurrentLocalEvolution.AnimName + "\n";
         text = text + "Bonta : " + _petDataController.Kindness.ToString("F2") + "\n";
         text = text + "Brakmar : " + _petDataController.Malice.ToString("F2") + "\n";
-        str = text;
-        text = str + "Weight : " + _petDataController.Weight.ToString("F2") + " / " + _petDataController.WeightTendency.ToString("F2") + ")\n";
-        str = text;
-        text = str + "Dirtiness : " + _petDataController.Dirtiness.ToString("F2") + " / " + _petDataController.DirtinessTendency.ToString("F2") + "\n";
+        text = text + "Weight : " + _petDataController.Weight.ToString("F2") + " / " + _petDataController.WeightTendency.ToString("F2") + ")\n";
+        text = text + "Dirtiness : " + _petDataController.Dirtiness.ToString("F2") + " / " + _petDataController.DirtinessTendency.ToString("F2") + "\n";
         text = text + "Beauty : " + _petDataController.Beauty.ToString("F2") + "\n";
-        str = text;
-        text = str + "Ill : " + _petDataController.IsSick() + "\n";
+        text = text + "Ill : " + _petDataController.IsSick() + "\n";
         text = text + "Health : " + _petDataController.Health.ToString("F2") + "\n";
         text = text + "Hungriness : " + _petDataController.Hungriness.ToString("F2") + "\n";
-        str = text;
-        text = str + "Happiness : " + _petDataController.Happiness.ToString("F2") + " mel=" + _petDataController.HasState(4) + "\n";
-        str = text;
-        text = str + "Energy : " + _petDataController.Energy.ToString("F2") + " sleep " + _petDataController.HasState(5) + "\n";
+        text = text + "Happiness : " + _petDataController.Happiness.ToString("F2") + " mel=" + _petDataController.HasState(4) + "\n";
+        text = text + "Energy : " + _petDataController.Energy.ToString("F2") + " sleep " + _petDataController.HasState(PetStates.SleepTime) + "\n";
         LblDebug.text = text;
     }
 
     private void CheckWeight()
     {
-        bool flag = _petDataController.Weight > 0f;
-        if (flag)
+        if (_petDataController.Weight > 0f)
         {
             // Each tick moves the same amount from Weight into WeightTendency. With a tick of 10
             // and an average duration of 600, that is 1/60 per tick. Weight only has to be above
             // zero before the step, so it can end just below zero.
-            float num = PetSettingsHandler.Instance.PetSettings.GLOBAL_TICK_DURATION / PetSettingsHandler.Instance.PetSettings.WEIGHT_AVERAGE_DURATION;
-            _petDataController.WeightTendency += num;
-            _petDataController.Weight += 0f - num;
+            float weightStep = PetSettingsHandler.Instance.PetSettings.GLOBAL_TICK_DURATION / PetSettingsHandler.Instance.PetSettings.WEIGHT_AVERAGE_DURATION;
+            _petDataController.WeightTendency += weightStep;
+            _petDataController.Weight += 0f - weightStep;
         }
     }
 
@@ -958,12 +950,12 @@ public class Pet : MonoBehaviour, PetDataListener
         if (sleeping)
         {
             PetDesireManager.Instance.CheckDesire(_petDataController, PetDesireManager.DesireType.Sleep, -1);
-            _petDataController.AddState(5);
+            _petDataController.AddState(PetStates.SleepTime);
             DataAnalyzeManager.Instance.Send(new PetSleeping());
         }
         else
         {
-            _petDataController.RemoveState(5);
+            _petDataController.RemoveState(PetStates.SleepTime);
             DataAnalyzeManager.Instance.Send(new PetWakeUp());
         }
         PetAnimationHandler.UpdateStaticAnim();
@@ -993,8 +985,7 @@ public class Pet : MonoBehaviour, PetDataListener
         }
         PetAnimationHandler.KillEvolutionCharge();
         _mWaitForEvolution = false;
-        LocalEvolution nextEvolutionFor = EvolutionManager.Instance.GetNextEvolutionFor(_petDataController);
-        SetEvolution(nextEvolutionFor);
+        SetEvolution(EvolutionManager.Instance.GetNextEvolutionFor(_petDataController));
     }
 
     public void SetEvolution(LocalEvolution evolution)
@@ -1025,11 +1016,11 @@ public class Pet : MonoBehaviour, PetDataListener
             {
                 case AgeType.CHILD:
                     {
-                        Achievement achievement2 = AchievementManager.Instance.GetAchievement(5010);
-                        if (achievement2 != null && !achievement2.IsFinished())
+                        Achievement achievement = AchievementManager.Instance.GetAchievement(5010);
+                        if (achievement != null && !achievement.IsFinished())
                         {
-                            com.adjust.sdk.AdjustEvent adjustEvent2 = new com.adjust.sdk.AdjustEvent("ADJUST_EVENT_TOKEN_CHILD");
-                            com.adjust.sdk.Adjust.trackEvent(adjustEvent2);
+                            com.adjust.sdk.AdjustEvent adjustEvent = new com.adjust.sdk.AdjustEvent("ADJUST_EVENT_TOKEN_CHILD");
+                            com.adjust.sdk.Adjust.trackEvent(adjustEvent);
                         }
                         AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.Child);
                         break;
@@ -1097,7 +1088,7 @@ public class Pet : MonoBehaviour, PetDataListener
     {
         if (!_petDataController.IsSick() && _petDataController.IsFallingIllByTime())
         {
-            SetPetSickness(3);
+            SetPetSickness(PetStates.Sick);
         }
     }
 
@@ -1229,7 +1220,7 @@ public class Pet : MonoBehaviour, PetDataListener
         // The popup flag is cleared first so the wake-up dialog can open again, even if the pet
         // was no longer asleep.
         _mAwakePopup = false;
-        if (!_petDataController.HasState(5))
+        if (!_petDataController.HasState(PetStates.SleepTime))
         {
             return;
         }
@@ -1296,11 +1287,11 @@ public class Pet : MonoBehaviour, PetDataListener
     public void FadeMainSceneElements(bool fade, bool butPetAndDecorations = false)
     {
         float endValue = fade ? 0f : 1f;
-        CanvasGroup component = InGameUiController.GetComponent<CanvasGroup>();
-        component.DOFade(endValue, 0.25f);
+        CanvasGroup uiCanvasGroup = InGameUiController.GetComponent<CanvasGroup>();
+        uiCanvasGroup.DOFade(endValue, 0.25f);
         // Input is cut or restored at once, while the alpha takes 0.25 s to fade.
-        component.interactable = !fade;
-        component.blocksRaycasts = !fade;
+        uiCanvasGroup.interactable = !fade;
+        uiCanvasGroup.blocksRaycasts = !fade;
         CharacFeedbackManager.Instance.SetActive(!fade);
         PetGestures.Instance.Activate(!fade);
         // Disabling the animation handler also pauses the dream and desire countdowns, because
@@ -1318,13 +1309,13 @@ public class Pet : MonoBehaviour, PetDataListener
             BackgroundManager.Instance.BottomLeftDecoration.SpriteRenderer.DOFade(endValue, 0.25f);
             BackgroundManager.Instance.BottomRightDecoration.SpriteRenderer.DOFade(endValue, 0.25f);
         }
-        CanvasGroup component2 = DecorationCanvas.GetComponent<CanvasGroup>();
-        component2.DOFade(endValue, 0.25f);
-        component2.interactable = !fade;
-        component2.blocksRaycasts = !fade;
-        CanvasGroup component3 = InGameUiController.Menu.transform.parent.GetComponent<CanvasGroup>();
-        component3.DOFade(endValue, 0.25f);
-        component3.interactable = !fade;
-        component3.blocksRaycasts = !fade;
+        CanvasGroup decorationCanvasGroup = DecorationCanvas.GetComponent<CanvasGroup>();
+        decorationCanvasGroup.DOFade(endValue, 0.25f);
+        decorationCanvasGroup.interactable = !fade;
+        decorationCanvasGroup.blocksRaycasts = !fade;
+        CanvasGroup menuCanvasGroup = InGameUiController.Menu.transform.parent.GetComponent<CanvasGroup>();
+        menuCanvasGroup.DOFade(endValue, 0.25f);
+        menuCanvasGroup.interactable = !fade;
+        menuCanvasGroup.blocksRaycasts = !fade;
     }
 }
