@@ -25,9 +25,9 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
     [Header("Versus")]
     public bool VersusMode;
     [HideInInspector]
-    public float Timer = 60f;
+    public float Timer = TimerBase;
     [HideInInspector]
-    public int Life = 3;
+    public int Life = LifeBase;
     [HideInInspector]
     public Level CurrentLevel;
     private Level[] _levels;
@@ -145,10 +145,10 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
         GiveCoin(position);
         if (IsGameOver())
             return;
-        CommonMiniGameHandler.Instance.Score += 10f;
+        CommonMiniGameHandler.Instance.Score += KillScoreNormal;
         WamUiController.Instance.UpdateScore();
         if (AchievementManager.Instance != null)
-            AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.Score, 10);
+            AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.Score, KillScoreNormal);
     }
 
     public void KillShield(Vector3 position)
@@ -156,11 +156,11 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
         GiveCoin(position);
         if (IsGameOver())
             return;
-        CommonMiniGameHandler.Instance.Score += 50f;
+        CommonMiniGameHandler.Instance.Score += KillScoreShield;
         WamUiController.Instance.UpdateScore();
         if (!(AchievementManager.Instance != null))
             return;
-        AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.Score, 50);
+        AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.Score, KillScoreShield);
         AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.WhacAMoleKillShielded, 1);
     }
 
@@ -169,11 +169,11 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
         GiveCoin(position);
         if (IsGameOver())
             return;
-        CommonMiniGameHandler.Instance.Score += 100f;
+        CommonMiniGameHandler.Instance.Score += KillScoreSpeed;
         WamUiController.Instance.UpdateScore();
         if (!(AchievementManager.Instance != null))
             return;
-        AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.Score, 100);
+        AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.Score, KillScoreSpeed);
         AchievementManager.Instance.UpdateAchievementValue(AchievementEvent.WhacAMoleKillSpeed, 1);
     }
 
@@ -242,10 +242,10 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
     {
         if (m_fullPrecision && AchievementManager.Instance != null)
             AchievementManager.Instance.SetAchievementValue(AchievementEvent.WhacAMoleAccuracy, 1);
-        Timer = Mathf.Clamp(Timer, 0f, 60f);
+        Timer = Mathf.Clamp(Timer, 0f, TimerBase);
         // Fraction of the 60 s used. Ending with 15 s left gives 1 − 15/60 = 0.75. Versus always
         // reports 0.5.
-        CommonMiniGameHandler.Instance.LevelCompletion = VersusMode ? 0.5f : 1f - Timer / 60f;
+        CommonMiniGameHandler.Instance.LevelCompletion = VersusMode ? 0.5f : 1f - Timer / TimerBase;
         yield return new WaitForSeconds(3f);
         CommonMiniGameHandler.Instance.MainCanvas.gameObject.SetActive(false);
         // Victory means the timer ran out, not that lives were lost.
@@ -275,8 +275,8 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
             throw new ArgumentException("Bad level " + level);
         CurrentLevel = _levels[level];
         Board.Initialize();
-        Timer = 60f;
-        Life = 3;
+        Timer = TimerBase;
+        Life = LifeBase;
     }
 
     /// <summary>
