@@ -17,17 +17,17 @@ public class WamBoard : MonoBehaviour
     /// </summary>
     public void SpawnMole(MoleType type, float outDuration)
     {
-        List<int> intList = new List<int>();
+        List<int> freeHoles = new List<int>();
         for (int index = 0; index < Holes.Count; ++index)
         {
             if (Holes[index].MyMole.State == MoleState.Hidden)
-                intList.Add(index);
+                freeHoles.Add(index);
         }
-        if (intList.Count == 0)
+        if (freeHoles.Count == 0)
             return;
         // Scales Random.value to an index into the free-hole list.
-        int index1 = (int)(Random.value * intList.Count);
-        Holes[intList[index1]].SpawnMole(type, outDuration * (type == MoleType.Speed ? 0.5f : 1f));
+        int pick = (int)(Random.value * freeHoles.Count);
+        Holes[freeHoles[pick]].SpawnMole(type, outDuration * (type == MoleType.Speed ? 0.5f : 1f));
     }
 
     public void Initialize()

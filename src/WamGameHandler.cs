@@ -92,13 +92,13 @@ public class WamGameHandler : MonoBehaviour, IMiniGameHandler
         // happens at once.
         if (VersusMode && m_spawnRate > 0.4f)
         {
-            var flag = false;
+            var anyHittable = false;
             foreach (var hole in Board.Holes)
             {
                 if (hole.IsHittable())
-                    flag = true;
+                    anyHittable = true;
             }
-            if (!flag)
+            if (!anyHittable)
                 m_spawnRate = -1f;
         }
         if (m_spawnRate < 0.0)

@@ -52,9 +52,9 @@ public class WamInputManager : MonoBehaviour
         if (hit.collider == null)
             return;
         var gameObject = hit.collider.gameObject;
-        var component = gameObject.GetComponent<Hole>();
-        if (component == null)
+        var hole = gameObject.GetComponent<Hole>();
+        if (hole == null)
             return;
-        component.Tap();
+        hole.Tap();
     }
 }
