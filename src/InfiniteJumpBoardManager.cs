@@ -177,13 +177,13 @@ public class InfiniteJumpBoardManager : MonoBehaviour
         {
             return;
         }
-        GameObject goal = Instantiate(StartPrefab);
-        goal.name = "InfiniteJumpStart";
+        GameObject start = Instantiate(StartPrefab);
+        start.name = "InfiniteJumpStart";
 
         Vector3 t_position = new Vector3(0, Camera.main.transform.position.y, -1);
-        InfiniteJumpBoardObject jumpboard = goal.GetComponent<InfiniteJumpBoardObject>();
+        InfiniteJumpBoardObject jumpboard = start.GetComponent<InfiniteJumpBoardObject>();
         jumpboard.SmoothCam = SmoothCam;
-        goal.transform.position = t_position;
+        start.transform.position = t_position;
         
     }
     /// <summary>
@@ -438,10 +438,10 @@ public class InfiniteJumpBoardManager : MonoBehaviour
     /// </summary>
     bool CheckOverlap(Bounds bounds)
     {
-        Vector2 t_max = new Vector2(bounds.min.x, bounds.max.y);
-        Vector2 t_min = new Vector2(bounds.max.x, bounds.min.y);
+        Vector2 topLeft = new Vector2(bounds.min.x, bounds.max.y);
+        Vector2 bottomRight = new Vector2(bounds.max.x, bounds.min.y);
 
-        Collider2D overlapCollider = Physics2D.OverlapArea(t_max, t_min);
+        Collider2D overlapCollider = Physics2D.OverlapArea(topLeft, bottomRight);
 
         return overlapCollider;
     }
