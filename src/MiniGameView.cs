@@ -57,7 +57,7 @@ public class MiniGameView
             achievementData = AchievementManager.Instance.GetAchievementData(achievementId);
             --count;
         }
-        while (count>0 && (achievementData == null || HasAchievementMatchingEventAndReward(achievementData) || achievementData.Id == oldAchievement));
+        while (count>0 && (achievementData == null || HasAchievementOfSameDifficulty(achievementData) || achievementData.Id == oldAchievement));
 
         if (count == 0)
         {
@@ -75,17 +75,17 @@ public class MiniGameView
     /// <summary>
     /// Only difficulty is compared, so current achievements end up with distinct difficulties.
     /// </summary>
-    private bool HasAchievementMatchingEventAndReward(AchievementData source)
+    private bool HasAchievementOfSameDifficulty(AchievementData source)
     {
         var e = source.Event;
-        var reward = source.AchievementDifficulty;
+        var difficulty = source.AchievementDifficulty;
         foreach (var achievementId in Save.CurrentAchievements)
         {
             var achievement = AchievementManager.Instance.GetAchievementData(achievementId);
             if (achievement == null)
                 continue;
 
-            if (achievement.AchievementDifficulty == reward)
+            if (achievement.AchievementDifficulty == difficulty)
                 return true;
         }
 
