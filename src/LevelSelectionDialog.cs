@@ -93,23 +93,23 @@ public class LevelSelectionDialog : MonoBehaviour
         // growing them.
         DOTween.SetTweensCapacity(500, 500);
         Tweener doScaleButton = null;
-        bool passed2 = false;
+        bool giftScaled = false;
         doScaleButton = giftImage.transform
             .DOScale(3, 0.1f).SetDelay(1)
             .OnComplete(() =>
             {
-                passed2 = true;
+                giftScaled = true;
                 doScaleButton.Complete();
             });
 
         var particule = Instantiate(WinParticlePrefab);
         particule.GetComponent<RectTransform>().SetParent(GiftGameObject.GetComponent<RectTransform>(), false);
 
-        var part2 = Instantiate(WinParticlePrefab);
-        part2.GetComponent<RectTransform>().SetParent(transform, false);
+        var startParticle = Instantiate(WinParticlePrefab);
+        startParticle.GetComponent<RectTransform>().SetParent(transform, false);
         // Placed at the gift's starting world position but parented to the dialog, so it stays
         // there while the gift moves.
-        part2.transform.position = GiftGameObject.transform.position;
+        startParticle.transform.position = GiftGameObject.transform.position;
 
         SpawnSpinWheel();
 
@@ -124,21 +124,21 @@ public class LevelSelectionDialog : MonoBehaviour
             doMove.Complete();
         });
         yield return new WaitUntil(() => passed);
-        int temp = 0;
-        // temp is the one-based position. With CurrentLevel 2 and 10 buttons, button 4 (the next
+        int buttonNumber = 0;
+        // buttonNumber is one-based. With CurrentLevel 2 and 10 buttons, button 4 (the next
         // level) is unlocked and selected, buttons 5 to 9 shrink, and the last shrinks the gift
         // image instead.
         foreach (Button button in _buttons)
         {
-            temp++;
+            buttonNumber++;
             // Rescale each tile
-            if (temp == _buttons.Count)
+            if (buttonNumber == _buttons.Count)
             {
                 passed = false;
                 giftImage.transform.DOScale(0.5f, 1).OnComplete(() => { passed = true; });
                 yield return new WaitUntil(() => passed);
             }
-            else if (temp > CurrentLevel + 2)
+            else if (buttonNumber > CurrentLevel + 2)
             {
                 giftButton.interactable = false;
 
@@ -151,7 +151,7 @@ public class LevelSelectionDialog : MonoBehaviour
                 });
                 yield return new WaitUntil(() => passed);
             }
-            else if (temp == CurrentLevel + 2)
+            else if (buttonNumber == CurrentLevel + 2)
             {
                 // Up the Level and unlock part for the
                 SetSelectedImageOn(false);
@@ -190,7 +190,7 @@ public class LevelSelectionDialog : MonoBehaviour
         }
 
         Destroy(particule);
-        Destroy(part2);
+        Destroy(startParticle);
     }
 
     private void SpawnSpinWheel()

@@ -79,7 +79,7 @@ public class MiniGameEndDialogController : MonoBehaviour
     #endregion Public Fields
 
     private int _currentLevel;
-    private long _tmpCoins;
+    private long _achievementCoins;
     [HideInInspector] public bool Win;
 
     private int _happinessCount;
@@ -409,8 +409,8 @@ public class MiniGameEndDialogController : MonoBehaviour
         if (Win 
             && GameHandler.Instance.MiniGameVersusInfo == null)
         {
-            MiniGameId currentMiniGameSave = (MiniGameId) GameHandler.Instance.CurrentMiniGameId;
-            MiniGameView miniGameView = MiniGameLibrary.Instance.GetMiniGameView((int) currentMiniGameSave);
+            MiniGameId miniGameId = (MiniGameId) GameHandler.Instance.CurrentMiniGameId;
+            MiniGameView miniGameView = MiniGameLibrary.Instance.GetMiniGameView((int) miniGameId);
             
             bool level10 = GameHandler.Instance.MiniGameLevel + 1 == PetSettingsHandler.Instance.PetSettings.MaxMiniGameLevels;
             // The level 5 gift also requires the save to have actually reached that level, which
@@ -721,10 +721,10 @@ public class MiniGameEndDialogController : MonoBehaviour
 
         if (newAchievementId > -1)
         {
-            _tmpCoins += (int) achievement.RewardValue;
+            _achievementCoins += (int) achievement.RewardValue;
             // The long sum is evaluated before the string concatenation, so this shows Coins plus
             // achievement gold.
-            KamasGainText.text = Coins + _tmpCoins + " K";
+            KamasGainText.text = Coins + _achievementCoins + " K";
             KamasGainText.transform.DOPunchScale(Vector3.one * 0.2f, 0.3f);
             yield return new WaitForSeconds(0.25f);
 
@@ -744,10 +744,10 @@ public class MiniGameEndDialogController : MonoBehaviour
     private IEnumerator PlayKamasFeedbacks()
     {
         // The chest holds the round's gold and the achievements' (as KamasGainText shows it).
-        if (Coins + _tmpCoins > 0)
+        if (Coins + _achievementCoins > 0)
         {
             ChestImage.sprite = ChestOpenSprite;
-            yield return StartCoroutine(PlayTotalMoneyGain(UiMoneyController.KamaText, kamaFX, (int)(Coins + _tmpCoins)));
+            yield return StartCoroutine(PlayTotalMoneyGain(UiMoneyController.KamaText, kamaFX, (int)(Coins + _achievementCoins)));
         }
         
         // Later taps during the gift stage do not invoke a stale handler.
