@@ -405,7 +405,7 @@ public class InfiniteJumpBoardManager : MonoBehaviour
 
             var o = GameObject.Instantiate(MeteorPrefab);
             Vector3 pos = _currentPlatform.transform.position;
-            pos.x = ((float)UnityEngine.Random.value - 0.5f) * _screenSizeWorld.x * 0.9f;
+            pos.x = (UnityEngine.Random.value - 0.5f) * _screenSizeWorld.x * 0.9f;
             o.transform.position = pos;
 
             var bo = o.GetComponent<InfiniteJumpBoardObject>();

@@ -149,7 +149,7 @@ public class Match3GameHandler : MonoBehaviour, IMiniGameHandler
         GameObject coinObject = new GameObject();
         coinObject.transform.localPosition = new Vector3(position.x, position.y);
 
-        GameObject coin = Instantiate(CoinPrefab, position, Quaternion.identity) as GameObject;
+        GameObject coin = Instantiate(CoinPrefab, position, Quaternion.identity);
         coin.transform.SetParent(coinObject.transform);
 
         coin.transform.localScale *= 0.1f;
