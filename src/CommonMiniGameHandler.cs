@@ -194,8 +194,7 @@ public class CommonMiniGameHandler : MonoBehaviour
 		achievementView.GetComponent<Animator>().enabled = false;
 		achievementView.GetComponent<AchievementView>().Init(achievementId, (int) AchievementManager.Instance.GetAchievementData(achievementId).AchievementDifficulty);
 		achievementView.GetComponent<AchievementView>().ProgressionText.gameObject.SetActive(true);
-		GameObject achievement = achievementView.gameObject;
-		RectTransform rectTransform = achievement.GetComponent<RectTransform>();
+		RectTransform rectTransform = achievementView.gameObject.GetComponent<RectTransform>();
 
 		RectTransform mainCanvas = MainCanvas.GetComponent<RectTransform>();
 		float height = mainCanvas.rect.height;
@@ -281,8 +280,7 @@ public class CommonMiniGameHandler : MonoBehaviour
 
             if (_achievementPopup == null)
             {
-				Canvas mainCanvas = MainCanvas;
-                RectTransform mainCanvasRect = mainCanvas.GetComponent<RectTransform>();
+                RectTransform mainCanvasRect = MainCanvas.GetComponent<RectTransform>();
 				_achievementPopup = Instantiate(MiniGameLibrary.Instance.AchievementPrefab).gameObject;
 				float height = mainCanvasRect.rect.height;
 				RectTransform rect = _achievementPopup.GetComponent<RectTransform>();

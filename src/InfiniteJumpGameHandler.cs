@@ -77,9 +77,7 @@ public class InfiniteJumpGameHandler : MonoBehaviour, IMiniGameHandler
 
             /// I don't want milliseconds
             TimeSpan time = TimeSpan.FromSeconds(VersusModeTimer);
-            string str = string.Format("{0:D2}", time.Seconds);
-
-            VersusRoot.VersusTimerLabel.text = str;
+            VersusRoot.VersusTimerLabel.text = string.Format("{0:D2}", time.Seconds);
         }
 
         FillUI.value = _levelPercent;

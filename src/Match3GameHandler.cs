@@ -83,9 +83,7 @@ public class Match3GameHandler : MonoBehaviour, IMiniGameHandler
             VersusModeTimer = Mathf.Max(VersusModeTimer, 0);
             TimeSpan t = TimeSpan.FromSeconds(VersusModeTimer);
             // Only the seconds field of the time span is shown.
-            string answer = string.Format("{0:D2}",
-                            t.Seconds);
-            VersusRoot.VersusTimerLabel.text = answer;
+            VersusRoot.VersusTimerLabel.text = string.Format("{0:D2}", t.Seconds);
         }
         else
         {

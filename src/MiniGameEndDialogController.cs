@@ -550,8 +550,7 @@ public class MiniGameEndDialogController : MonoBehaviour
 
             if(GameHandler.Instance.MiniGameVersusInfo == null)
             {
-                var kamasGainText = ((int)Mathf.Lerp(0, Coins, progress)).ToString();
-                KamasGainText.text = kamasGainText + " K";
+                KamasGainText.text = ((int)Mathf.Lerp(0, Coins, progress)).ToString() + " K";
             }
             
             yield return null;

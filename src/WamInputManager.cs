@@ -51,8 +51,7 @@ public class WamInputManager : MonoBehaviour
     {
         if (hit.collider == null)
             return;
-        var gameObject = hit.collider.gameObject;
-        var hole = gameObject.GetComponent<Hole>();
+        var hole = hit.collider.gameObject.GetComponent<Hole>();
         if (hole == null)
             return;
         hole.Tap();
