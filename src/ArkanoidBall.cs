@@ -172,9 +172,9 @@ public class ArkanoidBall : MonoBehaviour
     }
 
 
-    private float BlocHitFactor(Vector2 ballPos, Vector2 racketPos, float blocHeight)
+    private float BlocHitFactor(Vector2 ballPos, Vector2 blocPos, float blocHeight)
     {
-        return (ballPos.y - racketPos.y)/blocHeight;
+        return (ballPos.y - blocPos.y)/blocHeight;
     }
 
     public static void ResetSpeed()
