@@ -543,7 +543,7 @@ public class InvaderGameHandler : MonoBehaviour, IMiniGameHandler
 
         // Share of spawned monsters killed: 40 spawned with 10 left gives 0.75. Versus always
         // reports 0.5.
-        CommonMiniGameHandler.Instance.LevelCompletion = VersusMode ? 0.5f : (float)(monsterTotalCount - GetMonsterCount()) / (float)monsterTotalCount;
+        CommonMiniGameHandler.Instance.LevelCompletion = VersusMode ? 0.5f : (float)(monsterTotalCount - GetMonsterCount()) / monsterTotalCount;
         EndGamePanel.SetActive(false);
         // Hide pet
         InvaderPet.Instance.gameObject.SetActive(false);

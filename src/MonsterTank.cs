@@ -54,7 +54,7 @@ public class MonsterTank : ShooterMonster
 
     private void ShootBullet(Vector3 direction)
     {
-        GameObject newBullet = GameObject.Instantiate(ShooterGameHandler.Instance.EnemyBulletPrefab) as GameObject;
+        GameObject newBullet = GameObject.Instantiate(ShooterGameHandler.Instance.EnemyBulletPrefab);
         newBullet.transform.position = transform.position;
         newBullet.transform.up = direction;
         newBullet.SetActive(true);

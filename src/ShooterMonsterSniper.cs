@@ -53,7 +53,7 @@ public class ShooterMonsterSniper : ShooterMonster
 
     private void ShootBullet(Vector3 direction)
     {
-        GameObject newBullet = GameObject.Instantiate(ShooterGameHandler.Instance.EnemyBulletPrefab, transform.position, transform.rotation) as GameObject;
+        GameObject newBullet = GameObject.Instantiate(ShooterGameHandler.Instance.EnemyBulletPrefab, transform.position, transform.rotation);
         // Bullets travel along the sniper's -up, which points at the pet when the burst starts.
         newBullet.transform.up = -this.gameObject.transform.up;
         newBullet.SetActive(true);

@@ -127,7 +127,7 @@ public class ShooterPet : MonoBehaviour
                 break;
             default:
             {
-                _shield = ((GameObject) Instantiate(ShooterGameHandler.Instance.ShieldPrefab));
+                _shield = Instantiate(ShooterGameHandler.Instance.ShieldPrefab);
                 break;
             }
         }

@@ -414,7 +414,7 @@ public class Snake : MonoBehaviour
 
     SnakePart CreateNewPart(SnakePartType snakePartType, SnakeCell cell, Vector2 direction)
     {
-	    SnakePart snakePart = (Instantiate(SnakePartPrefab) as GameObject).GetComponent<SnakePart>();
+	    SnakePart snakePart = Instantiate(SnakePartPrefab).GetComponent<SnakePart>();
 	    snakePart.SnakePartType = snakePartType;
 	    snakePart.transform.SetParent(transform);
 	    snakePart.transform.position = cell.transform.position;
@@ -447,7 +447,7 @@ public class Snake : MonoBehaviour
 
 		if (_fxShield != null)
 			Destroy(_fxShield);
-		_fxShield = Instantiate(FxShield) as GameObject;
+		_fxShield = Instantiate(FxShield);
 		_fxShield.transform.SetParent(Head.Visual.transform);
 		_fxShield.transform.localPosition = Vector3.zero;
 	}
