@@ -308,9 +308,7 @@ public class InvaderGameHandler : MonoBehaviour, IMiniGameHandler
             // remaining time is 0 once time runs out.
             m_versusTimer = Mathf.Max(m_versusTimer, 0);
 
-            TimeSpan t = TimeSpan.FromSeconds(m_versusTimer);
-            string s =  string.Format("{0:D2}", t.Seconds);
-            VersusUiRoot.VersusTimerLabel.text = s;
+            VersusUiRoot.VersusTimerLabel.text = string.Format("{0:D2}", TimeSpan.FromSeconds(m_versusTimer).Seconds);
         }
 
         UpateMonstersPosition();
@@ -343,7 +341,7 @@ public class InvaderGameHandler : MonoBehaviour, IMiniGameHandler
 
     private void SpawnSpecialMonster()
     {
-        GameObject specialMonsterGO = Instantiate(SpecialMonsterPrefab);
+        Instantiate(SpecialMonsterPrefab);
     }
 
     /// <summary>

@@ -133,8 +133,7 @@ public class ShooterPet : MonoBehaviour
         }
 
 
-        ShooterShieldBonus s = _shield.GetComponent<ShooterShieldBonus>();
-        s.type = type;
+        _shield.GetComponent<ShooterShieldBonus>().type = type;
         _shield.transform.SetParent(this.transform);
         _shield.transform.localPosition = Vector3.zero + Vector3.back;
     }
@@ -470,7 +469,7 @@ public class ShooterPet : MonoBehaviour
         // be passed here.
         var bonus = ShooterBonus.CreatBonusFromType(shooterBonusType);
         bonus.Start(this);
-        var feedback = Instantiate(CollectFX, this.transform.position, Quaternion.identity);
+        Instantiate(CollectFX, this.transform.position, Quaternion.identity);
         ActiveBonuses[shooterBonusType] = bonus;
     }
 

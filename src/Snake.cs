@@ -133,8 +133,7 @@ public class Snake : MonoBehaviour
         {
             case TouchPhase.Began:
             {
-                Vector3 startPos = Camera.main.ScreenToWorldPoint(touchPos);
-                _touchStartPos = startPos;
+                _touchStartPos = Camera.main.ScreenToWorldPoint(touchPos);
                 break;
             }
 
