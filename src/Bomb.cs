@@ -14,7 +14,7 @@ public class Bomb : MonoBehaviour
     private Collider2D _collider;
     public AnimationCurve BlinkCurve;
     
-    private GameObject m_object;
+    private GameObject m_restingOn;
     private bool m_falling = true;
     
     void Start()
@@ -49,7 +49,7 @@ public class Bomb : MonoBehaviour
 
         // Unity's == reports destroyed objects as null, so the bomb falls again once the bloc
         // under it is gone.
-        if (m_object == null)
+        if (m_restingOn == null)
         {
             
             m_falling = true;
@@ -58,17 +58,17 @@ public class Bomb : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        GameObject gameObject = other.gameObject;
+        GameObject otherGameObject = other.gameObject;
         
-        if (gameObject.GetComponent<InvaderBloc>())
+        if (otherGameObject.GetComponent<InvaderBloc>())
         {
-            m_object = gameObject;
+            m_restingOn = otherGameObject;
             m_falling = false;
         }
 
-        if (gameObject.GetComponent<InvaderGround>())
+        if (otherGameObject.GetComponent<InvaderGround>())
         {
-            m_object = gameObject;
+            m_restingOn = otherGameObject;
             m_falling = false;
         }
     }

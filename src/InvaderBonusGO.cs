@@ -31,8 +31,8 @@ public class InvaderBonusGO : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        GameObject gameObject = other.gameObject;
-        if (gameObject.GetComponent<InvaderPet>())
+        GameObject otherGameObject = other.gameObject;
+        if (otherGameObject.GetComponent<InvaderPet>())
         {
             InvaderPet.Instance.AddActiveBonus(BonusType);
             Instantiate(destroyFX, transform.position + destroyFXOffset, Quaternion.identity);

@@ -272,12 +272,12 @@ public class InvaderGameHandler : MonoBehaviour, IMiniGameHandler
                 monsterComponent.BulletObjectPooler = BulletObjectPooler;
                 monster.transform.SetParent(MonstersSpawn);
                 float size = boxCollider2D.bounds.size.x;
-                float yPos = boxCollider2D.bounds.size.x;
+                float rowHeight = boxCollider2D.bounds.size.x;
                 // Integer half-width. With 8 columns, column 0 sits at -4 widths and column 7 at
                 // +3. Row height reuses the collider width.
                 float xPos = (j) * size - (MonsterLineLenght / 2) * size ;
-                float yCenterFix = (pattern.Count - i - 1) * yPos;
-                monster.transform.localPosition = new Vector3(xPos, yCenterFix, monster.transform.position.z);
+                float yPos = (pattern.Count - i - 1) * rowHeight;
+                monster.transform.localPosition = new Vector3(xPos, yPos, monster.transform.position.z);
                 _monsters[i, j] = monster;
                 _monstersShooters.Add(monsterComponent);
             }

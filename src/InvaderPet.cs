@@ -188,14 +188,14 @@ public class InvaderPet : MonoBehaviour
     /// </summary>
     public bool HasOnlyOneWeaponBonusActive()
     {
-        bool found = true;
+        bool noneFoundYet = true;
         
         foreach (var item in ActiveBonuses)
         {
             if (item.Key == InvaderBonusType.Laser || item.Key == InvaderBonusType.RocketLauncher)
             {
-                if (!found) return false;
-                found = false;
+                if (!noneFoundYet) return false;
+                noneFoundYet = false;
             }
         }
 
@@ -213,8 +213,8 @@ public class InvaderPet : MonoBehaviour
 
      void OnTriggerEnter2D(Collider2D other)
     {
-        GameObject gameObject = other.gameObject;
-        InvaderBullet bullet = gameObject.GetComponent<InvaderBullet>();
+        GameObject otherGameObject = other.gameObject;
+        InvaderBullet bullet = otherGameObject.GetComponent<InvaderBullet>();
         // Only enemy bullets hurt the pet; its own shots are ignored.
         if (bullet != null && bullet.Enemy)
         {
@@ -350,17 +350,17 @@ public class InvaderPet : MonoBehaviour
     /// Picking up a type already active only calls Reset, which restores the timer. OnStart is not
     /// run again, and the remaining shot count (Duration) is unchanged.
     /// </summary>
-    public void AddActiveBonus(InvaderBonusType shooterBonusType)
+    public void AddActiveBonus(InvaderBonusType bonusType)
     {
-        if (ActiveBonuses.ContainsKey(shooterBonusType))
+        if (ActiveBonuses.ContainsKey(bonusType))
         {
-            ActiveBonuses[shooterBonusType].Reset();
+            ActiveBonuses[bonusType].Reset();
         }
         else
         {
-            InvaderBonus bonus = InvaderBonus.CreatBonusFromType(shooterBonusType);
+            InvaderBonus bonus = InvaderBonus.CreatBonusFromType(bonusType);
             bonus.Start(this);
-            ActiveBonuses[shooterBonusType] = bonus;
+            ActiveBonuses[bonusType] = bonus;
         }
     }
 

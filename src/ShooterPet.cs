@@ -190,9 +190,9 @@ public class ShooterPet : MonoBehaviour
 
         // Expired bonuses are gathered first and removed after the loop, because removing from a
         // Dictionary while enumerating it throws.
-        foreach (var bonusKey in ActiveBonuses)
+        foreach (var item in ActiveBonuses)
         {
-            var bonus = bonusKey.Value;
+            var bonus = item.Value;
             if (bonus.Update(this))
             {
                 _bonusToClear.Add(bonus.Type);
@@ -217,9 +217,9 @@ public class ShooterPet : MonoBehaviour
     /// </summary>
     public void ClearBonuses()
     {
-        foreach (var bonusKey in ActiveBonuses)
+        foreach (var item in ActiveBonuses)
         {
-            var bonus = bonusKey.Value;
+            var bonus = item.Value;
             bonus.OnEnd(this);
         }
 

@@ -22,9 +22,9 @@ public class ShooterShieldBonus : MonoBehaviour
                 Destroy(gameObject, 0.5f);
                 break;
             case ShieldType.FREEZE:
-                GameObject Back = GameObject.Find("ShooterBoard");
+                GameObject board = GameObject.Find("ShooterBoard");
                 m_chronoGO = Instantiate(UiChronometer);
-                m_chronoGO.transform.SetParent(Back.transform);
+                m_chronoGO.transform.SetParent(board.transform);
                 m_chronoGO.transform.localScale = Vector3.one;
                 break;
         }
