@@ -364,16 +364,16 @@ public class InvaderGameHandler : MonoBehaviour, IMiniGameHandler
 
         GameObject go;
         GameObject[,] monsters = _monsters;
-        int monstersX = monsters.GetLength(0);
-        int monstersY = monsters.GetLength(1);
+        int rows = monsters.GetLength(0);
+        int columns = monsters.GetLength(1);
         bool directionChanged = false;
         // At most one reversal per frame. The first live monster past the border in the current
         // direction flips the sweep and drops the formation 0.25.
-        for (int x = 0; x < monstersX && !directionChanged; x++)
+        for (int row = 0; row < rows && !directionChanged; row++)
         {
-            for (int y = 0; y < monstersY; y++)
+            for (int column = 0; column < columns; column++)
             {
-                go = monsters[x, y];
+                go = monsters[row, column];
                 if (go == null)
                 {
                     continue;
@@ -494,13 +494,13 @@ public class InvaderGameHandler : MonoBehaviour, IMiniGameHandler
         int res = 0;
         GameObject go;
         GameObject[,] monsters = _monsters;
-        int monstersX = monsters.GetLength(0);
-        int monstersY = monsters.GetLength(1);
-        for (int x = 0; x < monstersX; x++)
+        int rows = monsters.GetLength(0);
+        int columns = monsters.GetLength(1);
+        for (int row = 0; row < rows; row++)
         {
-            for (int y = 0; y < monstersY; y++)
+            for (int column = 0; column < columns; column++)
             {
-                go = monsters[x, y];
+                go = monsters[row, column];
                 if (go != null)
                 {
                     res++;
