@@ -272,12 +272,12 @@ public class InvaderGameHandler : MonoBehaviour, IMiniGameHandler
                 monsterComponent.BulletObjectPooler = BulletObjectPooler;
                 monster.transform.SetParent(MonstersSpawn);
                 float size = boxCollider2D.bounds.size.x;
-                float yPos = boxCollider2D.bounds.size.x;
+                float rowHeight = boxCollider2D.bounds.size.x;
                 // Integer half-width. With 8 columns, column 0 sits at -4 widths and column 7 at
                 // +3. Row height reuses the collider width.
                 float xPos = (j) * size - (MonsterLineLenght / 2) * size ;
-                float yCenterFix = (pattern.Count - i - 1) * yPos;
-                monster.transform.localPosition = new Vector3(xPos, yCenterFix, monster.transform.position.z);
+                float yPos = (pattern.Count - i - 1) * rowHeight;
+                monster.transform.localPosition = new Vector3(xPos, yPos, monster.transform.position.z);
                 _monsters[i, j] = monster;
                 _monstersShooters.Add(monsterComponent);
             }
@@ -308,9 +308,7 @@ public class InvaderGameHandler : MonoBehaviour, IMiniGameHandler
             // remaining time is 0 once time runs out.
             m_versusTimer = Mathf.Max(m_versusTimer, 0);
 
-            TimeSpan t = TimeSpan.FromSeconds(m_versusTimer);
-            string s =  string.Format("{0:D2}", t.Seconds);
-            VersusUiRoot.VersusTimerLabel.text = s;
+            VersusUiRoot.VersusTimerLabel.text = string.Format("{0:D2}", TimeSpan.FromSeconds(m_versusTimer).Seconds);
         }
 
         UpateMonstersPosition();
@@ -343,7 +341,7 @@ public class InvaderGameHandler : MonoBehaviour, IMiniGameHandler
 
     private void SpawnSpecialMonster()
     {
-        GameObject specialMonsterGO = Instantiate(SpecialMonsterPrefab);
+        Instantiate(SpecialMonsterPrefab);
     }
 
     /// <summary>
@@ -366,16 +364,16 @@ public class InvaderGameHandler : MonoBehaviour, IMiniGameHandler
 
         GameObject go;
         GameObject[,] monsters = _monsters;
-        int monstersX = monsters.GetLength(0);
-        int monstersY = monsters.GetLength(1);
+        int rows = monsters.GetLength(0);
+        int columns = monsters.GetLength(1);
         bool directionChanged = false;
         // At most one reversal per frame. The first live monster past the border in the current
         // direction flips the sweep and drops the formation 0.25.
-        for (int x = 0; x < monstersX && !directionChanged; x++)
+        for (int row = 0; row < rows && !directionChanged; row++)
         {
-            for (int y = 0; y < monstersY; y++)
+            for (int column = 0; column < columns; column++)
             {
-                go = monsters[x, y];
+                go = monsters[row, column];
                 if (go == null)
                 {
                     continue;
@@ -496,13 +494,13 @@ public class InvaderGameHandler : MonoBehaviour, IMiniGameHandler
         int res = 0;
         GameObject go;
         GameObject[,] monsters = _monsters;
-        int monstersX = monsters.GetLength(0);
-        int monstersY = monsters.GetLength(1);
-        for (int x = 0; x < monstersX; x++)
+        int rows = monsters.GetLength(0);
+        int columns = monsters.GetLength(1);
+        for (int row = 0; row < rows; row++)
         {
-            for (int y = 0; y < monstersY; y++)
+            for (int column = 0; column < columns; column++)
             {
-                go = monsters[x, y];
+                go = monsters[row, column];
                 if (go != null)
                 {
                     res++;
@@ -543,7 +541,7 @@ public class InvaderGameHandler : MonoBehaviour, IMiniGameHandler
 
         // Share of spawned monsters killed: 40 spawned with 10 left gives 0.75. Versus always
         // reports 0.5.
-        CommonMiniGameHandler.Instance.LevelCompletion = VersusMode ? 0.5f : (float)(monsterTotalCount - GetMonsterCount()) / (float)monsterTotalCount;
+        CommonMiniGameHandler.Instance.LevelCompletion = VersusMode ? 0.5f : (float)(monsterTotalCount - GetMonsterCount()) / monsterTotalCount;
         EndGamePanel.SetActive(false);
         // Hide pet
         InvaderPet.Instance.gameObject.SetActive(false);

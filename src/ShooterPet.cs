@@ -127,14 +127,13 @@ public class ShooterPet : MonoBehaviour
                 break;
             default:
             {
-                _shield = ((GameObject) Instantiate(ShooterGameHandler.Instance.ShieldPrefab));
+                _shield = Instantiate(ShooterGameHandler.Instance.ShieldPrefab);
                 break;
             }
         }
 
 
-        ShooterShieldBonus s = _shield.GetComponent<ShooterShieldBonus>();
-        s.type = type;
+        _shield.GetComponent<ShooterShieldBonus>().type = type;
         _shield.transform.SetParent(this.transform);
         _shield.transform.localPosition = Vector3.zero + Vector3.back;
     }
@@ -191,9 +190,9 @@ public class ShooterPet : MonoBehaviour
 
         // Expired bonuses are gathered first and removed after the loop, because removing from a
         // Dictionary while enumerating it throws.
-        foreach (var bonusKey in ActiveBonuses)
+        foreach (var item in ActiveBonuses)
         {
-            var bonus = bonusKey.Value;
+            var bonus = item.Value;
             if (bonus.Update(this))
             {
                 _bonusToClear.Add(bonus.Type);
@@ -218,9 +217,9 @@ public class ShooterPet : MonoBehaviour
     /// </summary>
     public void ClearBonuses()
     {
-        foreach (var bonusKey in ActiveBonuses)
+        foreach (var item in ActiveBonuses)
         {
-            var bonus = bonusKey.Value;
+            var bonus = item.Value;
             bonus.OnEnd(this);
         }
 
@@ -470,7 +469,7 @@ public class ShooterPet : MonoBehaviour
         // be passed here.
         var bonus = ShooterBonus.CreatBonusFromType(shooterBonusType);
         bonus.Start(this);
-        var feedback = Instantiate(CollectFX, this.transform.position, Quaternion.identity);
+        Instantiate(CollectFX, this.transform.position, Quaternion.identity);
         ActiveBonuses[shooterBonusType] = bonus;
     }
 

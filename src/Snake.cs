@@ -133,8 +133,7 @@ public class Snake : MonoBehaviour
         {
             case TouchPhase.Began:
             {
-                Vector3 startPos = Camera.main.ScreenToWorldPoint(touchPos);
-                _touchStartPos = startPos;
+                _touchStartPos = Camera.main.ScreenToWorldPoint(touchPos);
                 break;
             }
 
@@ -414,7 +413,7 @@ public class Snake : MonoBehaviour
 
     SnakePart CreateNewPart(SnakePartType snakePartType, SnakeCell cell, Vector2 direction)
     {
-	    SnakePart snakePart = (Instantiate(SnakePartPrefab) as GameObject).GetComponent<SnakePart>();
+	    SnakePart snakePart = Instantiate(SnakePartPrefab).GetComponent<SnakePart>();
 	    snakePart.SnakePartType = snakePartType;
 	    snakePart.transform.SetParent(transform);
 	    snakePart.transform.position = cell.transform.position;
@@ -447,7 +446,7 @@ public class Snake : MonoBehaviour
 
 		if (_fxShield != null)
 			Destroy(_fxShield);
-		_fxShield = Instantiate(FxShield) as GameObject;
+		_fxShield = Instantiate(FxShield);
 		_fxShield.transform.SetParent(Head.Visual.transform);
 		_fxShield.transform.localPosition = Vector3.zero;
 	}
