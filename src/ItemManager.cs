@@ -1,264 +1,229 @@
 using System;
 using System.Collections.Generic;
-using Newtonsoft.Json;
+using System.Linq;
+using Com.Pelnerix.Haapi.Swagger.Model;
 using UnityEngine;
+using Random = UnityEngine.Random;
+
 
 /// <summary>
-/// Catalogue entry for one item. Subclasses add type-specific data and override the Bonus methods,
-/// which return 0 here.
+/// Singleton holding the item catalogue, indexed by id, by type and by skin type, plus price
+/// weights for each type.
 /// </summary>
-[Serializable]
-public class ItemInfo : ScriptableObject, IComparable<ItemInfo>
+public class ItemManager : MonoBehaviour
 {
-    [JsonData]
-    public string Name = string.Empty;
-    [JsonData]
-    public string Description;
-    [JsonData]
-    public int    HardPrice;
-    public Sprite   Icon;
-    [JsonData]
-    public int    ItemId;
-    [JsonData]
-    [JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
-    public ItemType ItemType;
-    [JsonData]
-    public int    MaxQuantity;
-    [JsonData]
-    public int    SoftPrice;
-    [JsonData]
-    public bool   AutoConsumeItem;
-    [JsonData]
-    public bool   SpinWheelExclusive;
-    [JsonData]
-    public bool   GardenMissionExclusive;
-    [JsonData]
-    public bool   HideInShop;
-    [JsonData]
-    [JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
-    public ItemStatType ItemStatType;
-    [JsonData]
-    public string StoreKey;
+    public static int OneKama = 2006;
+    public static int OneGem = 2026;
+    public static int OneToken = 2030;
+    public ItemList ItemList;
+    public Dictionary<int, ItemInfo> ItemsInfos = new Dictionary<int, ItemInfo>();
+    public Dictionary<ItemType, List<ItemInfo>> ItemsInfosByType = new Dictionary<ItemType, List<ItemInfo>>();
+    public Dictionary<SkinType, List<SkinItemInfo>> SkinItemsInfosByType = new Dictionary<SkinType, List<SkinItemInfo>>();
 
-    #region public constructor
-    public ItemInfo()
-    {
-
-    }
-
-    #endregion
-
-    #region public methods
+    public static ItemManager Instance;
     /// <summary>
-    /// True for skins and for decorations other than POO. The cast runs only when ItemType is
-    /// Decoration, so such items must be DecorationItemInfo instances.
+    /// For each type, this is the sum of (MaxPriceByType minus weighted price) over its items.
+    /// Cheaper items contribute more.
     /// </summary>
-    public bool QuantityIslevel()
+    public Dictionary<ItemType, int> InversedTotalPriceByType = new Dictionary<ItemType, int>();
+    public Dictionary<ItemType, int> MaxPriceByType = new Dictionary<ItemType, int>();
+    private void Awake()
     {
-        return ItemType == ItemType.Decoration && !(((DecorationItemInfo)this).DecorationType == DecorationType.POO) || ItemType == ItemType.Skin;
-    }
-
-    /// <summary>
-    /// Falls back to the untranslated Name when no TranslationBase instance exists.
-    /// </summary>
-    public string GetTranslatedName()
-    {
-        TranslationBase tb = TranslationBase.Instance;
-        if (tb != null)
+        // A second copy destroys itself so only the first instance keeps the indexes.
+        if (Instance != null)
         {
-            return tb.GetTranslationFor(Name);
+            Destroy(gameObject);
+            return;
         }
-        return Name;
+        Instance = this;
+        DontDestroyOnLoad(gameObject);
+        Initialize();
     }
 
-    public string GetTranslatedDescription()
+    private void Initialize()
     {
-        TranslationBase tb = TranslationBase.Instance;
-        if (tb != null)
+
+        foreach (var info in ItemList.ItemsInfosList)
         {
-            return tb.GetTranslationFor(Description);
+            // Add throws on a duplicate ItemId, so ids in ItemList must be unique.
+            ItemsInfos.Add(info.ItemId, info);
+            ItemType type = info.ItemType;
+            int price = info.PonderatedPrice();
+            if (!MaxPriceByType.ContainsKey(type))
+            {
+                MaxPriceByType[type] = 0;
+            }
+            if (price >= MaxPriceByType[type])
+            {
+                // Stored one above the price, so the most expensive item normally keeps a weight
+                // of 1 rather than 0.
+                MaxPriceByType[type] = price + 1;
+            }
+
+
+            if (!ItemsInfosByType.ContainsKey(type))
+            {
+                ItemsInfosByType.Add(type, new List<ItemInfo>());
+            }
+
+            if(type == ItemType.Skin)
+            {
+                SkinItemInfo skinInfo = (SkinItemInfo)info;
+                SkinType skinType = skinInfo.SkinType;
+                if (!SkinItemsInfosByType.ContainsKey(skinType))
+                {
+                    SkinItemsInfosByType.Add(skinType, new List<SkinItemInfo>());
+                }
+                SkinItemsInfosByType[skinType].Add(skinInfo);
+            }
+
+
+            ItemsInfosByType[type].Add(info);
         }
-        return Description;
-    }
 
-    public int Price
-    {
-        get
+        // Must run after the first loop, because it needs each type's final maximum. With prices
+        // 100 and 200 the max is 201, the weights are 101 and 1, and the total is 102.
+        List<ItemInfo> itemsInfos = ItemsInfos.Values.ToList();
+        foreach (var info in itemsInfos)
         {
-            return IsSoftPrice() ? SoftPrice : HardPrice;
-        }
-    }
-
-    public bool UserHasEnoughMoney
-    {
-        get
-        {
-            return IsSoftPrice() ? User.Instance.Gold >= SoftPrice : User.Instance.Gems >= HardPrice;
+            ItemType type = info.ItemType;
+            int price = info.PonderatedPrice();
+            if (!InversedTotalPriceByType.ContainsKey(type))
+            {
+                InversedTotalPriceByType[type] = 0;
+            }
+            InversedTotalPriceByType[type] += MaxPriceByType[type] - price;
         }
     }
 
     /// <summary>
-    /// Any HardPrice of zero or less means the item is priced in gold (SoftPrice). Otherwise it is
-    /// priced in gems.
+    /// The lookup throws if the catalogue has no Treatment items. Random.Range with ints excludes
+    /// the upper bound, so every index is valid.
     /// </summary>
-    public bool IsSoftPrice()
+    public ItemInfo GetTreatment(TreatmentType treatmentType)
     {
-        return HardPrice <= 0;
+        List<ItemInfo> infos = new List<ItemInfo>();
+        infos.AddRange(ItemsInfosByType[ItemType.Treatment].FindAll(info => ((TreatmentItemInfo)info).TreatmentType == treatmentType));
+        if (infos.Count == 0)
+        {
+            return null;
+        }
+        return infos[Random.Range(0, infos.Count)];
     }
 
-    public int PonderatedPrice()
+    public ItemInfo GetRandomItemForLife(float life)
     {
-        // Weights gem prices 40 to 1 against gold so both can be compared. HardPrice 5 gives 200,
-        // while SoftPrice 150 with no hard price gives 150.
-        return IsSoftPrice() ? Price : 40 * Price;
+
+        List<ItemInfo> infos = new List<ItemInfo>();
+        // Keeps food whose Health lies strictly between life/4 and life. For life 80 that is above
+        // 20 and below 80.
+        infos = ItemsInfosByType[ItemType.Food].FindAll(info => life > ((FoodItemInfo)info).Health && ((FoodItemInfo)info).Health > life / 4);
+
+        // Full treatments are only offered when life is 75 or more.
+        infos.AddRange(ItemsInfosByType[ItemType.Treatment].FindAll(info => life >= 75 && (((TreatmentItemInfo)info).TreatmentType == TreatmentType.FullHeal || ((TreatmentItemInfo)info).TreatmentType == TreatmentType.FullHealth)));
+        if (infos.Count == 0)
+        {
+            return null;
+        }
+        return infos[Random.Range(0, infos.Count)];
     }
 
-    public bool IsRealCurrencyPrice()
+    public ItemInfo GetRandomItemForHungriness(float hungriness)
     {
-        return !string.IsNullOrEmpty(StoreKey);
+
+        List<ItemInfo> infos = new List<ItemInfo>();
+        infos = ItemsInfosByType[ItemType.Food].FindAll(info => hungriness > ((FoodItemInfo)info).Satiety);
+
+
+        infos.AddRange(ItemsInfosByType[ItemType.Treatment].FindAll(info => hungriness >= 75 && (((TreatmentItemInfo)info).TreatmentType == TreatmentType.FullHeal || ((TreatmentItemInfo)info).TreatmentType == TreatmentType.FullSaciety)));
+        if (infos.Count == 0)
+        {
+            return null;
+        }
+        return infos[Random.Range(0, infos.Count)];
     }
 
-    public override string ToString()
+    public ItemInfo GetRandomItemForHappiness(float happiness)
     {
-        string result = Name + " id=" + ItemId;
-        return result;
-    }
 
-    public virtual int BonusSatiety()
-    {
-        return 0;
-    }
+        List<ItemInfo> infos = new List<ItemInfo>();
+        // Below 26, no food is offered. Treatments need more than 75, which is strict, unlike the
+        // 75-or-more checks for life and hungriness.
+        if (happiness > 25)
+        {
+            infos = ItemsInfosByType[ItemType.Food].FindAll(info => happiness > ((FoodItemInfo)info).Happiness);
+        }
 
-    public virtual int BonusHealth()
-    {
-        return 0;
-    }
-
-    public virtual int BonusHappiness()
-    {
-        return 0;
-    }
-
-    public virtual int BonusCalories()
-    {
-        return 0;
-    }
-
-    public virtual int BonusEnergy()
-    {
-        return 0;
-    }
-
-    public virtual int BonusBeauty()
-    {
-        return 0;
-    }
-
-    public virtual int BonusDirtiness()
-    {
-        return 0;
-    }
-
-    public virtual bool MustDisplayOnShop()
-    {
-        return !GardenMissionExclusive && !SpinWheelExclusive && !HideInShop;
+        infos.AddRange(ItemsInfosByType[ItemType.Treatment].FindAll(info => happiness > 75 && (((TreatmentItemInfo)info).TreatmentType == TreatmentType.FullHeal || ((TreatmentItemInfo)info).TreatmentType == TreatmentType.FullHappiness)));
+        if (infos.Count == 0)
+        {
+            return null;
+        }
+        return infos[Random.Range(0, infos.Count)];
     }
 
     /// <summary>
-    /// None and Incubator both map to the base class. Any other unlisted value returns null.
+    /// Throws if no skin of this SkinType was loaded. Equipped and hidden skins are excluded.
     /// </summary>
-    public static ItemInfo CreateItemType(ItemType itemType)
+    public ItemInfo GetRandomSkin(SkinType skin)
     {
-        switch (itemType)
+        PetDataController dc = GameHandler.Instance.PetDataController;
+        List<SkinItemInfo> infos = SkinItemsInfosByType[skin].FindAll(info => !dc.IsSkinEquiped(info.ItemId) && info.MustDisplayOnShop() );
+        if (infos.Count == 0)
         {
-        case ItemType.None : return CreateInstance<ItemInfo>() ;
-        case ItemType.Food : return CreateInstance<FoodItemInfo>() ;
-        case ItemType.Treatment : return CreateInstance<TreatmentItemInfo>() ;
-        case ItemType.Skin : return CreateInstance<SkinItemInfo>() ;
-        case ItemType.Decoration : return CreateInstance<DecorationItemInfo>() ;
-        case ItemType.Background : return CreateInstance<BackgroundItemInfo>() ;
-        case ItemType.KamasPack : return CreateInstance<KamasPackItemInfo>() ;
-        case ItemType.GemsPack : return CreateInstance<GemsPackItemInfo>() ;
-        case ItemType.TokenPack: return CreateInstance<TokenPackItemInfo>() ;
-        case ItemType.Incubator : return CreateInstance<ItemInfo>() ;
-        default: return null;
+            return null;
         }
+        return infos[Random.Range(0, infos.Count)];
     }
 
-    /// <summary>
-    /// Copies only identity, price and icon fields. Flags, StoreKey, ItemStatType and subclass
-    /// fields are left untouched.
-    /// </summary>
-    public void CopyFrom(ItemInfo item)
+    public ItemInfo GetRandomDecoration(DecorationType decorationType)
     {
-        ItemId = item.ItemId;
-        ItemType = item.ItemType;
-        Name = item.Name;
-        Description = item.Description;
-        MaxQuantity = item.MaxQuantity;
-        Icon = item.Icon;
-        SoftPrice = item.SoftPrice;
-        HardPrice = item.HardPrice;
+        PetDataController dc = GameHandler.Instance.PetDataController;
+        var infos = ItemsInfosByType[ItemType.Decoration].FindAll(info => ((DecorationItemInfo)info).DecorationType == decorationType && dc.CountEquipedDecorations(info.ItemId) == 0 && info.MustDisplayOnShop());
+
+        if (infos.Count == 0)
+        {
+            return null;
+        }
+        return infos[Random.Range(0, infos.Count)];
     }
 
-    /// <summary>
-    /// Orders by HardPrice, then SoftPrice, then ItemId. A null other sorts before this item.
-    /// </summary>
-    public int CompareTo(ItemInfo other)
+    public ItemInfo GetRandomBackground()
     {
-        if (ReferenceEquals(this, other))
+        List<ItemInfo> infos = ItemsInfosByType[ItemType.Background].FindAll(info => GameHandler.Instance.PetDataController.PetData.Background != info.ItemId && info.MustDisplayOnShop());
+        if (infos.Count == 0)
         {
-            return 0;
+            return null;
         }
-        if (ReferenceEquals(null, other))
-        {
-            return 1;
-        }
-        int result = HardPrice.CompareTo(other.HardPrice);
-        if (result != 0)
-        {
-            return result;
-        }
-
-        result = SoftPrice.CompareTo(other.SoftPrice);
-        if (result != 0)
-        {
-            return result;
-        }
-
-        result = ItemId.CompareTo(other.ItemId);
-        return result;
+        return infos[Random.Range(0, infos.Count)];
     }
 
 
     /// <summary>
-    /// Both items must be DecorationItemInfo or the cast throws. FLOOR sorts before POO, and POO
-    /// before every other type. Two different types that are both neither FLOOR nor POO compare
-    /// equal.
+    /// Disease 0 maps to cough, 1 to solitary, 2 to flue and 3 to virus. Any other value, or a
+    /// missing treatment, returns null. The first match is returned, with no random pick.
     /// </summary>
-    public int DecorationComparison(ItemInfo other)
+    public ItemInfo GetTreatmentForDisease(int disease)
     {
-        DecorationItemInfo decorationInfo = (DecorationItemInfo)this;
-        DecorationItemInfo otherDecoInfo = (DecorationItemInfo)other;
-        DecorationType thisDecoType = decorationInfo.DecorationType;
-        DecorationType thatDecoType = otherDecoInfo.DecorationType;
-
-        if (Equals(thisDecoType, thatDecoType))
+        return ItemsInfosByType[ItemType.Treatment].FirstOrDefault(item =>
         {
-            return 0;
-        }
-
-        int number1 = thisDecoType == DecorationType.FLOOR ? 0 : thisDecoType == DecorationType.POO ? 1 : 2;
-        int number2 = thatDecoType == DecorationType.FLOOR ? 0 : thatDecoType == DecorationType.POO ? 1 : 2;
-
-        return Comparer<int>.Default.Compare(number1, number2);
+            TreatmentType thisTreatment = ((TreatmentItemInfo)item).TreatmentType;
+            return
+                disease == 0 && thisTreatment == TreatmentType.RemoveCoughDisease ||
+                disease == 2 && thisTreatment == TreatmentType.RemoveFlueDisease ||
+                disease == 1 && thisTreatment == TreatmentType.RemoveSolitaryDisease ||
+                disease == 3 && thisTreatment == TreatmentType.RemoveVirusDisease;
+        });
     }
-    #endregion // public methods
-}
 
-[Serializable]
-public class ItemList : ScriptableObject
-{
-    [JsonData]
-    public List<ItemInfo> ItemsInfosList = new List<ItemInfo>();
+    public ItemInfo GetRandomItemForDirtiness(float dirtiness)
+    {
+        // Keeps only soaps whose DirtinessLoss is strictly below the current dirtiness.
+        var infos = ItemsInfosByType[ItemType.Treatment].FindAll(info => ((TreatmentItemInfo)info).TreatmentType == TreatmentType.Soap && dirtiness > ((TreatmentItemInfo)info).AdditionnalData.DirtinessLoss);
+        if (infos.Count == 0)
+        {
+            return null;
+        }
+        return infos[Random.Range(0, infos.Count)];
+    }
 }
