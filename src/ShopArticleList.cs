@@ -50,9 +50,9 @@ public class ShopArticleList : MonoBehaviour {
         // Sorts the caller's list in place before filtering. ToList creates all articles at once
         // so the first shown one can be selected.
         items.Sort((i1, i2) => { return i1.CompareTo(i2); });
-        var a = items.Where(info => info.MustDisplayOnShop()).Select(AddToList).ToList();
-        if (a.IsNotEmpty())
-            Select(a.First());
+        var articles = items.Where(info => info.MustDisplayOnShop()).Select(AddToList).ToList();
+        if (articles.IsNotEmpty())
+            Select(articles.First());
     }
 
     private BaseShopArticle AddToList(ItemInfo info) {

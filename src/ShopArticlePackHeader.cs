@@ -52,10 +52,10 @@ public class ShopArticlePackHeader : MonoBehaviour {
         Price.text = product.metadata.localizedPrice.ToString("n2");
     }
 
-    private string GetTypeNameFromBonus(ItemStatType itemItemStatType) {
+    private string GetTypeNameFromBonus(ItemStatType statType) {
         // Stats without a type name, including unlisted values via default, show the "NONE"
         // translation.
-        switch(itemItemStatType) {
+        switch(statType) {
             case ItemStatType.DirtinessBonus:
                 return TranslationBase.Instance.GetTranslationFor("IDENTITY_DIRTY");
             case ItemStatType.MaliceBonus:

@@ -26,14 +26,14 @@ public class ShopArticleSelected : BaseShopArticleSelected {
         CurrencyText.text = Item.Price.ToString();
         CurrencyImage.sprite = Item.IsSoftPrice() ? CommonResources.Instance.KamaSprite : CommonResources.Instance.GemSprite;
 
-        bool isSkinPet = info.QuantityIslevel();
-        TendencyParent.SetActive(isSkinPet);
-        if (isSkinPet) {
+        bool isLevelItem = info.QuantityIslevel();
+        TendencyParent.SetActive(isLevelItem);
+        if (isLevelItem) {
             PetDataController petDataController = GameHandler.Instance.PetDataController;
             var itemStatType = info.ItemStatType;
-            int petEvol = (int)petDataController.PetData.MenkoiTypeId;
+            int petBreed = (int)petDataController.PetData.MenkoiTypeId;
             int characEvol = (int)PetDataController.GetEvolutionTypeFromStat(itemStatType);
-            TendencyIcon.sprite = UiFriendUtils.PetIconFace(petEvol, characEvol);
+            TendencyIcon.sprite = UiFriendUtils.PetIconFace(petBreed, characEvol);
             TendencyBg.color = UiFriendUtils.EvolutionColor(characEvol);
             LevelText.text = TranslationBase.Instance.GetTranslationFor("ItemLevel", itemQuantity.ToString());
             ImgQty.gameObject.SetActive(false);

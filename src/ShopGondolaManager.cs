@@ -51,11 +51,11 @@ public class ShopGondolaManager : MonoBehaviour
         DateTime today = DateTime.Now;
 
         // Week-of-year rounded up. Days 1 to 7 give week 1, and day 10 gives week 2.
-        int numweek = Mathf.CeilToInt(today.DayOfYear / 7f);
-        int whatweek = numweek % 4;
+        int weekOfYear = Mathf.CeilToInt(today.DayOfYear / 7f);
+        int weekInCycle = weekOfYear % 4;
         // The offer cycles every 4 weeks. Week 2 gives index 6 and keys 7 to 9, and week 4 gives
         // index 0 and keys 1 to 3.
-        int gondolaIndex = whatweek * 3;
+        int gondolaIndex = weekInCycle * 3;
 
         // Casts the day's integer (Sunday is 0) straight to EvolutionType, so every value must
         // have an entry in both dictionaries or the lookup throws.

@@ -39,17 +39,17 @@ public class ShopHeader : MonoBehaviour {
         CurrencyText.text = item.Price.ToString();
         CurrencyImg.sprite = item.IsSoftPrice() ? article.IconKama : article.IconGem;
 
-        int petEvol = GameHandler.Instance.PetDataController.PetData.MenkoiTypeId;
+        int petBreed = GameHandler.Instance.PetDataController.PetData.MenkoiTypeId;
         if (FatIcon != null) {
-            FatIcon.sprite = UiFriendUtils.PetIconFace(petEvol, (int)Stat.CALORIE);
+            FatIcon.sprite = UiFriendUtils.PetIconFace(petBreed, (int)Stat.CALORIE);
         }
 
         if (DirtyIcon != null) {
-            DirtyIcon.sprite = UiFriendUtils.PetIconFace(petEvol, (int)Stat.DIRTINESS);
+            DirtyIcon.sprite = UiFriendUtils.PetIconFace(petBreed, (int)Stat.DIRTINESS);
         }
 
         if (BeautyIcon != null) {
-            BeautyIcon.sprite = UiFriendUtils.PetIconFace(petEvol, (int)Stat.BEAUTY);
+            BeautyIcon.sprite = UiFriendUtils.PetIconFace(petBreed, (int)Stat.BEAUTY);
         }
 
         if (PetAnimationHandler != null) {
@@ -151,9 +151,9 @@ public class ShopHeader : MonoBehaviour {
         PanelCaracsSkin.SetActive(true);
 
         PetDataController petDataController = GameHandler.Instance.PetDataController;
-        int petEvol = (int)petDataController.PetData.MenkoiTypeId;
+        int petBreed = (int)petDataController.PetData.MenkoiTypeId;
         int characEvol = (int)PetDataController.GetEvolutionTypeFromStat(item.ItemStatType);
-        TendencyIcon.sprite = UiFriendUtils.PetIconFace(petEvol, characEvol);
+        TendencyIcon.sprite = UiFriendUtils.PetIconFace(petBreed, characEvol);
 
         // Quantity 0 shows level 1 only. Quantity 10 or more shows only that level. Quantity 3
         // shows current level 3 and next level 4.

@@ -27,7 +27,7 @@ public class ShopPackManager : MonoBehaviour
     public Sprite NoPackSmall;
     public static ShopPackManager Instance;
     public List<ShopArticle> ShopArticles = new List<ShopArticle>();
-    private Dictionary<string, Dictionary<string, Sprite>> _helper;
+    private Dictionary<string, Dictionary<string, Sprite>> _packSprites;
     private bool _shopError;
 
     /// <summary>
@@ -49,7 +49,7 @@ public class ShopPackManager : MonoBehaviour
     /// </summary>
     private void Initalize()
     {
-        _helper = new Dictionary<string, Dictionary<string, Sprite>>
+        _packSprites = new Dictionary<string, Dictionary<string, Sprite>>
         {
             {"com.pelnerix.dofuspets.starterpack", new Dictionary<string, Sprite> {{KeyBig, Pack01Big}, {KeySmall, Pack01Small}, {KeyPet, Pack01Pet}}},
             {"com.pelnerix.dofuspets.masterpack", new Dictionary<string, Sprite> {{KeyBig, Pack02Big}, {KeySmall, Pack02Small}, {KeyPet, Pack02Pet}}},
@@ -141,16 +141,16 @@ public class ShopPackManager : MonoBehaviour
 
     public List<string> ShopKeys()
     {
-        if (_helper == null)
+        if (_packSprites == null)
         {
             Initalize();
         }
-        return _helper.Keys.ToList();
+        return _packSprites.Keys.ToList();
     }
 
     public Sprite RandomPromo()
     {
-        if (_helper == null)
+        if (_packSprites == null)
         {
             Initalize();
         }
@@ -183,10 +183,10 @@ public class ShopPackManager : MonoBehaviour
     /// </summary>
     private Sprite Sprite(string shopKey, string spriteKey)
     {
-        if (_helper == null)
+        if (_packSprites == null)
         {
             Initalize();
         }
-        return _helper.ContainsKey(shopKey) ? _helper[shopKey][spriteKey] : null;
+        return _packSprites.ContainsKey(shopKey) ? _packSprites[shopKey][spriteKey] : null;
     }
 }
