@@ -50,8 +50,8 @@ public class DailyGift : MonoBehaviour, IPointerClickHandler
                 AddItem(item);
             }
 
-            ItemInfo aliment = ItemManager.Instance.GetTreatment(TreatmentType.FullEnergy);
-            AddItem(aliment);
+            ItemInfo treatment = ItemManager.Instance.GetTreatment(TreatmentType.FullEnergy);
+            AddItem(treatment);
         }
     }
 

@@ -83,14 +83,14 @@ public class GiftWheelDialog : MonoBehaviour
 
     private void SetRewardAtAngle(float angle, GameObject gift)
     {
-        RectTransform rTest = gift.GetComponent<RectTransform>();
-        RectTransform back = Panel.GetComponent<RectTransform>();
+        RectTransform giftRect = gift.GetComponent<RectTransform>();
+        RectTransform panelRect = Panel.GetComponent<RectTransform>();
 
         // Radius 150 around the panel's anchored position: angle π/2 gives (x, y + 150).
-        var PosY = back.anchoredPosition.y + Mathf.Sin(angle)*150;
-        var PosX = back.anchoredPosition.x + Mathf.Cos(angle)*150;
+        var PosY = panelRect.anchoredPosition.y + Mathf.Sin(angle)*150;
+        var PosX = panelRect.anchoredPosition.x + Mathf.Cos(angle)*150;
 
-        rTest.anchoredPosition = new Vector3(PosX, PosY);
+        giftRect.anchoredPosition = new Vector3(PosX, PosY);
         _giftDictionary[gift] = angle;
     }
 

@@ -248,10 +248,10 @@ public class ItemInfo : ScriptableObject, IComparable<ItemInfo>
             return 0;
         }
 
-        int number1 = thisDecoType == DecorationType.FLOOR ? 0 : thisDecoType == DecorationType.POO ? 1 : 2;
-        int number2 = thatDecoType == DecorationType.FLOOR ? 0 : thatDecoType == DecorationType.POO ? 1 : 2;
+        int thisRank = thisDecoType == DecorationType.FLOOR ? 0 : thisDecoType == DecorationType.POO ? 1 : 2;
+        int thatRank = thatDecoType == DecorationType.FLOOR ? 0 : thatDecoType == DecorationType.POO ? 1 : 2;
 
-        return Comparer<int>.Default.Compare(number1, number2);
+        return Comparer<int>.Default.Compare(thisRank, thatRank);
     }
     #endregion // public methods
 }

@@ -872,8 +872,8 @@ public class SpinWheel : MonoBehaviour
                 // segment.
                 List<ItemInfo> backgroundPool = ItemManager.Instance.ItemsInfosByType[ItemType.Decoration].FindAll((ItemInfo i) =>
                 {
-                    DecorationItemInfo background = (DecorationItemInfo)i;
-                    return background.SpinWheelExclusive;
+                    DecorationItemInfo decoration = (DecorationItemInfo)i;
+                    return decoration.SpinWheelExclusive;
                 });
                 backgroundPool.AddRange(ItemManager.Instance.ItemsInfosByType[ItemType.Background].FindAll((ItemInfo i) =>
                 {
