@@ -31,7 +31,7 @@ public class ShopArticleSelected : BaseShopArticleSelected {
         if (isLevelItem) {
             PetDataController petDataController = GameHandler.Instance.PetDataController;
             var itemStatType = info.ItemStatType;
-            int petBreed = (int)petDataController.PetData.MenkoiTypeId;
+            int petBreed = petDataController.PetData.MenkoiTypeId;
             int characEvol = (int)PetDataController.GetEvolutionTypeFromStat(itemStatType);
             TendencyIcon.sprite = UiFriendUtils.PetIconFace(petBreed, characEvol);
             TendencyBg.color = UiFriendUtils.EvolutionColor(characEvol);

@@ -151,7 +151,7 @@ public class ShopHeader : MonoBehaviour {
         PanelCaracsSkin.SetActive(true);
 
         PetDataController petDataController = GameHandler.Instance.PetDataController;
-        int petBreed = (int)petDataController.PetData.MenkoiTypeId;
+        int petBreed = petDataController.PetData.MenkoiTypeId;
         int characEvol = (int)PetDataController.GetEvolutionTypeFromStat(item.ItemStatType);
         TendencyIcon.sprite = UiFriendUtils.PetIconFace(petBreed, characEvol);
 
