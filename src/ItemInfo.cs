@@ -120,8 +120,7 @@ public class ItemInfo : ScriptableObject, IComparable<ItemInfo>
 
     public override string ToString()
     {
-        string result = Name + " id=" + ItemId;
-        return result;
+        return Name + " id=" + ItemId;
     }
 
     public virtual int BonusSatiety()

@@ -62,7 +62,7 @@ public class ShopGondolaManager : MonoBehaviour
         EvolutionType evolution = (EvolutionType)day;
         string key = _shopKeys[evolution];
 
-        GondolaDay gd = new GondolaDay
+        return new GondolaDay
         {
             Evolution = evolution,
             Color       = _colors[evolution],
@@ -73,7 +73,6 @@ public class ShopGondolaManager : MonoBehaviour
                 Pelnerix.Purchasing.PelnerixIapButton.PelnerixIapButtonStoreManager.FormatGondolaKey(key, gondolaIndex+3)
             }
         };
-        return gd;
     }
 
     #region Helper

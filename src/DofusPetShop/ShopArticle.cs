@@ -41,8 +41,7 @@ namespace DofusPetShop {
             var isLevelItem = info.QuantityIslevel();
             TendencyParent.SetActive(isLevelItem);
             if(isLevelItem) {
-                var p = GameHandler.Instance.PetDataController;
-                var petType = p.PetData.MenkoiTypeId;
+                var petType = GameHandler.Instance.PetDataController.PetData.MenkoiTypeId;
                 var evolType = (int)PetDataController.GetEvolutionTypeFromStat(info.ItemStatType);
                 TendencyIcon.sprite = UiFriendUtils.PetIconFace(petType, evolType);
                 TendencyBg.color = UiFriendUtils.EvolutionColor(evolType);
