@@ -72,12 +72,12 @@ public class BeautyContestCameraDialogController : MonoBehaviour
         _beautyContestPet.Poos = new List<Poo>();
         petData.PooPositions.ForEach(p =>
         {
-            var postions = new Poo
+            var poo = new Poo
             {
                 X = p.X,
                 Y = p.Y,
             };
-            _beautyContestPet.Poos.Add(postions);
+            _beautyContestPet.Poos.Add(poo);
         });
         PetView.InitPet(_beautyContestPet);
 

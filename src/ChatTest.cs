@@ -95,9 +95,9 @@ public class ChatTest : MonoBehaviour
 
 		// The button's previous state stands in for the last known connection state, so a login is
 		// sent on each change from disconnected to connected.
-		bool tmp = ChatSendButton.interactable;
+		bool wasConnected = ChatSendButton.interactable;
 		ChatSendButton.interactable = ChatClient.Connected;
-		if (!tmp && ChatClient.Connected)
+		if (!wasConnected && ChatClient.Connected)
 		{
 			ClientToServer message = new ClientToServer();
 			Login login = new Login();

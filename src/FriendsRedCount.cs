@@ -11,14 +11,14 @@ public class FriendsRedCount : UiRedCount
 
 	private void UpdateFlappy()
 	{
-		int num = FriendsManager.Instance.Requests().Count;
+		int requestCount = FriendsManager.Instance.Requests().Count;
 		// With no requests the badge is hidden through alpha, and Count keeps its last value.
-		if (num <= 0)
+		if (requestCount <= 0)
 		{
 			Cg.alpha = 0f;
 			return;
 		}
 		Cg.alpha = 1f;
-		base.Count = num;
+		base.Count = requestCount;
 	}
 }

@@ -186,15 +186,15 @@ public class FriendsSearchPanel : MonoBehaviour
 				// Each record holds both ends of the link, and the end that is not the current
 				// account is kept. Example: From=5, To=9, current 9 gives 5. Distinct drops
 				// repeats when both directions are present.
-				List<long> list2 = (from friend in data
+				List<long> accounts = (from friend in data
 					select (friend.FriendFromAccount != PelnerixAccount.Instance.Id()) ? friend.FriendFromAccount.GetValueOrDefault() : friend.FriendToAccount.GetValueOrDefault()).Distinct().ToList();
-				if (list2.IsEmpty())
+				if (accounts.IsEmpty())
 				{
 					NoFriendPanel.SetActive(true);
 				}
 				else
 				{
-					list2.ForEach(delegate(long account)
+					accounts.ForEach(delegate(long account)
 					{
 						// Failed credential lookups get no error handler and produce no row.
 						DofusPetsApi.Instance.CredGetPelnerix(account).OnSuccess(ToDofusUiFriend).Call();
@@ -260,10 +260,10 @@ public class FriendsSearchPanel : MonoBehaviour
 		else
 		{
 			// Every other code gets the generic translated message.
-			UiMessageBoxController uiMessageBoxController2 = MessageBox2.Instance.Create(MessageBox2.BoxType.Default);
-			uiMessageBoxController2.Message.text = TranslationBase.Instance.GetTranslationFor("InvitationSentError");
-			uiMessageBoxController2.SetDefaultButton(UiMessageBoxController.Color.Red, TranslationBase.Instance.GetTranslationFor("OK"));
-			uiMessageBoxController2.ScrollIn();
+			UiMessageBoxController uiMessageBoxController = MessageBox2.Instance.Create(MessageBox2.BoxType.Default);
+			uiMessageBoxController.Message.text = TranslationBase.Instance.GetTranslationFor("InvitationSentError");
+			uiMessageBoxController.SetDefaultButton(UiMessageBoxController.Color.Red, TranslationBase.Instance.GetTranslationFor("OK"));
+			uiMessageBoxController.ScrollIn();
 		}
 	}
 }

@@ -13,8 +13,8 @@ public class NewsRedCount : UiRedCount
 
 	private void UpdateCount()
 	{
-		int num = NewsManager.Instance.Unread();
-		Cg.alpha = num > 0 ? 1f : 0f;
-		base.Count = num;
+		int unreadCount = NewsManager.Instance.Unread();
+		Cg.alpha = unreadCount > 0 ? 1f : 0f;
+		base.Count = unreadCount;
 	}
 }

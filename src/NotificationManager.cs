@@ -105,11 +105,11 @@ public class NotificationManager
 
             // Only the soonest positive delay of sad, hungry and tired is scheduled. If none is
             // positive, FirstOrDefault yields the default pair and nothing is sent.
-            KeyValuePair<float, Action> firstOrDefault =
+            KeyValuePair<float, Action> soonest =
                 times.Where(pair => pair.Key > 0).OrderBy(pair => pair.Key).FirstOrDefault();
-            if (!firstOrDefault.Equals(default(KeyValuePair<float, Action>)))
+            if (!soonest.Equals(default(KeyValuePair<float, Action>)))
             {
-                firstOrDefault.Value();
+                soonest.Value();
             }
 
             float tRested = petDataController.RestedDelay();
@@ -174,10 +174,10 @@ public class NotificationManager
             }
 
             //Monday of the current week at 00:00 local time
-            DateTime fDOW = DateTime.Now.Previous(DayOfWeek.Monday);
-            fDOW = new DateTime(fDOW.Year, fDOW.Month, fDOW.Day);
+            DateTime weekStart = DateTime.Now.Previous(DayOfWeek.Monday);
+            weekStart = new DateTime(weekStart.Year, weekStart.Month, weekStart.Day);
             //Time left until the following Monday
-            TimeSpan diff = fDOW.Next(DayOfWeek.Monday) - DateTime.Now;
+            TimeSpan diff = weekStart.Next(DayOfWeek.Monday) - DateTime.Now;
             // Always scheduled whenever a living pet's notifications are allowed.
             OnBeautyContestVoteEnd((long) diff.TotalSeconds);
         

@@ -106,7 +106,7 @@ public class VisitMenuController : MonoBehaviour
         .OnSuccess(r =>
         {
             // remove personal pets
-            List<string> petUids = r.Pets.Where((petId, b) => petId != GameHandler.Instance.PetDataController.Uid).ToList();
+            List<string> petUids = r.Pets.Where((petId, index) => petId != GameHandler.Instance.PetDataController.Uid).ToList();
 
             // Random visits never award creeps.
             GameHandler.Instance.FriendVisit = new FriendVisitInfo { PetUids = petUids, Creeps = 0 };
