@@ -447,7 +447,7 @@ public class BeautyContestVotePage : MonoBehaviour
         }, () => _displayingAd = false, null);
     }
 
-    private void VoteFor(BeautyContestCandidate beautyContestCandidate, BeautyContestPetView beautyContextPetViewLeft)
+    private void VoteFor(BeautyContestCandidate beautyContestCandidate, BeautyContestPetView votedView)
     {
         // A pending pair or vote request blocks new votes.
         if (_loadingCanvas != null)
@@ -470,7 +470,7 @@ public class BeautyContestVotePage : MonoBehaviour
                     User.Instance.Gold += 5;
 
                     for (var i = 0; i < 5; i++)
-                        Instantiate(KamaKollectFx, beautyContextPetViewLeft.transform.position, Quaternion.identity);
+                        Instantiate(KamaKollectFx, votedView.transform.position, Quaternion.identity);
                 }
                 else
                 {

@@ -21,9 +21,9 @@ public class FriendsMenu : MonoBehaviour
 
 	private void Awake()
 	{
-		BtnFriends.onClick.AddListener(OpenCreate);
+		BtnFriends.onClick.AddListener(OpenFriends);
 		BtnWaiting.onClick.AddListener(OpenWaiting);
-		BtnSearch.onClick.AddListener(OpenResults);
+		BtnSearch.onClick.AddListener(OpenSearch);
 	}
 
 	private void OnEnable()
@@ -32,24 +32,24 @@ public class FriendsMenu : MonoBehaviour
 		// calls must stay paired.
 		PetGestures.Instance.Activate(false);
 		// The menu always opens on the friends tab.
-		OpenCreate();
+		OpenFriends();
 	}
 
 	private void OnDisable()
 	{
 		PetGestures.Instance.Activate(true);
 		// Clearing every highlight on close means no tab looks selected while the menu is hidden.
-		SelectCreate(false);
+		SelectFriends(false);
 		SelectWaiting(false);
-		SelectResults(false);
+		SelectSearch(false);
 	}
 
-	public void OpenCreate()
+	public void OpenFriends()
 	{
 		AudioManager.Play("event:/GUI/GUI_FXFriendMenu");
-		SelectCreate(true);
+		SelectFriends(true);
 		SelectWaiting(false);
-		SelectResults(false);
+		SelectSearch(false);
 		PanelFriends.gameObject.SetActive(true);
 		PanelWaiting.gameObject.SetActive(false);
 		PanelSearch.gameObject.SetActive(false);
@@ -58,26 +58,26 @@ public class FriendsMenu : MonoBehaviour
 	public void OpenWaiting()
 	{
 		AudioManager.Play("event:/GUI/GUI_FXFriendMenu");
-		SelectCreate(false);
+		SelectFriends(false);
 		SelectWaiting(true);
-		SelectResults(false);
+		SelectSearch(false);
 		PanelFriends.gameObject.SetActive(false);
 		PanelWaiting.gameObject.SetActive(true);
 		PanelSearch.gameObject.SetActive(false);
 	}
 
-	public void OpenResults()
+	public void OpenSearch()
 	{
 		AudioManager.Play("event:/GUI/GUI_FXFriendMenu");
-		SelectCreate(false);
+		SelectFriends(false);
 		SelectWaiting(false);
-		SelectResults(true);
+		SelectSearch(true);
 		PanelFriends.gameObject.SetActive(false);
 		PanelWaiting.gameObject.SetActive(false);
 		PanelSearch.gameObject.SetActive(true);
 	}
 
-	private void SelectCreate(bool selected)
+	private void SelectFriends(bool selected)
 	{
 		if (_selectionFriends == null)
 		{
@@ -99,7 +99,7 @@ public class FriendsMenu : MonoBehaviour
 		_selectionWaiting.SetSelected(selected);
 	}
 
-	private void SelectResults(bool selected)
+	private void SelectSearch(bool selected)
 	{
 		if (_selectionSearch == null)
 		{

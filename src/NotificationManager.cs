@@ -154,8 +154,8 @@ public class NotificationManager
             List<Com.Pelnerix.Dofuspets.Swagger.Model.GardenMission> missions = GardenMissionManager.Instance.Missions();
             // Ascending order, so this is the mission with the earliest end date. With no missions
             // tEnd is -1; if that mission has already ended, nothing is scheduled.
-            Com.Pelnerix.Dofuspets.Swagger.Model.GardenMission lastEnd = missions.OrderBy(mission => mission.EndDate()).FirstOrDefault();
-            double tEnd = lastEnd != null ? (lastEnd.EndDate() - DateTime.Now).TotalSeconds : -1;
+            Com.Pelnerix.Dofuspets.Swagger.Model.GardenMission firstEnd = missions.OrderBy(mission => mission.EndDate()).FirstOrDefault();
+            double tEnd = firstEnd != null ? (firstEnd.EndDate() - DateTime.Now).TotalSeconds : -1;
             if (tEnd > 0)
             {
                 OnMissionFinished((long)Mathf.RoundToInt((float)tEnd));

@@ -24,7 +24,7 @@ public class VersusCreatePanel : MonoBehaviour
 		{
 			// The threshold is half the energy cap. For example, a cap of 10 needs at least 5
 			// energy.
-			var miniGameLevel = PetSettingsHandler.Instance.PetSettings.MiniGameEnergyMaxCount * 0.5f;
+			var energyNeeded = PetSettingsHandler.Instance.PetSettings.MiniGameEnergyMaxCount * 0.5f;
 
 			var petDataController = GameHandler.Instance.PetDataController;
 			// Sleep or frozen is checked before energy, so a sleeping pet gets the sleep message
@@ -33,7 +33,7 @@ public class VersusCreatePanel : MonoBehaviour
 			{
 				OpenSleepingBox();
 			}
-			else if (petDataController.Energy < miniGameLevel)
+			else if (petDataController.Energy < energyNeeded)
 			{
 				OpenEnergyBox();
 			}

@@ -22,8 +22,7 @@ public class VisitMenuController : MonoBehaviour
     private void Awake()
     {
         BtnFriends.onClick.AddListener(OpenFriends);
-        // The ladder button opens the ladder panel through OpenWaiting.
-        BtnLadder.onClick.AddListener(OpenWaiting);
+        BtnLadder.onClick.AddListener(OpenLadder);
         BtnTinder.onClick.AddListener(OpenTinder);
     }
 
@@ -57,7 +56,7 @@ public class VisitMenuController : MonoBehaviour
         PanelLadder.gameObject.SetActive(false);
     }
 
-    public void OpenWaiting()
+    public void OpenLadder()
     {
         AudioManager.Play("event:/GUI/GUI_FXFriendMenu");
 
@@ -70,7 +69,7 @@ public class VisitMenuController : MonoBehaviour
     /// <summary>
     /// Hides both panels and leaves no tab selected.
     /// </summary>
-    public void OpenResults()
+    public void CloseAll()
     {
         SelectFriends(false);
         SelectLadder(false);
