@@ -111,7 +111,7 @@ public class VersusResultGainPanel : MonoBehaviour
 
 	void InitLoser(string account)
 	{
-		NetCache.Instance.MenkoiByAccount(account, IniLoserPet, false);
+		NetCache.Instance.MenkoiByAccount(account, InitLoserPet, false);
 		NetCache.Instance.Account(account, accountInfo =>
 		{
 			LoserNickname.text = accountInfo.Name;
@@ -125,7 +125,7 @@ public class VersusResultGainPanel : MonoBehaviour
 		});
 	}
 
-	void IniLoserPet(Menkoi menkoi)
+	void InitLoserPet(Menkoi menkoi)
 	{
 		if (menkoi != null)
 		{
