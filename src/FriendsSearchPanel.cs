@@ -97,8 +97,7 @@ public class FriendsSearchPanel : MonoBehaviour
 		{
 			Invite(uiFriend.Friend.Pelnerix.GetValueOrDefault());
 		});
-		SelectionButton component = uiFriend.GetComponent<SelectionButton>();
-		_btnGroup.Buttons.Add(component);
+		_btnGroup.Buttons.Add(uiFriend.GetComponent<SelectionButton>());
 	}
 
 	private void FacebookSearch()
@@ -162,8 +161,7 @@ public class FriendsSearchPanel : MonoBehaviour
 		{
 			Invite(result.Pelnerix.GetValueOrDefault());
 		});
-		SelectionButton component = uiFriend.GetComponent<SelectionButton>();
-		_btnGroup.Buttons.Add(component);
+		_btnGroup.Buttons.Add(uiFriend.GetComponent<SelectionButton>());
 		// Rows arrive one per reply, so the group is re-initialised after each one.
 		_btnGroup.Init();
 	}
@@ -222,8 +220,7 @@ public class FriendsSearchPanel : MonoBehaviour
 		{
 			Invite(result.Pelnerix.GetValueOrDefault());
 		});
-		SelectionButton component = uiFriend.GetComponent<SelectionButton>();
-		_btnGroup.Buttons.Add(component);
+		_btnGroup.Buttons.Add(uiFriend.GetComponent<SelectionButton>());
 		_btnGroup.Init();
 	}
 

@@ -65,8 +65,7 @@ public class FriendsWaitingPanel : MonoBehaviour
 		uiFriend.OnRefuse += () => { Refuse(uiFriend); };
 		#endregion
 
-		var b = uiFriend.GetComponent<SelectionButton>();
-		_btnGroup.Buttons.Add(b);
+		_btnGroup.Buttons.Add(uiFriend.GetComponent<SelectionButton>());
 	}
 
 	private void Accept(FriendsWaitingFriend friend)
