@@ -124,7 +124,7 @@ public class PelnerixApi {
 		var platform = Platform();
 		var device = Device();
 		var deviceUid = SystemInfo.deviceUniqueIdentifier;
-		// Local time; the date format carries the offset. GameSendEvent sends UTC instead.
+		// Local time; the date format carries the offset, as in GameSendEvent.
 		var date = DateTime.Now;
 		// There is no error handler, so a failure is only logged.
 		new ApiVoidBuilder(() => api.SignOffWithApiKey(appGameVersion, "GUEST", "STANDALONE", platform, device, null, deviceUid, date)).Call();
