@@ -110,14 +110,7 @@ public class CommonMiniGameHandler : MonoBehaviour
 		effect.Activate(true);
 		if(GameHandler.Instance == null)
 		{
-			effect.Activate(false);
-			GameObject tapGO =
-				(Instantiate(Resources.Load("MiniGames/TapToPass"), MainCanvas.transform) as GameObject);
-			OnTap = () =>
-			{
-				Destroy(tapGO);
-				StartGame(0);
-			};
+			ShowTapPrompt(effect, 0);
 
 			return;
 		}
@@ -135,14 +128,7 @@ public class CommonMiniGameHandler : MonoBehaviour
 			// Three goals are needed. With two or fewer, no goal is shown and a tap starts the level.
 			if(achievements.Count <= 2)
 			{
-				effect.Activate(false);
-				GameObject tapGO =
-					(Instantiate(Resources.Load("MiniGames/TapToPass"), MainCanvas.transform) as GameObject);
-				OnTap = () =>
-				{
-					Destroy(tapGO);
-					StartGame(GameHandler.Instance.MiniGameLevel);
-				};
+				ShowTapPrompt(effect, GameHandler.Instance.MiniGameLevel);
 				return;
 			}
 
@@ -177,14 +163,7 @@ public class CommonMiniGameHandler : MonoBehaviour
 		}
 		else
 		{
-			effect.Activate(false);
-			GameObject tapGO =
-				(Instantiate(Resources.Load("MiniGames/TapToPass"), MainCanvas.transform) as GameObject);
-			OnTap = () =>
-			{
-				Destroy(tapGO);
-				StartGame(GameHandler.Instance.MiniGameLevel);
-			};
+			ShowTapPrompt(effect, GameHandler.Instance.MiniGameLevel);
 		}
 	}
 
@@ -404,6 +383,21 @@ public class CommonMiniGameHandler : MonoBehaviour
         _relaunchHandler.ScrollIn();
 	    _relaunchHandler.SetQuitSprite();
     }
+
+	/// <summary>
+	/// Turns the effect off and shows the tap prompt; the tap removes it and starts the level.
+	/// </summary>
+	private void ShowTapPrompt(BWEffect effect, int level)
+	{
+		effect.Activate(false);
+		GameObject tapGO =
+			(Instantiate(Resources.Load("MiniGames/TapToPass"), MainCanvas.transform) as GameObject);
+		OnTap = () =>
+		{
+			Destroy(tapGO);
+			StartGame(level);
+		};
+	}
 
 	private void RestartGame()
 	{
